@@ -1,0 +1,7 @@
+namespace AndroidLibs
+{
+    public interface IDragableAdapter
+    {
+        void swapElements(int indexOne, int indexTwo);
+    }
+}

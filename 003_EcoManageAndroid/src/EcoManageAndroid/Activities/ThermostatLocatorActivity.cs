@@ -1,0 +1,115 @@
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+using Android.Gms.Maps;
+using Android.Gms.Maps.Model;
+using Android.Locations;
+using Android.Util;
+using Android.Runtime;
+using Android.Graphics;
+using Android.Media;
+using Android.Graphics.Drawables;
+using Android.Database.Sqlite;
+using Android.Content;
+using Android.Hardware;
+using Android.Preferences;
+using Android.Views;
+using Android.Widget;
+using Android.Views.Animations;
+using EcoManageLibs;
+using EcoManageLibs.Backend;
+using EcoManageLibs.Model;
+using EcoManageLibs.UIInterfaces;
+using System;
+using Java.Interop;
+using System.Threading;
+
+namespace EcoManageAndroid.Activities
+{
+    [Activity(Label = "Bind", ScreenOrientation = ScreenOrientation.Portrait)]
+    public class ThermostatBindActivity : Android.App.Activity, IUIThermostatBindHandler
+    {
+        public static ThermostatBindActivity self;
+        TextView errorText;
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+
+            self = this;
+
+            Initializer.initializeThermostatBinder(this);
+
+            SetContentView(Resource.Layout.activity_scanner_permission);
+
+            errorText = this.FindViewById<TextView>(Resource.Id.errorMessage);
+
+            errorText.Visibility = ViewStates.Invisible;
+
+            var key = this.FindViewById<EditText>(Resource.Id.bindTextKey);
+
+            var email = this.FindViewById<EditText>(Resource.Id.emailAddress);
+
+            var name = this.FindViewById<EditText>(Resource.Id.fullName);
+
+            var bindButton = this.FindViewById<Button>(Resource.Id.bindButton);
+
+            bindButton.Click += (b,d) => {
+                Initializer.welcomeHandler.bindThermostat(key.Text, email.Text, name.Text);
+            };
+
+        }
+
+        public void showErrorMessage(String message)
+        {
+            var fadeInAnimation = new AlphaAnimation(0, 1);
+            fadeInAnimation.Duration = 500;
+
+            var fadeOutAnimation = new AlphaAnimation(1, 0);
+            fadeOutAnimation.Duration = 500;
+
+            this.RunOnUiThread(() => {
+                errorText.Visibility = ViewStates.Visible;
+                errorText.Alpha = 1;
+
+                errorText.Text = message;
+
+                errorText.StartAnimation(fadeInAnimation);
+
+                Timer one = new Timer(o =>
+                {
+
+                    this.RunOnUiThread(() => {
+                        errorText.StartAnimation(fadeOutAnimation);
+                    });
+
+                    Timer two = new Timer(oo =>
+                    {
+                        this.RunOnUiThread(() => {
+                            errorText.StartAnimation(fadeInAnimation);
+                        });
+
+                        Timer three = new Timer(ooo =>
+                        {
+                            this.RunOnUiThread(() => {
+                                errorText.StartAnimation(fadeOutAnimation);
+                            });
+
+                            Timer four = new Timer(oooo =>
+                            {
+                                this.RunOnUiThread(() => {
+                                    errorText.StartAnimation(fadeInAnimation);
+                                });
+                            }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(-1));
+
+                        }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(-1));
+
+                    }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(-1));
+
+
+                }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(-1));
+            });
+
+
+        }
+    }
+}

@@ -1,0 +1,234 @@
+using System;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Net;
+using Android.Runtime;
+using System.Runtime;
+using static Android.Gms.Maps.GoogleMap;
+using EcoManageLibs;
+using EcoManageAndroid.Geo;
+using ZalvaDor;
+using CrossSQL;
+using CrossSQL.Android;
+using EcoManageLibs.PopUpWindows;
+using EcoManageLibs.CustomControls;
+using static EcoManageLibs.PopUpWindows.InputSelector;
+using Preferences = EcoManageAndroid.Preferences;
+using System.Linq;
+using System.IO;
+using CrossSQL.SQLTables;
+
+namespace EcoManageAndroid
+{
+	[Application]
+	public class MainApplication : Application, Application.IActivityLifecycleCallbacks, UIInterfaces.IUIPreferenceHandler, ConnectionHandler
+	{
+		public static Context AppContext;
+        public static MainApplication app;
+		public static string keyHash = "YOUR_KEY_HASH";
+		public static bool hasPendingConnection = false;
+        public static bool isInRegion = true;
+        public static bool serviceIsRunning = false;
+        public static Android.App.Activity currentlyActiveActivity;
+
+        public MainApplication(IntPtr handle, Android.Runtime.JniHandleOwnership transer)
+          : base(handle, transer)
+        {
+        }
+
+        public override void OnCreate()
+        {
+            base.OnCreate();
+            RegisterActivityLifecycleCallbacks(this);
+            AppContext = this.ApplicationContext;
+            app = this;
+            reInitialize();
+            Geofence.Plugin.CrossGeofence.Initialize<GeofenceListener>();
+        }
+
+        public static void reInitialize()
+        {
+            Preferences.setPreferences(app);
+            EcoManageLibs.Initializer.initializeSQL(() =>
+            {
+                EcoManageLibs.Initializer.sqlActions = new SQLInitializer();
+                EcoManageLibs.Initializer.sqlActions2 = new SQLInitializer2();
+
+                SQLActions.createDatabase(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "EcoManageDatabase.db3"));
+                SQLActions2.createDatabase(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "EcoManageDatabase.db3"));
+            });
+            EcoManageLibs.Initializer.uipreferenceHandler = app;
+        }
+
+		public override void OnTerminate()
+		{
+			base.OnTerminate();
+			UnregisterActivityLifecycleCallbacks(this);
+		}
+
+		public void OnActivityCreated(Android.App.Activity activity, Bundle savedInstanceState)
+		{
+			Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
+		}
+
+		public void OnActivityDestroyed(Android.App.Activity activity)
+		{
+		}
+
+		public void OnActivityPaused(Android.App.Activity activity)
+		{
+		}
+
+		public void OnActivityResumed(Android.App.Activity activity)
+		{
+			Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
+		}
+
+		public void OnActivitySaveInstanceState(Android.App.Activity activity, Bundle outState)
+		{
+		}
+
+		public void OnActivityStarted(Android.App.Activity activity)
+		{
+			Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
+		}
+
+		public void OnActivityStopped(Android.App.Activity activity)
+		{
+		}
+
+        public static void startService()
+        {
+            if (!serviceIsRunning)
+            {
+                serviceIsRunning = true;
+                AppContext.StartService(new Intent(AppContext, typeof(GeofenceService)));
+
+                if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+                {
+                    var alarmIntent = PendingIntent.GetService(AppContext, 0, new Intent(AppContext, typeof(GeofenceService)), 0);
+                    AlarmManager manager = (AlarmManager)AppContext.GetSystemService(Context.AlarmService);
+                    manager.Cancel(alarmIntent);
+                }
+            }
+        }
+        public static void startBroadcastService()
+        {
+                AppContext.StartService(new Intent(AppContext, typeof(GeofenceBroadcastService)));
+
+                if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+                {
+                    var alarmIntent = PendingIntent.GetService(AppContext, 0, new Intent(AppContext, typeof(GeofenceBroadcastService)), 0);
+                    AlarmManager manager = (AlarmManager)AppContext.GetSystemService(Context.AlarmService);
+                    manager.Cancel(alarmIntent);
+                }
+        }
+
+        public static void stopService(bool isRestarting = false)
+        {
+                AppContext.StopService(new Intent(AppContext, typeof(GeofenceService)));
+
+
+                if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+                {
+                    var alarmIntent = PendingIntent.GetService(AppContext, 0, new Intent(AppContext, typeof(GeofenceService)), 0);
+                    AlarmManager manager = (AlarmManager)AppContext.GetSystemService(Context.AlarmService);
+                    manager.Cancel(alarmIntent);
+                }
+
+                if (!isRestarting && SQLActions2.query<KeyHashStore>("SELECT * FROM KeyHashStore").ToArray().Length != 0)
+                {
+                    var rooms = SQLActions.query<KeyRoomPropertyData>("SELECT * FROM KeyRoomPropertyData").ToArray();
+                    foreach (var room in rooms)
+                    {
+                        GeofenceListener.setStatus("Unknown",room.SESInfoID,room.RoomID);
+                    }
+                }
+        }
+
+        public static void stopBroadcastService()
+        {
+
+            AppContext.StopService(new Intent(AppContext, typeof(GeofenceBroadcastService)));
+
+
+            if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+            {
+                var alarmIntent = PendingIntent.GetService(AppContext, 0, new Intent(AppContext, typeof(GeofenceBroadcastService)), 0);
+                AlarmManager manager = (AlarmManager)AppContext.GetSystemService(Context.AlarmService);
+                manager.Cancel(alarmIntent);
+            }
+
+        }
+
+        public static bool isNetworkAvailable()
+        {
+            ConnectivityManager connectivityManager
+                  = (ConnectivityManager)AppContext.GetSystemService(ConnectivityService);
+            NetworkInfo activeNetworkInfo = connectivityManager.ActiveNetworkInfo;
+            return activeNetworkInfo != null && activeNetworkInfo.IsConnected;
+        }
+
+        public string ErrorMessage { get { return ""; }set { } }
+
+        public void handleConnectionFinished(Connection connection)
+        {
+            
+        }
+
+        public void showLoading()
+        {
+           
+        }
+
+        public void stopLoading()
+        {
+           
+        }
+
+        public bool getBool(string key)
+        {
+            return AndroidLibs.AbstractPreferences.getBool(key);
+        }
+
+        public string getString(string key)
+        {
+            return AndroidLibs.AbstractPreferences.getString(key);
+        }
+
+        public void setBool(string key, bool value)
+        {
+            AndroidLibs.AbstractPreferences.setBool(key, value);
+        }
+
+        public void setString(string key, string value)
+        {
+            AndroidLibs.AbstractPreferences.setString(key, value);
+        }
+
+        public int getInt(string key)
+        {
+            return AndroidLibs.AbstractPreferences.getInt(key);
+        }
+
+        public void setInt(string key, int value)
+        {
+            AndroidLibs.AbstractPreferences.setInt(key, value);
+        }
+    }
+
+    public class Preferences : AndroidLibs.AbstractPreferences
+    {
+        public static void setPreferences(Context context)
+        {
+            AndroidLibs.AbstractPreferences.preferences = context.GetSharedPreferences("com.zendavio.EcoControl.service", FileCreationMode.Private);
+        }
+
+        public static void resetPreferences()
+        {
+            if (AndroidLibs.AbstractPreferences.preferences != null)
+            { AndroidLibs.AbstractPreferences.preferences.Edit().Clear().Commit(); }
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using AndroidLibs.Backend;
+using EcoManageLibs;
+using EcoManageLibs.Backend;
+using EcoManageAndroid.Activities;
+
+namespace EcoManageAndroid.Fragments
+{
+	public class DesiredTempAwayFragment : BaseFragment
+	{
+		public static DesiredTempAwayFragment NewInstance()
+		{
+			var frag = new DesiredTempAwayFragment { Arguments = new Bundle() };
+			return frag;
+		}
+
+		Button upButton;
+		Button downButton;
+		Button celsiusButton;
+		Button farenheitButton;
+		Button nextButton;
+		TextView textSetPoint;
+
+		int maxTemp;
+		int minTemp;
+		int currentTemp;
+		bool isCelsius = false;
+
+		LinearLayout progressBar;
+		LinearLayout progressBarBackground;
+
+		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+		{
+			base.OnCreateView(inflater, container, savedInstanceState);
+			setProfileVariables();
+			return inflater.Inflate(Resource.Layout.DesiredTempAwayLayout, null);
+		}
+
+		public override void handleSwipeDown()
+		{
+		}
+
+		public override void handleSwipeUp()
+		{
+		}
+
+		protected override void clearActionBarEvents()
+		{
+		}
+
+		protected override void setUIElements()
+		{
+			Activity.FindViewById<TextView>(Resource.Id.textMessage).Text = "What's your ideal\ntemperature when\nyou're at away?";
+			textSetPoint = Activity.FindViewById<TextView>(Resource.Id.textSetPoint);
+			textSetPoint.Text = currentTemp + (isCelsius ? "°C" : "°F");
+			upButton = Activity.FindViewById<Button>(Resource.Id.upButton);
+			downButton = Activity.FindViewById<Button>(Resource.Id.downButton);
+
+			farenheitButton = Activity.FindViewById<Button>(Resource.Id.farenheitButton);
+			celsiusButton = Activity.FindViewById<Button>(Resource.Id.celsiusButton);
+
+			nextButton = Activity.FindViewById<Button>(Resource.Id.nextButton);
+
+			progressBar = Activity.FindViewById<LinearLayout>(Resource.Id.progressBar);
+			progressBar.LayoutParameters = new LinearLayout.LayoutParams(-2, -1, .25f);
+			progressBarBackground = Activity.FindViewById<LinearLayout>(Resource.Id.progressBarBackground);
+			progressBarBackground.LayoutParameters = new LinearLayout.LayoutParams(-2, -1, .75f);
+		}
+
+		protected override void setUIEvents()
+		{
+			upButton.Click += (b, d) =>
+			{
+				if ((currentTemp + 1) <= maxTemp)
+				{
+					currentTemp++;
+					textSetPoint.Text = currentTemp + (isCelsius ? "°C" : "°F");
+				}
+			};
+			downButton.Click += (b, d) =>
+			{
+				if ((currentTemp - 1) >= minTemp)
+				{
+					currentTemp--;
+					textSetPoint.Text = currentTemp + (isCelsius ? "°C" : "°F");
+				}
+			};
+			farenheitButton.Click += (b, d) =>
+			{
+				Initializer.uipreferenceHandler.setBool("temp_units", false);
+				setProfileVariables();
+				textSetPoint.Text = currentTemp + "°F";
+			};
+			celsiusButton.Click += (b, d) =>
+			{
+				Initializer.uipreferenceHandler.setBool("temp_units", true);
+				setProfileVariables();
+				textSetPoint.Text = currentTemp + "°C";
+			};
+			nextButton.Click += (b, d) =>
+			{
+				Initializer.shadowProfileHandler.writeSetupTemp(2, currentTemp);
+				if (Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom().Length > 1)
+					((ConnectedActivity)Activity).switchToFragment(DesiredTempSleepFragment.NewInstance());
+				else
+					((ConnectedActivity)Activity).switchToFragment(ComfortSetupFragment.NewInstance());
+			};
+		}
+
+		void setProfileVariables()
+		{
+			isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
+			var profile = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new System.Collections.Generic.List<int>() { 2 })[0];
+			currentTemp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.Heat, profile);
+			minTemp = isCelsius ? (int)((5.0 / 9.0) * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(profile).min - 32) + 0.5) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(profile).min;
+			maxTemp = isCelsius ? (int)((5.0 / 9.0) * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(profile).max - 32) + 0.5) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(profile).max;
+		}
+	}
+}
