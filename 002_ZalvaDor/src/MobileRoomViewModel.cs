@@ -161,7 +161,7 @@ namespace ZalvaDor.MobileRoomViewModels
             connection.sendRequestWithHashKey("MobileRoomKey/deleteUser", "", keyHash, Connection.RequestMethods.POST, new JSONObjects.SuccessOnly(), handler);
         }
 
-        public static void updateUserInfo(string keyHash, int mobileRoomKeyID, string name, string email, bool emailNotifications, bool pushNotifications, ConnectionHandler handler)
+        public static void updateUserInfo(string keyHash, int mobileRoomKeyID, string name, string email, bool emailNotifications, bool pushNotifications, ConnectionHandler handler = null)
         {
             Connection connection = new Connection();
             string parameters = "MobileRoomKeyID=" + mobileRoomKeyID + "&EmailNotifications=" + emailNotifications.ToString().ToLower() + "&PushNotifications=" + pushNotifications.ToString().ToLower() + ((name != null && name != "") ? ("&Name=" + Methods.urlEncode(name)) : "") + ((email != null && email != "") ? ("&Email=" + Methods.urlEncode(email)) : "");

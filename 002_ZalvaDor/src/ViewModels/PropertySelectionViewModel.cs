@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using Newtonsoft.Json;
-using ZalvaDor.ViewModels.JSONObjects;
+using ZalvaDor.JSONObjects;
 
 namespace ZalvaDor.ViewModels
 {

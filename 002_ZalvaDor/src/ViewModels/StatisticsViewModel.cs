@@ -1,7 +1,7 @@
 using System;
 using System.Net.Http;
 using Newtonsoft.Json;
-using ZalvaDor.ViewModels.JSONObjects;
+using ZalvaDor.JSONObjects;
 
 namespace ZalvaDor.ViewModels
 {

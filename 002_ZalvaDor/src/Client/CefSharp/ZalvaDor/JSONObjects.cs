@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ZalvaDor
+namespace ZalvaDor.JSONObjects
 {
-    public class JSONObjects
-    {
-        public JSONObjects() { }
-
         public abstract class RootObject
         {
             public bool success { get; set; }
@@ -1365,5 +1361,4 @@ namespace ZalvaDor
         {
             public PushNotificationGeolocationChangeData Data { get; set; }
         }
-    }
 }
