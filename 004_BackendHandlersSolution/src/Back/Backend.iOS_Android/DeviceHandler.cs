@@ -10,6 +10,7 @@ using ZalvaDor.ViewModels;
 using ZalvaDor.MobileRoomViewModels;
 using EcoManageLibs.UIInterfaces;
 using CrossSQL.SQLTables;
+using EcoDevice = ZalvaDor.JSONObjects.EcoDevice;
 
 namespace EcoManageLibs.Backend
 {

@@ -3,13 +3,7 @@ using System.Text.RegularExpressions;
 using CrossSQL;
 using CrossSQL.SQLTables;
 using ZalvaDor;
-using ZalvaDor.AMChart_Data;
-using ZalvaDor.ChartData;
-using ZalvaDor.Commands;
 using ZalvaDor.MobileRoomViewModels;
-using ZalvaDor.Models;
-using ZalvaDor.RequestHandling;
-using ZalvaDor.APIResponse;
 
 namespace EcoManageLibs.Backend 
 {

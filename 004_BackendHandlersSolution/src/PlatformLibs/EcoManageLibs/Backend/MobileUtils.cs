@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using CrossSQL;
+using SQLTables = CrossSQL.SQLTables;
 using ZalvaDor;
 using ZalvaDor.JSONObjects;
 using ZalvaDor.MobileRoomViewModels;

@@ -13,6 +13,11 @@ namespace EcoManageLibs.Backend
         //Override Methods
         public abstract void continueConnectionHandling(Connection connection);
 
+        public void handleConnectionFinished(Connection connection)
+        {
+            continueConnectionHandling(connection);
+        }
+
         public void showLoading()
         {
         }

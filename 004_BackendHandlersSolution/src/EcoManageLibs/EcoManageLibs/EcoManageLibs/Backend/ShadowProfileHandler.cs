@@ -75,7 +75,7 @@ namespace EcoManageLibs.Backend
         }
         private void parseMinMaxFromShadow(ShadowProfiles shadowProfile, ref int min, ref int max)
         {
-            string jsonData;
+            DeviceAndEMS jsonData;
             var rooms = CrossSQL.SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE SESInfoID = ? AND RoomID = ?", shadowProfile.SESInfoID, shadowProfile.RoomID).ToArray();
             if (rooms.Length > 0)
             {
@@ -449,10 +449,10 @@ namespace EcoManageLibs.Backend
                 switch (position)
                 {
                     case 1:
-                        type = SetbackType.DeepSetback;
+                        type = SetbackType.Delta;
                         break;
                     case 0:
-                        type = SetbackType.Simple;
+                        type = SetbackType.Timed;
                         break;
                     default:
                         type = SetbackType.Fixed;
@@ -471,7 +471,7 @@ namespace EcoManageLibs.Backend
         public void setSetbackDescription(SetbackType type)
         {
             String description = "";
-            if (type == SetbackType.Simple)
+            if (type == SetbackType.Timed)
             {
                 description = "When you're gone the temperature will drift up to a maximum time required to return to the set point.";
             }

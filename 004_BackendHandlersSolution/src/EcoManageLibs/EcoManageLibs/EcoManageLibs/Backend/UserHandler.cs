@@ -1,6 +1,7 @@
 using CrossSQL.SQLTables;
 using ZalvaDor;
 using ZalvaDor.JSONObjects;
+using UsersForKey = ZalvaDor.JSONObjects.UsersForKey;
 using ZalvaDor.MobileRoomViewModels;
 using System;
 using System.Collections.Generic;
