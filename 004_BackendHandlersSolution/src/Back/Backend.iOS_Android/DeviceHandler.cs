@@ -63,7 +63,7 @@ namespace EcoManageLibs.Backend
             {
                 if (currentThermostat == null || 
                     RoomHandler.CurrentRoom == null || 
-                    (currentThermostat.SESInfoID != RoomHandler.CurrentRoom.SESInfoID &&
+                    (currentThermostat.SESInfoID != RoomHandler.CurrentRoom.SESInfoID ||
                     currentThermostat.RoomID != RoomHandler.CurrentRoom.RoomID))
                 {
                     int lastSESInfo = Initializer.uipreferenceHandler.getInt("last_ses_info_id");

@@ -55,6 +55,7 @@ namespace EcoManageLibs
             SQLActions2.createTable<CrossSQL.SQLTables.RoomLocationAddress>();
             SQLActions2.createTable<CrossSQL.SQLTables.WifiLocationData>();
             SQLActions2.createTable<CrossSQL.SQLTables.KeyHashStore>();
+            SQLActions2.createTable<CrossSQL.SQLTables.KeyChainBackup>();
             SQLActions2.createTable<CrossSQL.SQLTables.LastGeoStatus>();
             SQLActions2.createTable<CrossSQL.SQLTables.DeviceGroup>();
             SQLActions2.createTable<CrossSQL.SQLTables.DeviceGroupDevice>();

@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using CrossSQL;
 using CrossSQL.SQLTables;
 using ZalvaDor;
+using ZalvaDor.JSONObjects;
 using ZalvaDor.MobileRoomViewModels;
 
 namespace EcoManageLibs.Backend 
@@ -17,12 +18,24 @@ namespace EcoManageLibs.Backend
 
 		public const string CLEAR_DATA = "Clear Local Data";
 
+		bool isBinding;
+
 
 		public void didScanBarcode(String barcode, bool isFromWelcomeActivity) { 
 			
 			bool authorized = Initializer.uipreferenceHandler.getBool ("is_authed");
+			isBinding = false;
+
+			if (RoomHandler.keyHash == null || RoomHandler.keyHash == "") {
+				Initializer.roomHandler.createHash ();
+			}
 
 			String[] temp = barcode.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+
+			Action<string, string> keepUser = (email, name) => {
+				Initializer.uipreferenceHandler.setString ("nickname", name);
+				Initializer.uipreferenceHandler.setString ("email", email);
+			};
 
 			Action showError = () => {
 				Initializer.uidialogHandler.message ("Error", "Invalid QR code.", false, () => {
@@ -35,10 +48,6 @@ namespace EcoManageLibs.Backend
 				barcode = barcode.ToLower();
 
 				if (barcode.Length == 16 && Regex.IsMatch (barcode, @"\A\b[0-9a-fA-F]+\b\Z")) {
-
-					if (RoomHandler.keyHash == null || RoomHandler.keyHash == "") {
-						Initializer.roomHandler.createHash ();
-					}
 
 					if (authorized == false) {
 
@@ -56,8 +65,10 @@ namespace EcoManageLibs.Backend
 						} else {
 							
 							Initializer.uiqrScanner.handleEmailAndName ((email, name) => {
+								keepUser (email, name);
 								MobileRoomViewModel.createKeyWithToken (barcode, RoomHandler.keyHash, email, name, Initializer.uidialogHandler.getDeviceType (), this);
 							}, (email, name) => {
+								keepUser (email, name);
 								MobileRoomViewModel.createKeyWithToken (barcode, RoomHandler.keyHash, email, name, Initializer.uidialogHandler.getDeviceType (), this);
 							});
 
@@ -105,21 +116,23 @@ namespace EcoManageLibs.Backend
 
 								if (isFromWelcomeActivity) {
 									
-									MobileRoomViewModel.createKeyWithToken (barcode, RoomHandler.keyHash, this);
+									MobileRoomViewModel.createKeyWithKey (key, RoomHandler.keyHash, sesInfoID, roomID, this);
 
 								} else {
 									
-									MobileRoomViewModel.createKeyWithToken (barcode, RoomHandler.keyHash, this);
+									MobileRoomViewModel.createKeyWithKey (key, RoomHandler.keyHash, sesInfoID, roomID, this);
 								}
 
 							} else {
 								
 								Initializer.uiqrScanner.handleEmailAndName ((email, name) => {
 
+									keepUser (email, name);
 									MobileRoomViewModel.createKeyWithKey (key, RoomHandler.keyHash, email, name, sesInfoID, roomID, Initializer.uidialogHandler.getDeviceType(), this);
 
 								}, (email, name) => {
 
+									keepUser (email, name);
 									MobileRoomViewModel.createKeyWithKey (key, RoomHandler.keyHash, email, name, sesInfoID, roomID, Initializer.uidialogHandler.getDeviceType(), this);
 
 								});
@@ -156,6 +169,11 @@ namespace EcoManageLibs.Backend
 				
 				Initializer.uipreferenceHandler.setString ("nickname", name);
 				Initializer.uipreferenceHandler.setString ("email", email);
+				isBinding = true;
+
+				if (RoomHandler.keyHash == null || RoomHandler.keyHash == "") {
+					Initializer.roomHandler.createHash ();
+				}
 				
 				MobileRoomViewModel.createKeyWithToken (token, RoomHandler.keyHash, email, name, Initializer.uidialogHandler.getDeviceType (), this);
 
@@ -166,9 +184,30 @@ namespace EcoManageLibs.Backend
 
 		}
 
+		// The reply to a pairing: the key now opens the rooms, which are fetched and kept; an e-mail that is not
+		// verified yet is verified first.
 		public override void continueConnectionHandling(Connection connection)
 		{ 
-			
+			if (connection.DidFail || !((CreateWithToken)connection.JSON).success) {
+				string message = "This code could not be used to pair with a thermostat. Please check it and try again.";
+				if (isBinding) {
+					Initializer.uithermostatBindHandler.showErrorMessage (message);
+				} else {
+					Initializer.uidialogHandler.message ("Error", message);
+				}
+				return;
+			}
+
+			Initializer.uipreferenceHandler.setBool ("is_authed", true);
+			SQLActions2.deleteTable<KeyHashStore> ();
+			SQLActions2.insert (new KeyHashStore { KeyHash = RoomHandler.keyHash });
+			Initializer.roomHandler.refreshRoomData ();
+
+			if (Initializer.uipreferenceHandler.getBool ("email_verified")) {
+				Initializer.uiverificationLooper.dismissWelcomeViews ();
+			} else {
+				Initializer.uiverificationLooper.beginVerificationLoop ();
+			}
 		}
 	}
 }
