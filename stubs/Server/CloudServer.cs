@@ -1,0 +1,246 @@
+// Stand-in of the EcoSmart cloud API (the server that commands the thermostats and eco devices).
+// A plain HTTP server on 127.0.0.1 whose state (tables of JSON rows) is seeded from data.json and
+// changed by the requests; written from the requests this repository's client (ZalvaDor) makes.
+// This file: the host, the routing and the state. MobileRoomKey.cs and Central.cs hold the endpoints.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Server
+{
+    public partial class CloudServer : IDisposable
+    {
+        // A failed request: HTTP status and the body's "message".
+        class ApiError : Exception
+        {
+            public readonly int Status;
+            public ApiError(int status, string message) : base(message) { Status = status; }
+        }
+
+        readonly HttpListener listener = new HttpListener();
+        readonly Dictionary<string, Func<Dictionary<string, string>, JsonObject>> routes = new Dictionary<string, Func<Dictionary<string, string>, JsonObject>>();
+        readonly Dictionary<string, string> mailedLinks = new Dictionary<string, string>();
+        readonly TextWriter log;
+        JsonObject state;
+
+        public int Port { get; }
+        public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
+
+        // port 0 = a free port; log = where the server prints (null: nowhere).
+        public CloudServer(int port = 0, TextWriter log = null)
+        {
+            if (port == 0)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Port = port;
+            this.log = log ?? TextWriter.Null;
+            using (Stream data = typeof(CloudServer).Assembly.GetManifestResourceStream("data.json"))
+                state = JsonNode.Parse(data).AsObject();
+            string now = Now();
+            foreach (JsonObject device in Rows("Thermostats").Concat(Rows("EcoDevices")))
+                device["DateTime"] = now;
+            routes["verify"] = Verify;
+            AddMobileRoomKeyRoutes();
+            AddCentralRoutes();
+        }
+
+        public void Start()
+        {
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            Task.Run(Serve);
+            log.WriteLine("EcoSmart cloud API stand-in listening on " + Url);
+            foreach (JsonObject room in Rows("Rooms"))
+                log.WriteLine("  " + (string)room["RoomName"] + " (SESInfoID " + room["SESInfoID"] + ", RoomID " + room["RoomID"] + "): pairing token " + room["Token"]
+                    + ", QR key:" + room["MasterKey"] + ":" + room["SESInfoID"] + ":" + room["RoomID"]);
+            foreach (JsonObject user in Rows("Users"))
+                log.WriteLine("  installer login: " + user["Username"] + " / " + user["Password"]);
+        }
+
+        public void Stop()
+        {
+            if (listener.IsListening)
+                listener.Stop();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            listener.Close();
+        }
+
+        // The last verification link "mailed" to this address (null if none).
+        public string VerificationLink(string email)
+        {
+            lock (state)
+                return mailedLinks.TryGetValue(email, out string link) ? link : null;
+        }
+
+        public static void Main(string[] args)
+        {
+            int port = 5080;
+            int at = Array.IndexOf(args, "--port");
+            if (at >= 0 && at + 1 < args.Length)
+                port = int.Parse(args[at + 1]);
+            new CloudServer(port, Console.Out).Start();
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        async Task Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = await listener.GetContextAsync(); }
+                catch (Exception) { return; }
+                _ = Task.Run(() => Handle(context));
+            }
+        }
+
+        void Handle(HttpListenerContext context)
+        {
+            HttpListenerRequest request = context.Request;
+            Dictionary<string, string> parameters = Parse(request.Url.Query.TrimStart('?'));
+            using (StreamReader reader = new StreamReader(request.InputStream))
+                foreach (var pair in Parse(reader.ReadToEnd()))
+                    parameters[pair.Key] = pair.Value;
+            parameters["method"] = request.HttpMethod;
+
+            JsonObject reply;
+            int status = 200;
+            try
+            {
+                if (!routes.TryGetValue(request.Url.AbsolutePath.Trim('/'), out var route))
+                    throw new ApiError(404, "Not Found: " + request.Url.AbsolutePath);
+                lock (state)
+                    reply = route(parameters);
+            }
+            catch (Exception e)
+            {
+                status = e is ApiError error ? error.Status : 400;
+                reply = new JsonObject { ["success"] = false, ["message"] = e.Message };
+            }
+            byte[] body = Encoding.UTF8.GetBytes(reply.ToJsonString());
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
+
+        static Dictionary<string, string> Parse(string form)
+        {
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            foreach (string pair in form.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                values[WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1));
+            }
+            return values;
+        }
+
+        // GET verify?code=...: the link of a verification mail.
+        JsonObject Verify(Dictionary<string, string> p)
+        {
+            JsonObject key = Rows("MobileRoomKeys").FirstOrDefault(k => (string)k["VerifyCode"] == Text(p, "code"));
+            if (key == null)
+                throw new ApiError(404, "Unknown or expired verification link");
+            key["Verified"] = true;
+            key["VerifyCode"] = null;
+            return Ok();
+        }
+
+        // "Mails" a new verification link to the key's e-mail (older links stop working).
+        void MailVerification(JsonObject key)
+        {
+            string code = Guid.NewGuid().ToString("N");
+            key["VerifyCode"] = code;
+            string link = Url + "verify?code=" + code;
+            mailedLinks[(string)key["Email"]] = link;
+            log.WriteLine("Mail to " + key["Email"] + ": verify your e-mail address: " + link);
+        }
+
+        // --- state: tables of rows; a table that isn't in data.json starts empty ---
+
+        JsonArray Table(string name)
+        {
+            if (state[name] == null)
+                state[name] = new JsonArray();
+            return state[name].AsArray();
+        }
+
+        IEnumerable<JsonObject> Rows(string table)
+        {
+            return Table(table).Select(row => row.AsObject()).ToList();
+        }
+
+        JsonObject Insert(string table, JsonObject row)
+        {
+            Table(table).Add(row);
+            return row;
+        }
+
+        void Delete(string table, Func<JsonObject, bool> which)
+        {
+            foreach (JsonObject row in Rows(table).Where(which))
+                Table(table).Remove(row);
+        }
+
+        int NextID(string table, string column, int first)
+        {
+            return Rows(table).Select(row => (int)row[column] + 1).DefaultIfEmpty(first).Max();
+        }
+
+        static JsonArray Copies(IEnumerable<JsonObject> rows)
+        {
+            return new JsonArray(rows.Select(row => row.DeepClone()).ToArray());
+        }
+
+        static string Now()
+        {
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        }
+
+        // --- request parameters and replies ---
+
+        static string Text(Dictionary<string, string> p, string name)
+        {
+            return p.TryGetValue(name, out string value) ? value : null;
+        }
+
+        static int Number(Dictionary<string, string> p, string name)
+        {
+            return int.TryParse(Text(p, name), out int value) ? value : 0;
+        }
+
+        static bool Flag(Dictionary<string, string> p, string name)
+        {
+            return string.Equals(Text(p, name), "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        static JsonObject Ok(JsonNode data = null)
+        {
+            JsonObject reply = new JsonObject { ["success"] = true };
+            if (data != null)
+                reply["data"] = data;
+            if (data is JsonArray rows)
+                reply["totalCount"] = rows.Count;
+            return reply;
+        }
+
+        static ApiError Unauthorized()
+        {
+            return new ApiError(401, "Unauthorized");
+        }
+    }
+}
