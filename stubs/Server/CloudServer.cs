@@ -63,7 +63,7 @@ namespace Server
             log.WriteLine("EcoSmart cloud API stand-in listening on " + Url);
             foreach (JsonObject room in Rows("Rooms"))
                 log.WriteLine("  " + (string)room["RoomName"] + " (SESInfoID " + room["SESInfoID"] + ", RoomID " + room["RoomID"] + "): pairing token " + room["Token"]
-                    + ", QR key:" + room["MasterKey"] + ":" + room["SESInfoID"] + ":" + room["RoomID"]);
+                    + ", QR code " + room["MasterKey"] + ":" + room["SESInfoID"] + ":" + room["RoomID"]);
             foreach (JsonObject user in Rows("Users"))
                 log.WriteLine("  installer login: " + user["Username"] + " / " + user["Password"]);
         }
