@@ -2,7 +2,7 @@ using Xunit;
 
 namespace EcoManage.Tests
 {
-    // Tests that share the app's statics (Initializer.*, Session.*, RoomHandler statics, CrossSQL, the Device) run one after another.
+    // Tests that share the app's statics (Session, Initializer, RoomHandler, the Device, ECOMANAGE_API_URL) run one after another.
     [CollectionDefinition("App", DisableParallelization = true)]
     public class AppCollection
     {
