@@ -44,9 +44,10 @@ namespace Android
 		int startId;
 		readonly List<(Context, BroadcastReceiver, string)> receivers = new List<(Context, BroadcastReceiver, string)>();
 		readonly List<(int, Notification)> notifications = new List<(int, Notification)>();
+		readonly List<(string, DateTime)> toasts = new List<(string, DateTime)>();
 
 		internal bool Gps = true, Network = true;
-		internal double Latitude = 30.2672, Longitude = -97.7431;
+		internal double Latitude = 37.6872, Longitude = -97.3301;
 		internal event Action LocationChanged;
 		string camera;
 		TaskCompletionSource<string> scan;
@@ -392,6 +393,12 @@ namespace Android
 			}
 		}
 
+		internal void Toast(string text, int milliseconds)
+		{
+			lock (toasts)
+				toasts.Add((text, DateTime.UtcNow.AddMilliseconds(milliseconds)));
+		}
+
 		// ---- dialogs
 
 		internal void ShowDialog(AlertDialog dialog)
@@ -641,6 +648,9 @@ namespace Android
 				if (dialog.Buttons.ChildCount > 0)
 					s.AppendLine("  buttons " + string.Join(" ", Children(dialog.Buttons).OfType<Button>().Select(b => Quote(b.Text))));
 			}
+			lock (toasts)
+				foreach (var (text, until) in toasts.Where(t => t.Item2 > DateTime.UtcNow))
+					s.AppendLine("toast " + Quote(text));
 			if (scan != null)
 				s.AppendLine("camera: scanning (scan TEXT)");
 			if (otherApp != null)

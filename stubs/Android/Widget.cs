@@ -348,3 +348,18 @@ namespace Android.Widget
 		}
 	}
 }
+
+namespace Android.Widget
+{
+	public enum ToastLength { Short = 0, Long = 1 }
+
+	public class Toast : Java.Lang.Object
+	{
+		readonly string text;
+		readonly ToastLength duration;
+		Toast(string text, ToastLength duration) { this.text = text; this.duration = duration; }
+
+		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text, duration);
+		public void Show() => Device.Current.Toast(text, duration == ToastLength.Long ? 3500 : 2000);
+	}
+}
