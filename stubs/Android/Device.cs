@@ -113,8 +113,8 @@ namespace Android
 					"tap" => Tap(args[0], args.Length > 1 ? Int(1) : -1),
 					"type" => On<TextView>(args[0], v => v.Text = Text()),
 					"dialogtype" => On<TextView>(args[0], v => v.Text = Text(), true),
-					"pick" => On<Spinner>(args[0], s => s.Select(Int(1))),
-					"slide" => On<SeekBar>(args[0], s => s.Progress = Int(1)),
+					"pick" => Pick(args[0], Int(1)),
+					"slide" => Slide(args[0], Int(1)),
 					"dialog" => Dialog(rest),
 					"back" => Back,
 					"swipe" => Swipe(args[0]),
@@ -145,7 +145,7 @@ namespace Android
 			return output;
 		}
 
-		public const string Usage = "commands: screen | tap ID [ROW] | type ID TEXT | pick ID INDEX | slide ID VALUE | dialog BUTTON-TEXT|ITEM-INDEX"
+		const string Usage = "commands: screen | tap ID [ROW] | type ID TEXT | pick ID INDEX | slide ID VALUE | dialog BUTTON-TEXT|ITEM-INDEX"
 			+ " | dialogtype ID TEXT | back | swipe left|right|up|down | maplongclick LAT LON | scan TEXT | location LAT LON"
 			+ " | gps on|off | network on|off | broadcast boot|ACTION | notifications | start [ACTIVITY] | wait SECONDS | quit";
 
@@ -548,6 +548,10 @@ namespace Android
 				button.Checked = button is RadioButton || !button.Checked;
 			view.PerformClick();
 		}
+
+		Func<string> Pick(string id, int index) => On<Spinner>(id, s => s.Select(index));
+
+		Func<string> Slide(string id, int value) => On<SeekBar>(id, s => s.Progress = value);
 
 		Func<string> On<T>(string id, Action<T> act, bool inDialog = false) where T : View => () =>
 		{
