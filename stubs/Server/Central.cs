@@ -1,4 +1,4 @@
-// Stand-in of the EcoSmart cloud API: the Central service (installer log-in by API key, the installer's properties).
+// Stand-in of the EcoSmart cloud API: the Central service (installer log-in by API key, also Console's, the installer's properties).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +11,7 @@ namespace Server
         void AddCentralRoutes()
         {
             routes["Central/ApiKey/createUserKey"] = CreateUserKey;
+            routes["Console/ApiKey/createUserKey"] = CreateUserKey;
             routes["Central/Groups/getAllNTSEChildren"] = GetAllNTSEChildren;
         }
 

@@ -1,7 +1,7 @@
 // Stand-in of the EcoSmart cloud API (the server that commands the thermostats and eco devices).
 // A plain HTTP server on 127.0.0.1 whose state (tables of JSON rows) is seeded from data.json and
 // changed by the requests; written from the requests this repository's client (ZalvaDor) makes.
-// This file: the host, the routing and the state. MobileRoomKey.cs and Central.cs hold the endpoints.
+// This file: the host, the routing and the state. MobileRoomKey.cs, Central.cs, SmartEnergy.cs and Tickets.cs hold the endpoints.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,11 +53,14 @@ namespace Server
             routes["verify"] = Verify;
             AddMobileRoomKeyRoutes();
             AddCentralRoutes();
+            AddSmartEnergyRoutes();
+            AddTicketRoutes();
         }
 
         public void Start()
         {
             listener.Prefixes.Add(Url);
+            listener.Prefixes.Add("http://localhost:" + Port + "/"); // the client's default URL names localhost
             listener.Start();
             Task.Run(Serve);
             log.WriteLine("EcoSmart cloud API stand-in listening on " + Url);
@@ -201,6 +204,34 @@ namespace Server
             return Rows(table).Select(row => (int)row[column] + 1).DefaultIfEmpty(first).Max();
         }
 
+        // GET: the rows whose columns equal the parameters of those names that were sent (a column a row lacks
+        // counts as 0), in the order of the "sort" parameter ([{"property":..,"direction":"DESC"}]), at most "limit".
+        static IEnumerable<JsonObject> Query(IEnumerable<JsonObject> rows, Dictionary<string, string> p, params string[] columns)
+        {
+            foreach (string column in columns.Where(p.ContainsKey))
+                rows = rows.Where(row => Same(row[column], Text(p, column))).ToList();
+            Comparer<JsonNode> order = Comparer<JsonNode>.Create((a, b) => double.TryParse(a?.ToString(), out double x) && double.TryParse(b?.ToString(), out double y)
+                ? x.CompareTo(y) : string.CompareOrdinal(a?.ToString(), b?.ToString()));
+            foreach (JsonNode by in JsonNode.Parse(Text(p, "sort") ?? "[]").AsArray().Reverse())
+                rows = (string)by["direction"] == "DESC" ? rows.OrderByDescending(row => row[(string)by["property"]], order) : rows.OrderBy(row => row[(string)by["property"]], order);
+            return Number(p, "limit") > 0 ? rows.Take(Number(p, "limit")) : rows;
+        }
+
+        static bool Same(JsonNode value, string text)
+        {
+            Func<string, string> bit = t => t == "true" ? "1" : t == "false" ? "0" : t;
+            return string.Equals(bit(value?.ToString() ?? "0"), bit(text), StringComparison.OrdinalIgnoreCase);
+        }
+
+        // A row of only these columns (those the row has).
+        static JsonObject Pick(JsonObject row, params string[] columns)
+        {
+            JsonObject picked = new JsonObject();
+            foreach (string column in columns.Where(row.ContainsKey))
+                picked[column] = row[column]?.DeepClone();
+            return picked;
+        }
+
         static JsonArray Copies(IEnumerable<JsonObject> rows)
         {
             return new JsonArray(rows.Select(row => row.DeepClone()).ToArray());
@@ -236,6 +267,12 @@ namespace Server
             if (data is JsonArray rows)
                 reply["totalCount"] = rows.Count;
             return reply;
+        }
+
+        // The reply of a POST that inserted a row: its new id.
+        static JsonObject Inserted(string column, int id)
+        {
+            return new JsonObject { ["success"] = true, ["affectedRows"] = 1, ["data"] = new JsonArray(new JsonObject { [column] = id }) };
         }
 
         static ApiError Unauthorized()

@@ -16,7 +16,7 @@ namespace EcoManage.Tests
     public class ZalvaDorTests : IDisposable
     {
         // Records each finished connection.
-        class Handler : ConnectionHandler
+        internal class Handler : ConnectionHandler
         {
             readonly BlockingCollection<Connection> finished = new BlockingCollection<Connection>();
             public string ErrorMessage { get; set; }

@@ -73,7 +73,7 @@ namespace ZalvaDor.ViewModels
             Connection conn = new Connection() { Flag = Connection.Flags.INSTALLER_TASK };
             String postData = "RoomID=" + roomID + "&relations=" + Methods.urlEncode("[\"InstallerTask\"]");
             conn.sendRequest("SmartEnergy", "InstallerTaskList", postData,
-                Connection.RequestMethods.GET, new InstallerTaskTypes(), handler, null);
+                Connection.RequestMethods.GET, new InstallerTaskLists(), handler, null);
         }
     }
 }

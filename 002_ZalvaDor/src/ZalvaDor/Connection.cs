@@ -53,7 +53,7 @@ namespace ZalvaDor
         {
             if (onConnectionFinished != null)
                 this.onConnectionFinished = onConnectionFinished;
-            send(service + "/" + path, join(parameters, "APIKey", Session.apiKey), method, json, handler);
+            send(service + "/" + path, join(parameters, "APIKey", service == "AlratiaApi" ? Session.alratiaApiKey : Session.apiKey), method, json, handler);
         }
 
         public void sendHSIARequest(string service, string path, string parameters, RequestMethods method, object json, ConnectionHandler handler)
@@ -106,6 +106,8 @@ namespace ZalvaDor
                             if (field.FieldType == JSON.GetType())
                                 field.SetValue(null, JSON);
                         }
+                        if (Flag == Flags.REFRESH_ALRATIA_API_KEY && ((CreateUserKey)JSON).success)
+                            Session.alratiaApiKey = ((CreateUserKey)JSON).APIKey;
                     }
                     else
                     {

@@ -7,7 +7,7 @@ namespace ZalvaDor.ViewModels
             int index = isBottomOutletOrSwitch ? 1 : 0;
             int value = on ? 1 : 0;
             string data = index + "," + value;
-            createCommand(handler, LCM_STATE, data);
+            createCommand(handler, LCM_STATE, data, false);
         }
     }
 }
