@@ -181,21 +181,7 @@ namespace Server
             JsonObject device = DevicesIn("Thermostats", room).Concat(DevicesIn("EcoDevices", room)).FirstOrDefault(d => (int)d["DeviceID"] == Number(p, "TargetID"));
             if (device == null)
                 throw new ApiError(404, "Unknown device " + Text(p, "TargetID"));
-            string command = Text(p, "Command");
-            string[] args = JsonNode.Parse(Text(p, "ArgumentIndex") ?? "[]").AsArray().Select(a => a.ToString()).ToArray();
-            bool applied = Apply(device, command, args);
-            int id = NextID("CommandQueue", "CommandQueueID", 1001);
-            string now = Now();
-            Insert("CommandQueue", new JsonObject
-            {
-                ["CommandQueueID"] = id, ["RetryID"] = 0, ["TargetID"] = device["DeviceID"].DeepClone(), ["PropertyID"] = device["PropertyID"].DeepClone(),
-                ["Command"] = command, ["CommandOrigin"] = "MobileRoomKey.commandWithArg", ["SessionLogID"] = 0, ["Slow"] = 0, ["RemoteCommandQueueID"] = 0,
-                ["Disposition"] = applied ? "Processed" : "Error",
-                ["CommandQueueArgument"] = new JsonArray(args.Select((a, i) => new JsonObject { ["CommandQueueID"] = id, ["ArgumentIndex"] = i, ["ArgumentValue"] = a }).ToArray<JsonNode>()),
-                ["CommandQueueEvent"] = new JsonArray(new JsonObject { ["CommandQueueID"] = id, ["EventType"] = "cqsent", ["EventDateTime"] = now },
-                    new JsonObject { ["CommandQueueID"] = id, ["EventType"] = applied ? "cqack" : "cqerror", ["EventDateTime"] = now })
-            });
-            return Ok(new JsonArray(new JsonObject { ["CommandQueueID"] = id }));
+            return QueueCommand(device, Text(p, "Command"), Text(p, "ArgumentIndex"), "MobileRoomKey.commandWithArg");
         }
 
         // What the device does with a command; false if it can't.
@@ -279,19 +265,7 @@ namespace Server
             JsonObject device = DevicesIn("EcoDevices", HeldRoom(p)).FirstOrDefault(d => string.Equals((string)d["ZigAddress"], Text(p, "TargetID"), StringComparison.OrdinalIgnoreCase));
             if (device == null)
                 throw new ApiError(404, "Unknown device " + Text(p, "TargetID"));
-            JsonNode live = device["LCMLiveData"];
-            int volts = (int)device["InstantVolts"];
-            live["DateTime"] = Now();
-            live["Voltage"] = volts;
-            for (int outlet = 0; outlet < 2; outlet++)
-            {
-                int on = ((int)device["RelayStatus"] >> outlet) & 1;
-                int current = on * (int)device["InstantAmpsOutlet" + outlet];
-                live["RelayStateOutlet" + outlet] = on;
-                live["CurrentOutlet" + outlet] = current;
-                live["PowerOutlet" + outlet] = volts * current / 10000;
-            }
-            return Ok();
+            return StreamLiveData(device);
         }
 
         JsonObject UpdateHoldState(Dictionary<string, string> p)
