@@ -657,6 +657,9 @@ namespace EcoManageAndroid {
 			// aapt resource value: 0x7f0a00b2
 			public static int verification_email = 2131361970;
 			
+			// aapt resource value: 0x7f0a00b3
+			public static int navigationButton = 2131361971;
+			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -834,6 +837,9 @@ namespace EcoManageAndroid {
 			
 			// aapt resource value: 0x7f030037
 			public static int WaterRadioButtons = 2130903095;
+			
+			// aapt resource value: 0x7f030038
+			public static int activity_main = 2130903096;
 			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

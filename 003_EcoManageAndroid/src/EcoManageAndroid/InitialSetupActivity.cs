@@ -8,17 +8,11 @@ using Android.Widget;
 using ZXing.Mobile;
 
 using ZalvaDor;
-using ZalvaDor.Backend;
-using ZalvaDor.Enums;
-using ZalvaDor.Helpers;
 
-using EcoManageLibs.UI;
 using EcoManageLibs;
-using EcoManageLibs.Enums;
 using AndroidLibs;
 using CrossSQL;
 using CrossSQL.SQLTables;
-using AndroidLibs.Enums;
 
 namespace EcoManageAndroid
 {

@@ -11,9 +11,6 @@ using EcoManageAndroid.Geo;
 using ZalvaDor;
 using CrossSQL;
 using CrossSQL.Android;
-using EcoManageLibs.PopUpWindows;
-using EcoManageLibs.CustomControls;
-using static EcoManageLibs.PopUpWindows.InputSelector;
 using Preferences = EcoManageAndroid.Preferences;
 using System.Linq;
 using System.IO;
@@ -22,7 +19,8 @@ using CrossSQL.SQLTables;
 namespace EcoManageAndroid
 {
 	[Application]
-	public class MainApplication : Application, Application.IActivityLifecycleCallbacks, UIInterfaces.IUIPreferenceHandler, ConnectionHandler
+	public class MainApplication : Application, Application.IActivityLifecycleCallbacks, EcoManageLibs.UIInterfaces.IUIPreferenceHandler, ConnectionHandler,
+		EcoManageLibs.UIInterfaces.IUIDialogHandler, EcoManageLibs.Frontend.IPlatformMethods, EcoManageLibs.GeolocationInterfaces.IGeolocationHandler
 	{
 		public static Context AppContext;
         public static MainApplication app;
@@ -142,7 +140,7 @@ namespace EcoManageAndroid
                     var rooms = SQLActions.query<KeyRoomPropertyData>("SELECT * FROM KeyRoomPropertyData").ToArray();
                     foreach (var room in rooms)
                     {
-                        GeofenceListener.setStatus("Unknown",room.SESInfoID,room.RoomID);
+                        GeofenceListener.setStatus("Unknown",room.SESInfoID,room.RoomID, null);
                     }
                 }
         }
@@ -215,6 +213,73 @@ namespace EcoManageAndroid
         public void setInt(string key, int value)
         {
             AndroidLibs.AbstractPreferences.setInt(key, value);
+        }
+
+        // Dialogs open over the activity in front.
+        static Android.App.Activity currentActivity => Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
+
+        public void message(string title, string message, bool cancelable = false, Action afterClick = null)
+        {
+            this.message(title, message, "OK", cancelable, afterClick);
+        }
+
+        public void message(string title, string message, string button, bool cancelable = false, Action afterClick = null)
+        {
+            AndroidLibs.AndroidMethods.message(title, message, button, currentActivity, (s, e) => afterClick?.Invoke(), cancelable);
+        }
+
+        public void makeToast(string toast, EcoManageLibs.UIInterfaces.ToastTime length = EcoManageLibs.UIInterfaces.ToastTime.Short)
+        {
+            currentActivity.RunOnUiThread(() => Android.Widget.Toast.MakeText(currentActivity, toast, length == EcoManageLibs.UIInterfaces.ToastTime.Long ? Android.Widget.ToastLength.Long : Android.Widget.ToastLength.Short).Show());
+        }
+
+        public void createConfirmDialog(string title, string message, string button1, string button2, Action onButton1Click, Action onButton2Click = null, bool cancelable = false)
+        {
+            AndroidLibs.DialogBuilder.createConfirmDialog(currentActivity, title, message, button2, button1, (s, e) => onButton1Click(), (s, e) => onButton2Click?.Invoke(), cancelable);
+        }
+
+        // DialogBuilder puts its neutralButton text on the negative button and the reverse, each with the handler of that button.
+        public void createConfirmDialog(string title, string message, string button1, string button2, string button3, Action onButton1Click, Action onButton2Click, Action onButton3Click = null, bool cancelable = false)
+        {
+            currentActivity.RunOnUiThread(() => AndroidLibs.DialogBuilder.createConfirmDialog(currentActivity, title, message, button3, button1, button2,
+                (s, e) => onButton2Click(), (s, e) => onButton1Click(), (s, e) => onButton3Click?.Invoke(), cancelable));
+        }
+
+        public void createCheckboxDialog(string[] titles, string title, string button1, string button2, string button3, Action<int> onButton2Click = null, Action<int> onButton3Click = null)
+        {
+            AndroidLibs.DialogBuilder.createCheckBoxDialog(currentActivity, titles, title, button1, button2, button3, onButton2Click, onButton3Click);
+        }
+
+        public void createDialog(string title, string button1, string button2, object input, object[] textInputs, Action onButton1Click)
+        {
+            currentActivity.RunOnUiThread(() => AndroidLibs.DialogBuilder.createDialog(currentActivity, title, button2, button1, (Android.Views.View)input, (Android.Widget.EditText[])textInputs, (s, e) => onButton1Click()));
+        }
+
+        public string getDeviceType()
+        {
+            return "Android";
+        }
+
+        public void checkNetworkConnection()
+        {
+            if (!isNetworkAvailable())
+                message("No Connection", "Please check your network connection.");
+        }
+
+        public void createHash()
+        {
+            EcoManageLibs.Initializer.roomHandler.createHash();
+        }
+
+        public byte[] computeHash(string text)
+        {
+            return System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(text));
+        }
+
+        public RoomLocationData getLatLonFromAddress(string address)
+        {
+            var found = new Android.Locations.Geocoder(this, Java.Util.Locale.Default).GetFromLocationName(address, 1);
+            return found.Count == 0 ? null : new RoomLocationData { Latitude = found[0].Latitude, Longitude = found[0].Longitude };
         }
     }
 

@@ -20,7 +20,6 @@ using ZXing.Mobile;
 using EcoManageLibs;
 using EcoManageLibs.UIInterfaces;
 using EcoManageLibs.Backend;
-using EcoManageLibs.Model;
 using Geofence.Plugin;
 using Geofence.Plugin.Abstractions;
 
@@ -58,7 +57,7 @@ namespace EcoManageAndroid.Activities
         {
             base.OnResume();
 
-            EcoManageAndroid.Activities.MainApplication.currentlyActiveActivity = this;
+            EcoManageAndroid.MainApplication.currentlyActiveActivity = this;
         }
 
         public void setRoomSpinner(String[] rooms)

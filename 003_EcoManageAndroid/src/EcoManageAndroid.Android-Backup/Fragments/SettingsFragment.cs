@@ -207,7 +207,7 @@ namespace EcoManageAndroid.Fragments
         {
             View promptView = null;
 
-            if (setbackValue == SetbackValue.setbackMode)
+            if (setbackValue == SetbackValue.DefaultMode)
             {
                 promptView = Activity.LayoutInflater.Inflate(Resource.Layout.ModeRadioButtons, null);
 
@@ -229,7 +229,7 @@ namespace EcoManageAndroid.Fragments
                 TextView seekText = promptView.FindViewById<TextView>(Resource.Id.seek_bar_value_text);
                 SeekBar seek = promptView.FindViewById<SeekBar>(Resource.Id.seek_bar_seek);
 
-                if (setbackValue == SetbackValue.setback || setbackValue == SetbackValue.setup)
+                if (setbackValue == SetbackValue.DayTimeMinutesToUnoccupied || setbackValue == SetbackValue.NightTimeMinutesToUnoccupied)
                 {
                     seekText.Text = (start * 5).ToString();
                 }
@@ -247,11 +247,11 @@ namespace EcoManageAndroid.Fragments
                     value = seek.Progress + min;
                     Activity.RunOnUiThread(() =>
                     {
-                        if (setbackValue == SetbackValue.setback || setbackValue == SetbackValue.setup)
+                        if (setbackValue == SetbackValue.DayTimeMinutesToUnoccupied || setbackValue == SetbackValue.NightTimeMinutesToUnoccupied)
                         {
                             seekText.Text = (value * 5).ToString();
                         }
-                        else if (setbackValue == SetbackValue.setbackMode)
+                        else if (setbackValue == SetbackValue.DefaultMode)
                         {
                             if (value < Initializer.deviceHandler.Modes.Length)
                             {

@@ -9,7 +9,6 @@ using Android.Widget;
 using AndroidLibs;
 
 using EcoManageAndroid.Activities;
-using EcoManageAndroid.Customs;
 
 namespace EcoManageAndroid.Fragments
 {

@@ -8,7 +8,6 @@ using ZalvaDor;
 using ZalvaDor.MobileRoomViewModels;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
-using SQLite.Net;
 using static Android.Views.View;
 
 namespace EcoManageAndroid.Activities
@@ -90,6 +89,18 @@ namespace EcoManageAndroid.Activities
 			{
                 MobileRoomViewModel.checkVerification(RoomHandler.keyHash, this);
 			}, null, TimeSpan.FromMilliseconds(3000), TimeSpan.FromMilliseconds(-1));
+		}
+
+		// Verified: the main screen; else the next check in 3 s.
+		public void handleConnectionFinished(Connection connection)
+		{
+			if (connection.DidFail || !((ZalvaDor.JSONObjects.CheckVerification)connection.JSON).success)
+			{
+				beginVerificationLoop();
+				return;
+			}
+			Initializer.uipreferenceHandler.setBool("email_verified", true);
+			RunOnUiThread(finishVerification);
 		}
 
 		public void showLoading()

@@ -23,7 +23,6 @@ using MRVM = ZalvaDor.MobileRoomViewModels.MobileRoomViewModel;
 using ZXing.Mobile;
 using ZXing;
 using ZalvaDor;
-using ZalvaDor.EPDevices;
 using static Android.Views.GestureDetector;
 using static Android.Widget.AdapterView;
 using EcoManageLibs.Backend;

@@ -18,7 +18,6 @@ using Android.Widget;
 using Android.Views.Animations;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
-using EcoManageLibs.Model;
 using EcoManageLibs.UIInterfaces;
 using System;
 using Java.Interop;

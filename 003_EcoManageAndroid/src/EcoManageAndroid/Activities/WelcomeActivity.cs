@@ -12,8 +12,6 @@ using Android.Content.PM;
 using Android.Hardware.Display;
 
 using EcoManageLibs;
-using EcoManageLibs.Caching;
-using EcoManageLibs.Model;
 using EcoManageLibs.UIInterfaces;
 using EcoManageLibs.Backend;
 

@@ -3,11 +3,9 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using AndroidLibs;
-using ZalvaDor.Backend.Data;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
 using Android.Content.Res;
-using AndroidLibs.Animators;
 using Android.Graphics;
 
 namespace EcoManageAndroid.Adapters
@@ -138,8 +136,8 @@ namespace EcoManageAndroid.Adapters
 
 
                     image.SetBackgroundColor(Color.ParseColor("#FBEEC8"));
-                    image.SetImageResource((light.Type == GroupType.GROUP) ? Resource.Drawable.lightgrplist : Resource.Drawable.lightlist);
-					title.Text = (light.Type == GroupType.GROUP) ? "Light Group" : "Light";
+                    image.SetImageResource((light.Type == GroupType.Group) ? Resource.Drawable.lightgrplist : Resource.Drawable.lightlist);
+					title.Text = (light.Type == GroupType.Group) ? "Light Group" : "Light";
 					value.Text = light.Name;
 				}
                 else if (hasOutlets)
@@ -149,8 +147,8 @@ namespace EcoManageAndroid.Adapters
 
 
                     image.SetBackgroundColor(Color.ParseColor("#FEE4C8"));
-                    image.SetImageResource((outlet.Type == GroupType.GROUP) ? Resource.Drawable.outgrplist : Resource.Drawable.outletlist);
-                    title.Text = (outlet.Type == GroupType.GROUP) ? "Power Group" : "Power";
+                    image.SetImageResource((outlet.Type == GroupType.Group) ? Resource.Drawable.outgrplist : Resource.Drawable.outletlist);
+                    title.Text = (outlet.Type == GroupType.Group) ? "Power Group" : "Power";
                     value.Text = outlet.Name;
                 }
 			}

@@ -9,19 +9,12 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using ZalvaDor;
-using ZalvaDor.Backend;
-using ZalvaDor.Enums;
-using ZalvaDor.Helpers;
 using ZalvaDor.JSONObjects;
 using CrossSQL.SQLTables;
 using CrossSQL;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
-using EcoManageLibs.Enums;
-using EcoManageLibs.Events;
-using EcoManageLibs.UI;
 using AndroidLibs;
-using AndroidLibs.Enums;
 
 namespace EcoManageAndroid.Fragments
 {
@@ -100,7 +93,7 @@ namespace EcoManageAndroid.Fragments
             for (int i = 0; i < shadowProfiles.Length; i++)
             {
                 var profile = shadowProfiles[i];
-                int temp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.Cooling, profile);
+                int temp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.SetPoint, profile);
 
                 if (Initializer.uipreferenceHandler.getBool("temp_units"))
                 {

@@ -9,18 +9,11 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using ZalvaDor;
-using ZalvaDor.Backend;
-using ZalvaDor.Enums;
-using ZalvaDor.Helpers;
 using ZalvaDor.JSONObjects;
 using CrossSQL.SQLTables;
 using CrossSQL;
 using EcoManageLibs;
-using EcoManageLibs.Enums;
-using EcoManageLibs.Events;
-using EcoManageLibs.UI;
 using AndroidLibs;
-using AndroidLibs.Enums;
 
 namespace EcoManageAndroid.Fragments
 {

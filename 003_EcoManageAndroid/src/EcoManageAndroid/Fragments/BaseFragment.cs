@@ -6,12 +6,9 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using ZalvaDor;
-using ZalvaDor.Enums;
 using ZalvaDor.JSONObjects;
 using CrossSQL.SQLTables;
 using CrossSQL;
-using EcoManageLibs.Enums;
-using EcoManageLibs.Events;
 using AndroidLibs;
 using EcoManageAndroid.Activities;
 

@@ -3,7 +3,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using CrossSQL.SQLTables;
 using CrossSQL;
-using EcoManageLibs.Events;
 
 namespace EcoManageAndroid.Fragments
 {

@@ -15,9 +15,8 @@ using EcoManageAndroid.Adapters;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
 using EcoManageLibs.UIInterfaces;
-using EcoManageAndroid.Animators;
 
-using static EcoManageAndroid.MainActivity;
+using static EcoManageAndroid.Activities.MainActivity;
 using static AndroidLibs.AndroidMethods;
 using static AndroidLibs.DialogBuilder;
 
@@ -26,7 +25,6 @@ using CrossSQL;
 using Android.Text;
 using Java.Security.Cert;
 using Android.Graphics;
-using AndroidLibs.Animators;
 
 namespace EcoManageAndroid.Fragments
 {
@@ -167,7 +165,7 @@ namespace EcoManageAndroid.Fragments
                     sceneTemp.Gravity = GravityFlags.Right;
                     sceneTemp.SetPadding(0, 0, (int)getDPValue(Context, 20), 0);
                     sceneTemp.SetTextSize(Android.Util.ComplexUnitType.Sp, 20);
-                    sceneTemp.Text = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.HEAT, profile).ToString() + (isCelsiusSetting ? "°C" : "°F");
+                    sceneTemp.Text = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.SetPoint, profile).ToString() + (isCelsiusSetting ? "°C" : "°F");
 
                     layout.AddView(t);
                     layout.AddView(sceneTemp);
@@ -191,7 +189,7 @@ namespace EcoManageAndroid.Fragments
                     {
                         indexValue = profileNameText.Text;
                         setShadowProfileTable(0, false);
-                        Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.HEAT);
+                        Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.SetPoint);
                         textViewToUpdate = sceneTemp;
                     };
 
@@ -270,13 +268,13 @@ namespace EcoManageAndroid.Fragments
         public void handleShadowProfileRowClick(ShadowProfiles profile, SetbackValue setbackValue, int min, int max, int value, int start, string title)
         {
             View body = null;
-            if (setbackValue == SetbackValue.COOL)
+            if (setbackValue == SetbackValue.DefaultMode)
             {
                 body = Activity.LayoutInflater.Inflate(Resource.Layout.shadowCoolView, null);
                 var radioGroup = body.FindViewById<RadioGroup>(Resource.Id.radioGroup);
-                Activity.setRadioButtons(Initializer.deviceHandler.Modes, radioGroup);
-                radioGroup.checkRadioButton(start);
-                radioGroup.CheckedChange += (b, d) => value = radioGroup.getRadioButtonIndex();
+                setRadioButtons(Activity, Initializer.deviceHandler.Modes, radioGroup);
+                checkRadioButton(radioGroup, start);
+                radioGroup.CheckedChange += (b, d) => value = getRadioButtonIndex(radioGroup);
                 value = start;
                 start -= min;
             }
@@ -286,8 +284,8 @@ namespace EcoManageAndroid.Fragments
                 var seekText = body.FindViewById<TextView>(Resource.Id.seekText);
                 var seek = body.FindViewById<SeekBar>(Resource.Id.seek);
 
-                if (setbackValue == SetbackValue.STANDBY ||
-                    setbackValue == SetbackValue.SETBACK)
+                if (setbackValue == SetbackValue.DayTimeMinutesToUnoccupied ||
+                    setbackValue == SetbackValue.NightTimeMinutesToUnoccupied)
                 {
                     seekText.Text = (start * 5).ToString();
                 }
@@ -308,12 +306,12 @@ namespace EcoManageAndroid.Fragments
                     value = seek.Progress + min;
                     Activity.RunOnUiThread(() =>
                     {
-                        if (setbackValue == SetbackValue.STANDBY ||
-                            setbackValue == SetbackValue.SETBACK)
+                        if (setbackValue == SetbackValue.DayTimeMinutesToUnoccupied ||
+                            setbackValue == SetbackValue.NightTimeMinutesToUnoccupied)
                         {
                             seekText.Text = (value * 5).ToString();
                         }
-                        else if (setbackValue == SetbackValue.COOL)
+                        else if (setbackValue == SetbackValue.DefaultMode)
                         {
 
                             if (value < Initializer.deviceHandler.Modes.Length)

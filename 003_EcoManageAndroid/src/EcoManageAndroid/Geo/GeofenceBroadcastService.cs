@@ -10,12 +10,10 @@ using Geofence.Plugin;
 using Geofence.Plugin.Abstractions;
 
 using ZalvaDor;
-using ZalvaDor.Backend;
 using CrossSQL.SQLTables;
 using ZalvaDor.MobileRoomViewModels;
 using CrossSQL;
 using ZalvaDor.JSONObjects;
-using ZalvaDor.Enums;
 
 
 namespace EcoManageAndroid.Geo

@@ -15,9 +15,7 @@ using CrossSQL;
 using CrossSQL.SQLTables;
 using AndroidLibs;
 using ZalvaDor.JSONObjects;
-using ZalvaDor.Enums;
 using ZalvaDor;
-using ZalvaDor.Backend;
 
 namespace EcoManageAndroid.Geo
 {

@@ -15,8 +15,6 @@ using Geofence.Plugin.Abstractions;
 using CrossSQL;
 using CrossSQL.SQLTables;
 using AndroidLibs;
-using ZalvaDor.Backend;
-using ZalvaDor.Enums;
 using ZalvaDor.JSONObjects;
 using ZalvaDor;
 using static EcoManageLibs.Initializer;

@@ -125,19 +125,19 @@ namespace EcoManageAndroid.Fragments
                 if (position == 0 || position == adapter.SwitchTitlePosition || position == adapter.OutletTitlePosition) { return; }
                 if (adapter.HasStats && position <= adapter.StatCount)
                 {
-                    Initializer.devicesViewHandler.onDeviceSelected(DeviceType.THERMOSTAT, position - 1);
+                    Initializer.devicesViewHandler.onDeviceSelected(DeviceType.Thermostat, position - 1);
                     return;
                 }
                 if (adapter.HasSwitches && position <= adapter.SwitchCount + adapter.StatCount + (adapter.HasStats ? 1 : 0))
                 {
                     int shiftedPosition = position - 1 - (adapter.HasStats ? adapter.StatCount + 1 : 0);
-                    Initializer.devicesViewHandler.onDeviceSelected(DeviceType.SWITCH, shiftedPosition);
+                    Initializer.devicesViewHandler.onDeviceSelected(DeviceType.Switch, shiftedPosition);
                     return;
                 }
                 if (adapter.HasOutlets)
                 {
                     int shiftedPosition = position - 1 - (adapter.HasStats ? adapter.StatCount + 1 : 0) - (adapter.HasSwitches ? adapter.SwitchCount + 1 : 0);
-                    Initializer.devicesViewHandler.onDeviceSelected(DeviceType.OUTLET, shiftedPosition);
+                    Initializer.devicesViewHandler.onDeviceSelected(DeviceType.Outlet, shiftedPosition);
                     return;
                 }
             }

@@ -19,7 +19,6 @@ using CrossSQL;
 using CrossSQL.SQLTables;
 using ZalvaDor;
 using ZalvaDor.MobileRoomViewModels;
-using EcoManageAndroid.Extras;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
 using Geofence.Plugin;

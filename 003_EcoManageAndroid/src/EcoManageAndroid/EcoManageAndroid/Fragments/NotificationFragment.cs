@@ -8,10 +8,8 @@ using Android.Views;
 using Android.Widget;
 
 using EcoManageLibs;
-using EcoManageLibs.Classes;
 using EcoManageLibs.UIInterfaces;
 using EcoManageLibs.Backend;
-using EcoManageLibs.EventListeners;
 
 using EcoManageAndroid.Adapters;
 

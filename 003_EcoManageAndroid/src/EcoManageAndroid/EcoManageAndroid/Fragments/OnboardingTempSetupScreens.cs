@@ -137,7 +137,7 @@ namespace EcoManageAndroid.Fragments
         {
             isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
             var shadowProfile = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new List<int> { 1 })[0];
-            currentTemp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.HEAT, shadowProfile);
+            currentTemp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.SetPoint, shadowProfile);
             minTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).min - 32f) + .5f) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).min;
             maxTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).max - 32f) + .5f) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).max;
         }
@@ -267,7 +267,7 @@ namespace EcoManageAndroid.Fragments
         {
             isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
             var shadowProfile = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new List<int> { 3 })[0];
-            currentTemp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.HEAT, shadowProfile);
+            currentTemp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.SetPoint, shadowProfile);
 			minTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).min - 32f) + .5f) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).min;
 			maxTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).max - 32f) + .5f) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).max;
         }

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
-using EcoManageLibs.EventListeners;
 using System;
 
 

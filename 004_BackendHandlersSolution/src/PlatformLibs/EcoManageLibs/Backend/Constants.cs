@@ -13,7 +13,8 @@ namespace EcoManageLibs.Backend
 {
 	public enum GroupType {
 		Single = 0,
-		Group = 1
+		Group = 1,
+		Color = 2
 	}
 
 	public enum DeviceType {

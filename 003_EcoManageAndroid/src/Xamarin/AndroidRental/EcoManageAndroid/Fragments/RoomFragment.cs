@@ -179,11 +179,11 @@ namespace EcoManageAndroid.Fragments
             };
             buttonHeat.Click += (b, d) =>
             {
-                Initializer.deviceHandler.setMode(Mode.HEAT);
+                Initializer.deviceHandler.setMode(Mode.Heat);
             };
             buttonCool.Click += (b, d) =>
             {
-                Initializer.deviceHandler.setMode(Mode.COOL);
+                Initializer.deviceHandler.setMode(Mode.Cool);
             };
             buttonFan.Click += (b, d) =>
             {
@@ -191,7 +191,7 @@ namespace EcoManageAndroid.Fragments
             };
             buttonOff.Click += (b, d) =>
             {
-                Initializer.deviceHandler.setMode(Mode.OFF);
+                Initializer.deviceHandler.setMode(Mode.Off);
             };
             tempTab.Click += (b, d) =>
             {
@@ -421,10 +421,10 @@ namespace EcoManageAndroid.Fragments
                     Activity.RunOnUiThread(new Action(delegate {
                         Drawable backB = AndroidMethods.getDrawable(Activity, Resource.Drawable.backgroundRoomTabActive);
                         Drawable back = AndroidMethods.getDrawable(Activity, Resource.Drawable.backgroundRoomTab);
-                        linearLayoutCool.Background = mode == Mode.BOTH || mode == Mode.COOL ? backB : back;
-                        linearLayoutHeat.Background = mode == Mode.BOTH || mode == Mode.HEAT ? backB : back;
-                        linearLayoutOff.Background = mode == Mode.OFF ? backB : back;
-                        isOff = mode == Mode.OFF;
+                        linearLayoutCool.Background = mode == Mode.Auto || mode == Mode.Cool ? backB : back;
+                        linearLayoutHeat.Background = mode == Mode.Auto || mode == Mode.Heat ? backB : back;
+                        linearLayoutOff.Background = mode == Mode.Off ? backB : back;
+                        isOff = mode == Mode.Off;
                         buttonTempUp.Visibility = isOff ? ViewStates.Gone : ViewStates.Visible;
                         buttonTempDown.Visibility = isOff ? ViewStates.Gone : ViewStates.Visible;
                     }));
@@ -658,7 +658,7 @@ namespace EcoManageAndroid.Fragments
                                 int widthHeight = (int)AndroidMethods.getDPValue(Activity, 93);
                                 img.LayoutParameters = new TableLayout.LayoutParams(widthHeight, widthHeight, 1);
 
-                                if (switchObjects[index].groupType == GroupType.COLOR)
+                                if (switchObjects[index].groupType == GroupType.Color)
                                 {
                                     img.SetImageDrawable(AndroidMethods.getDrawable(Activity, switchObjects[index].on ? Resource.Drawable.colorLampOn : Resource.Drawable.colorLamp));
                                 }
@@ -705,7 +705,7 @@ namespace EcoManageAndroid.Fragments
                                 int widthHeight = (int)AndroidMethods.getDPValue(Activity, 93);
                                 img.LayoutParameters = new TableLayout.LayoutParams(widthHeight, widthHeight, 1);
 
-                                if (switchObjects[index].groupType == GroupType.COLOR)
+                                if (switchObjects[index].groupType == GroupType.Color)
                                 {
                                     img.SetImageDrawable(AndroidMethods.getDrawable(Activity, switchObjects[index].on ? Resource.Drawable.colorLampOn : Resource.Drawable.colorLamp));
                                 }
@@ -811,7 +811,7 @@ namespace EcoManageAndroid.Fragments
 
                                 FrameLayout frame = new FrameLayout(Activity);
                                 frame.LayoutParameters = new TableLayout.LayoutParams(widthHeight, widthHeight, 1);
-                                if (outletObjects[index].groupType == GroupType.OUTLET)
+                                if (outletObjects[index].groupType == GroupType.Single)
                                 {
 
                                     ImageView image = new ImageView(Activity);
@@ -900,7 +900,7 @@ namespace EcoManageAndroid.Fragments
 
                                 FrameLayout frame = new FrameLayout(Activity);
                                 frame.LayoutParameters = new TableLayout.LayoutParams(widthHeight, widthHeight, 1);
-                                if (outletObjects[index].groupType == GroupType.OUTLET)
+                                if (outletObjects[index].groupType == GroupType.Single)
                                 {
 
                                     ImageView img = new ImageView(Activity);

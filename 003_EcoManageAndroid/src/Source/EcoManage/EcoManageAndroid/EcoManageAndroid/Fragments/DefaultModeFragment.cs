@@ -107,7 +107,7 @@ namespace EcoManageAndroid.Fragments
 						Console.WriteLine(splitClicked[0].Substring(0, splitClicked[0].Length - 1));
 						indexValue = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
 						setShadowProfileTable(0, false);
-						Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.UnocMode);
+						Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.DefaultMode);
 					};
 					//second row
 					LinearLayout secondRow = new LinearLayout(Activity);
@@ -126,7 +126,7 @@ namespace EcoManageAndroid.Fragments
 					value.Gravity = GravityFlags.Right;
 					value.SetPadding(0, 0, (int)AndroidMethods.getDPValue(Context, 20), 0);
 					value.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
-					value.Text = Initializer.deviceHandler.Modes[Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.UnocMode, profile)];
+					value.Text = Initializer.deviceHandler.Modes[Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.DefaultMode, profile)];
 					value.SetTextColor(Android.Graphics.Color.ParseColor("#AAAAAA"));
 					values[i] = value;
 					secondRow.AddView(subTitle);
@@ -137,7 +137,7 @@ namespace EcoManageAndroid.Fragments
 						Console.WriteLine(splitClicked[0].Substring(0, splitClicked[0].Length - 1));
 						indexValue = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
 						setShadowProfileTable(0, false);
-						Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.UnocMode);
+						Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.DefaultMode);
 					};
 
 					LinearLayout divider = new LinearLayout(Activity);
@@ -173,7 +173,7 @@ namespace EcoManageAndroid.Fragments
 				var profile = Initializer.shadowProfileHandler.getProfileForSelectedRoom();
 				if (profile == null)
 					profile = new ShadowProfiles();
-				values[i].Text = Initializer.deviceHandler.Modes[Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.UnocMode, profile)];
+				values[i].Text = Initializer.deviceHandler.Modes[Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.DefaultMode, profile)];
 			}
 
 		}
@@ -222,7 +222,7 @@ namespace EcoManageAndroid.Fragments
 												int value, int start, string title)
 		{
 			View view = null;
-			if (setbackValue == SetbackValue.UnocMode)
+			if (setbackValue == SetbackValue.DefaultMode)
 			{
 				view = Activity.LayoutInflater.Inflate(Resource.Layout.FanStateLayout, null);
 				RadioGroup radioGroup = view.FindViewById<RadioGroup>(Resource.Id.radioGroupFanState);
@@ -241,7 +241,7 @@ namespace EcoManageAndroid.Fragments
 				TextView seekText = view.FindViewById<TextView>(Resource.Id.textSeekText);
 				SeekBar seek = view.FindViewById<SeekBar>(Resource.Id.seekBar);
 
-				if (setbackValue == SetbackValue.UnocCool || setbackValue == SetbackValue.UnocHeat)
+				if (setbackValue == SetbackValue.DayTimeMinutesToUnoccupied || setbackValue == SetbackValue.NightTimeMinutesToUnoccupied)
 					seekText.Text = (start * 5).ToString();
 				else
 					seekText.Text = start.ToString();
@@ -255,9 +255,9 @@ namespace EcoManageAndroid.Fragments
 					value = seek.Progress + min;
 					Activity.RunOnUiThread(() =>
 					{
-				if(setbackValue == SetbackValue.UnocCool || setbackValue == SetbackValue.UnocHeat)
+				if(setbackValue == SetbackValue.DayTimeMinutesToUnoccupied || setbackValue == SetbackValue.NightTimeMinutesToUnoccupied)
 					seekText.Text = (value * 5).ToString();
-						else if (setbackValue == SetbackValue.UnocMode)
+						else if (setbackValue == SetbackValue.DefaultMode)
 						{
 							if (value < Initializer.deviceHandler.Modes.Length)
 								seekText.Text = Initializer.deviceHandler.Modes[value];
