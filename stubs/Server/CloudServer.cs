@@ -58,6 +58,7 @@ namespace Server
         public void Start()
         {
             listener.Prefixes.Add(Url);
+            listener.Prefixes.Add("http://localhost:" + Port + "/");
             listener.Start();
             Task.Run(Serve);
             log.WriteLine("EcoSmart cloud API stand-in listening on " + Url);

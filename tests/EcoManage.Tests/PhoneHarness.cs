@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using Android;
 using EcoManageAndroid;
+using EcoManageAndroid.Activities;
 using EcoManageLibs;
 using Server;
 using Xunit;
@@ -9,9 +11,13 @@ using Xunit;
 namespace EcoManage.Tests
 {
     // A new phone (a fresh data folder) running the app against an in-process cloud API stand-in.
-    // Phone: the booted Device; Restart(): the app starts again on the same phone (prefs and database kept).
+    // Phone: the booted Device; Restart(): the app starts again on the same phone (prefs and database kept);
+    // PairByCode(): Welcome → Thermostat Code → Bind, waiting on the Verify screen; OpenVerificationLink(): the
+    // user opens the mailed link; Pair(): both, ending on the thermostat view.
     public sealed class PhoneHarness : IDisposable
     {
+        public const string Token = "3f9a1c0b7d2e4a61", Email = "ann@example.com";
+
         public readonly CloudServer Server = new CloudServer();
         public Device Phone;
         readonly string folder = Path.Combine(Path.GetTempPath(), "ecomanage-test-" + Guid.NewGuid());
@@ -35,6 +41,29 @@ namespace EcoManage.Tests
             foreach (string command in commands)
                 Assert.Equal("ok", Phone.Command(command));
             return Phone.Screen();
+        }
+
+        public bool WaitForScreen(string text) => Phone.WaitFor(() => Phone.Screen().Contains(text));
+
+        public void PairByCode(string token = Token, string email = Email)
+        {
+            Do("tap thermostatButton", "type bindTextKey " + token, "type emailAddress " + email, "type fullName Ann", "tap bindButton");
+            Assert.True(Phone.WaitFor(() => Phone.Activity is AwaitingVerificationActivity), Phone.Screen());
+        }
+
+        // setupDone: the onboarding counts as finished, so the thermostat view opens rather than the onboarding.
+        public void OpenVerificationLink(string email = Email, bool setupDone = true)
+        {
+            Initializer.uipreferenceHandler.setBool("did_compelte_setup", setupDone);
+            new HttpClient().GetAsync(Server.VerificationLink(email)).Result.EnsureSuccessStatusCode();
+            Assert.True(Phone.WaitFor(() => !(Phone.Activity is AwaitingVerificationActivity)), Phone.Screen());
+        }
+
+        public void Pair()
+        {
+            PairByCode();
+            OpenVerificationLink();
+            Assert.True(WaitForScreen("activity: MainActivity (RoomFragment)"), Phone.Screen());
         }
 
         public void Dispose()
