@@ -326,6 +326,14 @@ namespace Server
             return Ok();
         }
 
+        // The geofence status the phone with this key hash last sent for the room (null when it does not hold the room).
+        public string GeofenceStatus(string keyHash, int sesInfoID, int roomID)
+        {
+            lock (state)
+                return Rows("MobileRoomKeys").Where(k => (string)k["KeyHash"] == keyHash).SelectMany(Relations)
+                    .Where(r => (int)r["SESInfoID"] == sesInfoID && (int)r["RoomID"] == roomID).Select(r => (string)r["GeofenceStatus"]).FirstOrDefault();
+        }
+
         JsonObject GetAddressForProperty(Dictionary<string, string> p)
         {
             JsonObject property = PropertyOf(HeldRoom(p));

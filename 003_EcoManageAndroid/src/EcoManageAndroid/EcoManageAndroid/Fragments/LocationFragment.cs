@@ -138,6 +138,12 @@ namespace EcoManageAndroid.Fragments
 				initialLoad = false;
 				setupMapStuff();
 			});
+			if (Initializer.roomHandler.AllRooms.Length > 1)
+			{
+				MainActivity.title.Visibility = ViewStates.Gone;
+				MainActivity.propTitle.Visibility = ViewStates.Visible;
+				MainActivity.propTitle.Text = RoomHandler.CurrentRoom.PropertyName + "\n" + RoomHandler.CurrentRoom.RoomName + " ▼";
+			}
 			addressSearch.EditorAction += (sender, args) => {
 				// Identifier of the action. This will be either the identifier you supplied,
 				// or EditorAction.Unspecified if at the user pressed a generic button like
