@@ -47,22 +47,22 @@ namespace EcoManageAndroid
 
             allowButton1.Click += (sender, e) =>
             {
-                onGeolocationChange(false);
+                onGeolocationChange(true);
             };
 
             disallowButton1.Click += (sender, e) =>
             {
-                onGeolocationChange(true);
+                onGeolocationChange(false);
             };
 
             allowButton2.Click += (sender, e) =>
             {
-                onNotificationChange(false);
+                onNotificationChange(true);
             };
 
             disallowButton2.Click += (sender, e) =>
             {
-                onNotificationChange(true);
+                onNotificationChange(false);
             };
         }
 

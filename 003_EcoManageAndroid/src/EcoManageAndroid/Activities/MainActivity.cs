@@ -21,11 +21,11 @@ namespace EcoManageAndroid.Activities
 
         // The navigation list: position → screen.
         static readonly string[] screenNames = { "Thermostat", "Scenes", "Users", "Devices", "Settings", "Notifications", "Location",
-            "Default Mode", "eSense", "Support", "Schedule", "Vacation", "Impact" };
+            "Default Mode", "eSense", "Support", "Schedule", "Vacation", "Impact", "Blank" };
         static readonly Func<BaseFragment>[] screens = { RoomFragment.NewInstance, ScenesFragment.NewInstance, UsersFragment.NewInstance,
             DeviceGroupFragment.NewInstance, SettingsFragment.NewInstance, NotificationFragment.NewInstance, LocationFragment.NewInstance,
             DefaultModeFragment.NewInstance, ESenseFragment.NewInstance, SupportFragment.NewInstance, ScheduleFragment.NewInstance,
-            VacationFragment.NewInstance, ImpactFragment.NewInstance };
+            VacationFragment.NewInstance, ImpactFragment.NewInstance, BlankFragment.NewInstance };
         static readonly int MIN_DISTANCE = 150;
 
         public Button topButton;
