@@ -20,7 +20,7 @@ namespace EcoManage.Tests
 
         public readonly CloudServer Server = new CloudServer();
         public Device Phone;
-        readonly string folder = Path.Combine(Path.GetTempPath(), "ecomanage-test-" + Guid.NewGuid());
+        string folder = Path.Combine(Path.GetTempPath(), "ecomanage-test-" + Guid.NewGuid());
 
         public PhoneHarness()
         {
@@ -33,6 +33,14 @@ namespace EcoManage.Tests
         {
             Phone = new Device(folder);
             Phone.Boot(typeof(MainApplication).Assembly);
+        }
+
+        // A second, fresh phone against the same server, booted once the first one is put away (the app's statics are process-wide).
+        public void NewPhone()
+        {
+            Initializer.deviceHandler?.killAutoRefreshTimer();
+            folder = Path.Combine(Path.GetTempPath(), "ecomanage-test-" + Guid.NewGuid());
+            Restart();
         }
 
         // Runs host commands (each must answer ok) and returns the screen.
