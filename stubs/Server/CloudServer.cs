@@ -90,6 +90,13 @@ namespace Server
                 return mailedLinks.TryGetValue(email, out string link) ? link : null;
         }
 
+        // The server's state (its tables of JSON rows, by name), under its lock: to read it, or to set up a case.
+        public T State<T>(Func<JsonObject, T> use)
+        {
+            lock (state)
+                return use(state);
+        }
+
         public static void Main(string[] args)
         {
             int port = 5080;

@@ -95,11 +95,6 @@ namespace EcoManageAndroid.Fragments
                 var profile = shadowProfiles[i];
                 int temp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.SetPoint, profile);
 
-                if (Initializer.uipreferenceHandler.getBool("temp_units"))
-                {
-                    temp = ZalvaDor.Methods.toCelsius(temp);
-                }
-
 
                 string tempText = temp + "°";
 
