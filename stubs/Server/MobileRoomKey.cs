@@ -240,7 +240,7 @@ namespace Server
         static void Drive(JsonObject thermostat)
         {
             int mode = (int)thermostat["ThermostatMode"];
-            float temperature = (int)thermostat["Temperature"] / 61f;
+            float temperature = (int)thermostat["Temperature"] / 61f + (int)thermostat["DeviceCalibration"]["Calibration"];
             int setPoint = (int)thermostat["UserSetPoint"];
             int relayMap = 0;
             for (int i = 1; i <= 7; i++)

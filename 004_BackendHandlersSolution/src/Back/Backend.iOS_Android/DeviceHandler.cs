@@ -1338,6 +1338,8 @@ namespace EcoManageLibs.Backend
                 //refresh shadow profiles
                 refreshShadowProfilesForRoom();
             }
+            else if (connectionType == typeof(SuccessOnly) && connection.requestUrl.Contains("commandWithArg"))
+                Commands.commandCallback(this, RoomHandler.keyHash, RoomHandler.CurrentRoom.SESInfoID, connection);
             else if(connectionType == typeof(CommandQueues))
             {
                 //check if it fails
