@@ -18,7 +18,7 @@ namespace Android.Content
 		public const string LocationService = "location";
 		public const string NotificationService = "notification";
 
-		internal Device Device => Device.Current;
+		internal Device Device { get; } = Device.Current; // the phone it runs on (a later phone is another process)
 
 		public Context ApplicationContext => (Context)Device.Application ?? this;
 		public Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();

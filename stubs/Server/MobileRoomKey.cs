@@ -165,6 +165,13 @@ namespace Server
 
         // --- devices and commands ---
 
+        // For tests: uses (reads or changes) the row of a thermostat or eco device under the state's lock.
+        public T Device<T>(int deviceID, Func<JsonObject, T> use)
+        {
+            lock (state)
+                return use(Rows("Thermostats").Concat(Rows("EcoDevices")).First(d => (int)d["DeviceID"] == deviceID));
+        }
+
         JsonObject GetDeviceAndEMS(Dictionary<string, string> p)
         {
             JsonObject room = HeldRoom(p);
