@@ -165,6 +165,13 @@ namespace Server
 
         // --- devices and commands ---
 
+        // For tests: uses (reads or changes) the row of a thermostat or eco device under the state's lock.
+        public T Device<T>(int deviceID, Func<JsonObject, T> use)
+        {
+            lock (state)
+                return use(Rows("Thermostats").Concat(Rows("EcoDevices")).First(d => (int)d["DeviceID"] == deviceID));
+        }
+
         JsonObject GetDeviceAndEMS(Dictionary<string, string> p)
         {
             JsonObject room = HeldRoom(p);
@@ -240,7 +247,7 @@ namespace Server
         static void Drive(JsonObject thermostat)
         {
             int mode = (int)thermostat["ThermostatMode"];
-            float temperature = (int)thermostat["Temperature"] / 61f;
+            float temperature = (int)thermostat["Temperature"] / 61f + (int)thermostat["DeviceCalibration"]["Calibration"];
             int setPoint = (int)thermostat["UserSetPoint"];
             int relayMap = 0;
             for (int i = 1; i <= 7; i++)
