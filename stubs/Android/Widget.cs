@@ -316,7 +316,8 @@ namespace Android.Widget
 		}
 
 		public int FooterViewsCount => 0;
-		public void InvalidateViews() => Rebuild();
+		// As on Android, the rows are rebuilt on the next layout pass (after the caller's adapter change), not at once.
+		public void InvalidateViews() => Context.Device.Post(Rebuild);
 		public int PointToPosition(int x, int y) => InvalidPosition;
 	}
 

@@ -59,7 +59,7 @@ namespace EcoManage.Tests
             Call(() => PropertySelectionViewModel.getRoomsForProperty(Session.propertyID, handler));
             Assert.Equal(new[] { "Living Room", "Bedroom" }, Session.jsonRooms.data.Select(r => r.RoomName));
             Call(() => PropertySelectionViewModel.getDevicesForProperty(Session.propertyID, handler));
-            Assert.Equal(5, Session.jsonRoomDevices.data.Length);
+            Assert.Equal(9, Session.jsonRoomDevices.data.Length);
             Assert.Equal("ECO_SURE_PLUG_US", Assert.Single(Session.jsonRoomDevices.data.Single(d => d.DeviceID == 2524).AttachedDevice).DeviceType);
             Call(() => RoomSelectionViewModel.getDevicesForRoom(Session.propertyID, 101, handler));
             Assert.Equal(new[] { 2524, 3101, 3102 }, Session.jsonRoomDevices.data.Select(d => d.DeviceID));

@@ -148,9 +148,13 @@ namespace EcoManageAndroid.Fragments
         /// </summary>
         public void resetTable()
         {
-            MainActivity.propTitle.Text = RoomHandler.CurrentRoom.PropertyName + "\n" + RoomHandler.CurrentRoom.RoomName + " ▼";
-            table.InvalidateViews();
-            table.Adapter = new DeviceGroupAdapter(Activity);
+            Activity.RunOnUiThread(() =>
+            {
+                if (RoomHandler.CurrentRoom != null)
+                    MainActivity.propTitle.Text = RoomHandler.CurrentRoom.PropertyName + "\n" + RoomHandler.CurrentRoom.RoomName + " ▼";
+                table.InvalidateViews();
+                table.Adapter = new DeviceGroupAdapter(Activity);
+            });
         }
 
         /// <summary>
