@@ -327,6 +327,8 @@ namespace EcoManageAndroid.Fragments
 
             createDialog(Activity, title, "Cancel", "OK", body, null, (b, a) =>
             {
+                if (isCelsius && setbackValue == SetbackValue.SetPoint)
+                    value = ZalvaDor.Methods.toFahrenheit(value);
                 profile = Initializer.shadowProfileHandler.setProfileFromSetbackValue(setbackValue, profile, value);
                 SQLActions.update(profile);
                 Initializer.shadowProfileHandler.updateShadowProfile(profile);

@@ -411,6 +411,12 @@ namespace EcoManageLibs.Backend
             ShadowProfileMinMaxStart minMaxStart = getMinMaxStart(setbackValue, shadowProfile);
             int max = minMaxStart.max;
             int min = minMaxStart.min;
+            // the limits are in °F; the dialog shows the value in the user's units
+            if (setbackValue == SetbackValue.SetPoint && Initializer.uipreferenceHandler.getBool("temp_units"))
+            {
+                max = Methods.toCelsius(max);
+                min = Methods.toCelsius(min);
+            }
             int start = 0;
             int value = getValueFromSetbackValue(setbackValue, shadowProfile);
             String title = getTitleFromSetbackValue(setbackValue);
