@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Text.Json.Nodes;
 using CrossSQL;
 using CrossSQL.SQLTables;
-using EcoManageAndroid.Activities;
 using EcoManageAndroid.Fragments;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
@@ -28,16 +27,14 @@ namespace EcoManage.Tests
 
         static string Open(PhoneHarness harness, int screen) => harness.Do("tap navigationButton", "dialog " + screen);
 
-        // The room's profile of this slot as the server holds it.
-        static JsonNode ServerProfile(PhoneHarness harness, int slot, int room = 101)
+        // Waits until the server holds this value, as set by the app, in the Living Room's profile of this slot.
+        static bool ServerHolds(PhoneHarness harness, int slot, string field, int value) => harness.Phone.WaitFor(() =>
         {
-            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["KeyHash"] = RoomHandler.keyHash, ["PropertyID"] = "10161", ["SESInfoID"] = "15395", ["RoomID"] = room.ToString() });
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["KeyHash"] = RoomHandler.keyHash, ["PropertyID"] = "10161", ["SESInfoID"] = "15395", ["RoomID"] = "101" });
             string reply = new HttpClient().PostAsync(harness.Server.Url + "MobileRoomKey/readProfilesForRoom", form).Result.Content.ReadAsStringAsync().Result;
-            return JsonNode.Parse(reply)["data"].AsArray().First(p => (int)p["Slot"] == slot);
-        }
-
-        static bool ServerHolds(PhoneHarness harness, int slot, string field, int value) =>
-            harness.Phone.WaitFor(() => (int)ServerProfile(harness, slot)[field] == value && (bool)ServerProfile(harness, slot)[field + "_override"]);
+            JsonNode profile = JsonNode.Parse(reply)["data"].AsArray().First(p => (int)p["Slot"] == slot);
+            return (int)profile[field] == value && (bool)profile[field + "_override"];
+        });
 
         [Fact]
         public void AddedHomeByCodeThenALightGroupIsMadeAndDeletedAndARenamedLightShowsOnTheThermostatView()
