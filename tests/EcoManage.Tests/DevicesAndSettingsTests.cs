@@ -21,7 +21,7 @@ namespace EcoManage.Tests
         static void Pair(PhoneHarness harness)
         {
             harness.Pair();
-            Assert.True(harness.Phone.WaitFor(() => Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom() != null
+            Assert.True(harness.Phone.WaitFor(() => Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom()?.Length == 4
                 && SQLActions.query<KeyRoomEcoDeviceData>("SELECT * FROM KeyRoomEcoDeviceData").Count == 2));
         }
 
@@ -73,7 +73,9 @@ namespace EcoManage.Tests
 
             Open(harness, 0);
             Assert.Contains("\"Reading Light\"", harness.Do("tap button_light_menu"));
+            // The next test's phone starts as a new process would: no eSense pause, no current thermostat.
             ESenseFragment.shouldReject = false;
+            DeviceHandler.CurrentThermostat = null;
         }
 
         [Fact]

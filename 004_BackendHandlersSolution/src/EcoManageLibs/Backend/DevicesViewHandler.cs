@@ -10,6 +10,9 @@ namespace EcoManageLibs.Backend
 	{
 		private List<DeviceOrGroup> deviceOrGroup = new List<DeviceOrGroup> ();
 
+		// the pending dialog or refresh: a Timer that nothing references may be collected before it fires
+		private Timer delay;
+
 		internal class DeviceOrGroup
 		{
 			public int ID { get; set; }
@@ -189,14 +192,14 @@ namespace EcoManageLibs.Backend
 					if (groupID == -1) {
 						return;
 					}
-					new Timer (o => {
+					delay = new Timer (o => {
 						Initializer.uidialogHandler.createCheckboxDialog (names, "Select Switches for Group", "", "Cancel", "OK", (index) => {
 							deleteGroup (groupID);
 						}, (index) => {
 							insertDeviceIntoGroup (groupID, switches [index].ID);
 							if (!didSetDeviceList) {
 								didSetDeviceList = true;
-								new Timer (oo => {
+								delay = new Timer (oo => {
 									setDeviceList ();
 									Initializer.uidevicesViewHandler.resetTable ();
 								}, null, TimeSpan.FromMilliseconds (1000), TimeSpan.FromMilliseconds (-1));
@@ -213,14 +216,14 @@ namespace EcoManageLibs.Backend
 					if (groupID == -1) {
 						return;
 					}
-					new Timer (o => {
+					delay = new Timer (o => {
 						Initializer.uidialogHandler.createCheckboxDialog (names, "Select Outlets for Group", "", "Cancel", "OK", (index) => {
 							deleteGroup (groupID);
 						}, (index) => {
 							insertDeviceIntoGroup (groupID, outlets [index].ID);
 							if (!didSetDeviceList) {
 								didSetDeviceList = true;
-								new Timer (oo => {
+								delay = new Timer (oo => {
 									setDeviceList ();
 									Initializer.uidevicesViewHandler.resetTable ();
 								}, null, TimeSpan.FromMilliseconds (1000), TimeSpan.FromMilliseconds (-1));
@@ -231,7 +234,7 @@ namespace EcoManageLibs.Backend
 			});
 			var proceedNormally = new Action (() => {
 				Initializer.uidialogHandler.createConfirmDialog ("Enter Your Code", "Connect to your thermostat with a QR Code or a 4-Digit Code. These can be can be obtained from your property manager or the master user in the house", "4-Digit Code", "QR Code", () => {
-					new Timer (o => {
+					delay = new Timer (o => {
 						Initializer.uidevicesViewHandler.showTokenDialog ();
 					}, null, TimeSpan.FromMilliseconds (500), TimeSpan.FromMilliseconds (-1));
 				}, () => {
