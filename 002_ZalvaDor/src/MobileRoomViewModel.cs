@@ -65,7 +65,8 @@ namespace ZalvaDor.MobileRoomViewModels
             if (lastEMSRequests.Where(r => r.KeyHash == keyHash && r.SESInfoID == sesInfoID && r.RoomID == roomID).ToArray().Length < 1) {
                 lastEMSRequests.Add(request);
                 action.Invoke();
-                new Timer((o) => { lastEMSRequests.Remove(request); }, null, TimeSpan.FromMilliseconds(7000), TimeSpan.FromMilliseconds(-1));
+                Timer timer = null; // referenced by its callback, so it is not collected before it fires
+                timer = new Timer((o) => { timer.Dispose(); lastEMSRequests.Remove(request); }, null, TimeSpan.FromMilliseconds(7000), TimeSpan.FromMilliseconds(-1));
             }
         }
 

@@ -132,10 +132,13 @@ namespace Android.Content
 	{
 		readonly string file;
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
+		// a restarted app may read the file while the old process's timers still write it
+		static readonly object disk = new object();
 
 		internal SharedPreferences(string file)
 		{
 			this.file = file;
+			lock (disk)
 			if (File.Exists(file))
 				foreach (var e in XElement.Load(file).Elements())
 					values[(string)e.Attribute("name")] = e.Name.LocalName switch
@@ -173,6 +176,7 @@ namespace Android.Content
 					else
 						values[c.Key] = c.Value;
 				Directory.CreateDirectory(Path.GetDirectoryName(file));
+				lock (disk)
 				new XElement("map", values.Select(v => v.Value is string s
 					? new XElement("string", new XAttribute("name", v.Key), s)
 					: new XElement(v.Value switch { int => "int", long => "long", float => "float", _ => "boolean" },

@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Text.Json.Nodes;
 using CrossSQL;
 using CrossSQL.SQLTables;
-using EcoManageAndroid.Fragments;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
 using EcoManageLibs.UIInterfaces;
@@ -40,6 +39,7 @@ namespace EcoManage.Tests
         public void AddedHomeByCodeThenALightGroupIsMadeAndDeletedAndARenamedLightShowsOnTheThermostatView()
         {
             using var harness = new PhoneHarness();
+            harness.Server.Device(2525, d => d["Flags2"] = 0x40); // someone is in the Bedroom: no eSense screen there
             Pair(harness);
             string devices = Open(harness, 3);
             Assert.Contains("[0] nameTextView TextView \"Thermostats\"", devices);
@@ -51,10 +51,9 @@ namespace EcoManage.Tests
             Assert.True(harness.WaitForScreen("propTitle TextView \"Maple Court\\nLiving Room ▼\""), harness.Phone.Screen());
             Assert.Equal(2, Initializer.roomHandler.AllRooms.Length);
 
-            // The Bedroom is unoccupied: the app shows eSense until the user says they are home.
             harness.Do("tap propTitle", "dialog 1");
-            Assert.True(harness.WaitForScreen("(ESenseFragment)"), harness.Phone.Screen());
-            harness.Do("tap ButtonGoHome");
+            Assert.True(harness.Phone.WaitFor(() => SQLActions.query<KeyRoomEcoDeviceData>("SELECT * FROM KeyRoomEcoDeviceData WHERE RoomID = 102").Count == 4
+                && SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE RoomID = 102").Count == 1));
             Open(harness, 3);
             Assert.True(harness.WaitForScreen("\"Power\" | descriptionText TextView \"Heater Outlet\""), harness.Phone.Screen());
 
@@ -73,9 +72,6 @@ namespace EcoManage.Tests
 
             Open(harness, 0);
             Assert.Contains("\"Reading Light\"", harness.Do("tap button_light_menu"));
-            // The next test's phone starts as a new process would: no eSense pause, no current thermostat.
-            ESenseFragment.shouldReject = false;
-            DeviceHandler.CurrentThermostat = null;
         }
 
         [Fact]

@@ -4,7 +4,9 @@ using System.Net.Http;
 using Android;
 using EcoManageAndroid;
 using EcoManageAndroid.Activities;
+using EcoManageAndroid.Fragments;
 using EcoManageLibs;
+using EcoManageLibs.Backend;
 using Server;
 using Xunit;
 
@@ -31,6 +33,9 @@ namespace EcoManage.Tests
 
         public void Restart()
         {
+            // the app starts as a new process would: no current thermostat, no eSense pause
+            DeviceHandler.CurrentThermostat = null;
+            ESenseFragment.shouldReject = false;
             Phone = new Device(folder);
             Phone.Boot(typeof(MainApplication).Assembly);
         }

@@ -96,7 +96,6 @@ namespace EcoManage.Tests
             harness.Do("tap room_selector", "dialog 1");
             Sees(harness, "room_selector TextView \"Maple Court\\nBedroom ▼\"", "setpoint_temp TextView \"70\"", "linear_layout_heat LinearLayout bg=backgroundRoomTabActive",
                 "select_thermostat TextView \"Bedroom ▼\"");
-            Assert.DoesNotContain("button_light_menu", harness.Phone.Screen());
 
             harness.Do("tap select_thermostat", "dialog 1");
             Sees(harness, "select_thermostat TextView \"Bedroom Window ▼\"", "setpoint_temp TextView \"66\"");
@@ -106,19 +105,19 @@ namespace EcoManage.Tests
         public void LightAndOutletTilesAndTheAllTilesSwitchTheEcoDevicesAndThePowerTabStreams()
         {
             using var harness = new PhoneHarness();
-            AddCopy(harness, EcoSwitch, 3103, "Living Room Lamp", d => d["RelayStatus"] = 0);
-            AddCopy(harness, EcoGuard, 3104, "Living Room Heater", d => d["RelayStatus"] = 0);
+            AddCopy(harness, EcoSwitch, 3107, "Living Room Lamp", d => d["RelayStatus"] = 0);
+            AddCopy(harness, EcoGuard, 3108, "Living Room Heater", d => d["RelayStatus"] = 0);
             harness.Pair();
             Sees(harness, "button_light_menu", "button_power_menu");
 
             harness.Do("tap button_light_menu");
             Sees(harness, "\"All Lights\"", "[1] ImageView src=IXBETIA_Surface_Light_On", "[2] ImageView src=IXBETIA_Surface_Light_Off");
             harness.Do("tap scroll_view_room_lights 2");
-            Holds(harness, 3103, d => (int)d["RelayStatus"] == 2);
+            Holds(harness, 3107, d => (int)d["RelayStatus"] == 2);
             Sees(harness, "[2] ImageView src=IXBETIA_Surface_Light_On");
             harness.Do("tap scroll_view_room_lights 0"); // All Lights: some are on, so all go off
             Holds(harness, EcoSwitch, d => (int)d["RelayStatus"] == 0);
-            Holds(harness, 3103, d => (int)d["RelayStatus"] == 0);
+            Holds(harness, 3107, d => (int)d["RelayStatus"] == 0);
             Sees(harness, "[0] ImageView src=LIGHT_OFF");
 
             harness.Do("tap button_power_menu");

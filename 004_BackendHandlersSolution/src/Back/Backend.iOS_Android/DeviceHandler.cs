@@ -349,8 +349,10 @@ namespace EcoManageLibs.Backend
             Initializer.uideviceHandler.displayCurrentState(currentlyActiveProfileType, profileNames);
             if ((profileNames == null || profileNames.Length < 1) && CurrentThermostat != null && RoomHandler.CurrentRoom != null)
             {
-                new Timer((object o) =>
+                Timer timer = null; // referenced by its callback, so it is not collected before it fires
+                timer = new Timer((object o) =>
                 {
+                    timer.Dispose();
                     getDevicesInRoom(RoomHandler.CurrentRoom, true, true);
                 }, null, TimeSpan.FromMilliseconds(1000), TimeSpan.FromMilliseconds(-1));
             }
@@ -629,8 +631,10 @@ namespace EcoManageLibs.Backend
         {
             Action<KeyRoomEcoDeviceData> onMatchFound = (KeyRoomEcoDeviceData s) =>
             {
-                new Timer((object o) =>
+                Timer timer = null;
+                timer = new Timer((object o) =>
                 {
+                    timer.Dispose();
                     EcoDeviceViewModel.switchFlipped(RoomHandler.keyHash, 1, switchObj.on ? 1 : 0, s.PropertyID, s.SESInfoID, s.RoomID, s.DeviceID, s.MacAddress, this);
                 }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), TimeSpan.FromMilliseconds(-1));
                 if (switchObj.on)
@@ -707,8 +711,10 @@ namespace EcoManageLibs.Backend
 
                 if (top != outletObj.topOn)
                 {
-                    new Timer((oo) =>
+                    Timer timer = null;
+                    timer = new Timer((oo) =>
                     {
+                        timer.Dispose();
                         EcoDeviceViewModel.switchFlipped(RoomHandler.keyHash, 1, outletObj.topOn ? 1 : 0, o.PropertyID, o.SESInfoID, o.RoomID, o.DeviceID, o.MacAddress, this);
                     }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), TimeSpan.FromMilliseconds(-1));
                     if (outletObj.topOn)
@@ -722,8 +728,10 @@ namespace EcoManageLibs.Backend
                 }
                 if (bottom != outletObj.bottomOn)
                 {
-                    new Timer((oo) =>
+                    Timer timer = null;
+                    timer = new Timer((oo) =>
                     {
+                        timer.Dispose();
                         EcoDeviceViewModel.switchFlipped(RoomHandler.keyHash, 0, outletObj.bottomOn ? 1 : 0, o.PropertyID, o.SESInfoID, o.RoomID, o.DeviceID, o.MacAddress, this);
                     }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), TimeSpan.FromMilliseconds(-1));
                     if (outletObj.bottomOn)

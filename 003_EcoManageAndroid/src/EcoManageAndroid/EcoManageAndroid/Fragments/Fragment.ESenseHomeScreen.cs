@@ -84,7 +84,8 @@ namespace EcoManageAndroid.Fragments
                 Initializer.deviceHandler.forceSetState(1);
                 MainActivity.externalNavigation(0, 0);
                 shouldReject = true;
-                new System.Threading.Timer((o) => { shouldReject = false; }, null, TimeSpan.FromMilliseconds(30000), TimeSpan.FromMilliseconds(-1));
+                System.Threading.Timer timer = null; // referenced by its callback, so it is not collected before it fires
+                timer = new System.Threading.Timer((o) => { timer.Dispose(); shouldReject = false; }, null, TimeSpan.FromMilliseconds(30000), TimeSpan.FromMilliseconds(-1));
             };
 
             roomSelector.Click += (b, d) =>
