@@ -65,6 +65,8 @@ namespace EcoManage.Tests
             Sees(harness, "setpoint_temp TextView \"OFF\"");
             Assert.DoesNotContain("button_set_temp_up", harness.Phone.Screen());
 
+            // the Off command's follow-up refresh (5 s on) would bring back the old fan speed within the fan's 2 s delay
+            System.Threading.Thread.Sleep(5000);
             harness.Do("tap button_set_fan");
             Holds(harness, LivingRoomStat, d => ((int)d["ThermostatMode"] & 0x03) == 1);
             Sees(harness, "bg=IXBETIA_Icon_Fan_Low");
