@@ -52,7 +52,10 @@ namespace EcoManage.Tests
         public string Do(params string[] commands)
         {
             foreach (string command in commands)
-                Assert.Equal("ok", Phone.Command(command));
+            {
+                string answer = Phone.Command(command);
+                Assert.True(answer == "ok", command + ": " + answer);
+            }
             return Phone.Screen();
         }
 
