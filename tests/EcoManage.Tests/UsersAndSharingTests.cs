@@ -39,8 +39,10 @@ namespace EcoManage.Tests
                 + "      [1] nickname TextView \"Bob (iPhone)\" | email TextView \"bob@example.com\""), harness.Phone.Screen());
 
             Assert.Contains("dialog \"Editing Bob (iPhone)\"\n  message \"\"\n  buttons \"Promote\" \"Remove\"", harness.Do("tap users_list_view 1"));
+            var listed = Initializer.userHandler.jsonData;
             harness.Do("dialog Promote");
             Assert.True(harness.Phone.WaitFor(() => Post(harness, "getRoomsForKey", "KeyHash=bobphone").Contains("[\"Master\"]")));
+            Assert.True(harness.Phone.WaitFor(() => Initializer.userHandler.jsonData != listed)); // the list reloaded after the promotion
             harness.Do("tap users_list_view 1", "dialog Remove");
             Assert.True(harness.Phone.WaitFor(() => !harness.Phone.Screen().Contains("Bob (iPhone)")), harness.Phone.Screen());
             Assert.Contains("\"data\":[]", Post(harness, "getRoomsForKey", "KeyHash=bobphone"));
