@@ -33,7 +33,9 @@ namespace EcoManage.Tests
 
         public void Restart()
         {
-            // the app starts as a new process would: no current thermostat, no eSense pause
+            // the app starts as a new process would: no backend, no current thermostat, no eSense pause
+            Initializer.deviceHandler?.killAutoRefreshTimer();
+            Initializer.deviceHandler = null;
             DeviceHandler.CurrentThermostat = null;
             ESenseFragment.shouldReject = false;
             Phone = new Device(folder);
@@ -43,7 +45,6 @@ namespace EcoManage.Tests
         // A second, fresh phone against the same server, booted once the first one is put away (the app's statics are process-wide).
         public void NewPhone()
         {
-            Initializer.deviceHandler?.killAutoRefreshTimer();
             folder = Path.Combine(Path.GetTempPath(), "ecomanage-test-" + Guid.NewGuid());
             Restart();
         }

@@ -48,7 +48,8 @@ namespace EcoManageAndroid.Activities
             Initializer.initializeInterfaces(MainApplication.app, MainApplication.app, MainApplication.app);
             Initializer.igeolocationHandler = MainApplication.app;
             Initializer.initializeVerificationLooper(this);
-            Initializer.initializeBackend();
+            if (Initializer.deviceHandler == null) // one backend a process: a second MainActivity (InitialSetup starts one) keeps its data
+                Initializer.initializeBackend();
 
             topButton = FindViewById<Button>(Resource.Id.topButton);
             navEditButton = FindViewById<Button>(Resource.Id.navEditButton);

@@ -160,7 +160,6 @@ namespace EcoManageLibs
 
         public static void initializeBackend()
         {
-            deviceHandler?.killAutoRefreshTimer(); // a new MainActivity's handler takes over the auto-refresh
             deviceHandler = new DeviceHandler();
             roomHandler = new RoomHandler();
             userHandler = new UserHandler();
