@@ -18,14 +18,14 @@ namespace EcoManage.Tests
         static string Post(PhoneHarness harness, string path, string form) => new HttpClient().PostAsync(harness.Server.Url + "MobileRoomKey/" + path,
             new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
 
-        // The text of the QR code on the screen, read back as a scanner would.
+        // The text of the QR code on the screen, read back as a scanner would (a pure barcode: the default search misses some).
         static string ShownQrCode(Device phone)
         {
             var bitmap = ((BitmapDrawable)phone.Activity.FindViewById<ImageView>(EcoManageAndroid.Resource.Id.imageview_image).Drawable).Bitmap;
             var gray = new byte[bitmap.Width * bitmap.Height];
             for (int i = 0; i < gray.Length; i++)
                 gray[i] = (byte)bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width);
-            return new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(gray, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.Gray8)).Text;
+            return new BarcodeReaderGeneric { Options = { PureBarcode = true } }.Decode(new RGBLuminanceSource(gray, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.Gray8)).Text;
         }
 
         [Fact]
