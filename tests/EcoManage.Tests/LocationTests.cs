@@ -7,6 +7,7 @@ using CrossSQL;
 using CrossSQL.SQLTables;
 using EcoManageAndroid;
 using EcoManageAndroid.Geo;
+using EcoManageLibs;
 using EcoManageLibs.Backend;
 using Xunit;
 
@@ -73,6 +74,13 @@ namespace EcoManage.Tests
             Assert.Contains("radius_label TextView \"3000 foot radius\"", screen);
             Assert.Contains("circle 37.7189,-97.2934 r=914", screen);
             Assert.Equal(new[] { "Geolocation Event: Arriving home.", "Geolocation Event: Left home." }, Notifications(harness));
+            // the Bedroom's home, first set by a long-press, gets the radius bar's value too
+            harness.Do("tap navigationButton", "dialog 3", "tap topButton", "dialog 4-Digit Code");
+            Assert.True(harness.WaitForScreen("EditTextKey EditText"), harness.Phone.Screen());
+            harness.Do("dialogtype EditTextKey b7e20d94c13f5a08", "dialog OK");
+            Assert.True(harness.Phone.WaitFor(() => Initializer.roomHandler.AllRooms.Length == 2), harness.Phone.Screen());
+            screen = harness.Do("tap navigationButton", "dialog 6", "tap propTitle", "dialog 1", "maplongclick 37.6875 -97.3305", "tap search_save_address", "tap search_address_save");
+            Assert.Contains("marker \"Maple Court/Bedroom\"@37.6872,-97.3301 circle 37.7189,-97.2934 r=914 circle 37.6872,-97.3301 r=914", screen);
         }
 
         [Fact]

@@ -50,6 +50,7 @@ namespace EcoManage.Tests
             Go(harness, "tap traditionalinfoyes", "(PetSetupFragment)");
             Go(harness, "back", "(GeoSetupFragment)");
             Go(harness, "tap traditionalinfoyes", "(PetSetupFragment)");
+            Assert.True(Initializer.uipreferenceHandler.getBool("geolocation_checkbox"));
             Go(harness, "tap setup_pet_positive_button", "(AllSetupControlFragment)");
             Go(harness, "back", "(AllSetupControlFragment)");
             Go(harness, "swipe left", "(AllSetupComfortFragment)");
@@ -65,25 +66,29 @@ namespace EcoManage.Tests
             Assert.Equal((true, false, 3), ((bool)key["HasLargePets"], (bool)key["WillControlSmartWater"], (int)key["ComfortLevel"]));
         }
 
-        [Fact]
-        public void AOneProfileRoomOfAWaterHeaterPropertySkipsAwayAndSleepAndAsksAboutWaterAndAFailedSendKeepsThePetsPage()
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void ARoomWithoutSleepOfAWaterHeaterPropertySkipsTheMissingProfilesAndAsksAboutWaterAndAFailedSendKeepsThePetsPage(int profiles)
         {
             using var harness = StartWizard(state =>
             {
                 state["Properties"][0]["MobileAppType"] = "WaterHeater";
-                foreach (int slot in new[] { 2, 3, 4 })
+                foreach (int slot in new[] { 2, 3, 4 }.Where(slot => slot > profiles))
                     state["Thermostats"][0]["Profile" + slot]["ProfileID"] = 0; // no profile in that slot
                 return null;
             });
             Go(harness, "tap nextButton", "(DesiredTempHomeFragment)");
-            Go(harness, "tap ButtonNext", "(ComfortSetupFragment)");
+            if (profiles == 2)
+                Go(harness, "tap ButtonNext", "(DesiredTempAwayFragment)");
+            Go(harness, profiles == 2 ? "tap nextButton" : "tap ButtonNext", "(ComfortSetupFragment)");
             Go(harness, "tap nextButton", "(WaterSetupFragment)");
             Go(harness, "tap setup_yes", "(GeoSetupFragment)");
             Go(harness, "tap traditionalinfono", "(PetSetupFragment)");
 
             harness.Server.Stop();
             Go(harness, "tap setup_pet_negative_button", "message \"Sorry, something went wrong. Please wait a moment, and try again.\"");
-            Assert.Contains("(PetSetupFragment)", harness.Phone.Screen());
+            Assert.Contains("(PetSetupFragment)", harness.Do("dialog OK")); // the message can be shown again
         }
     }
 }

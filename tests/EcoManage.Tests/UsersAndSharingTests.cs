@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Android;
@@ -50,6 +51,12 @@ namespace EcoManage.Tests
             Assert.Contains("dialog \"Editing this device\"", harness.Do("tap users_list_view 0"));
             harness.Do("dialog Demote");
             Assert.True(harness.Phone.WaitFor(() => Post(harness, "getRoomsForKey", "KeyHash=" + RoomHandler.keyHash).Contains("[\"User\"]")));
+
+            harness.Restart(); // the demoted phone starts again and learns its rights: no share "+"
+            Assert.True(harness.Phone.WaitFor(() => Initializer.roomHandler.AllRooms.Single().PermissionName == "User"), harness.Phone.Screen());
+            harness.Do("tap navigationButton", "dialog 2");
+            Assert.True(harness.WaitForScreen("(UsersFragment)"), harness.Phone.Screen());
+            Assert.DoesNotContain("topButton", harness.Phone.Screen());
         }
 
         [Fact]

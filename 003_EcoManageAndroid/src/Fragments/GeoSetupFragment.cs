@@ -54,7 +54,7 @@ namespace EcoManageAndroid.Fragments
 
             positiveButton.Click += (b, d) =>
             {
-                onGeolocationChange(false);
+                onGeolocationChange(true);
                 ((ConnectedActivity)Activity).switchToFragment(PetSetupFragment.NewInstance());
             };
         }

@@ -74,7 +74,10 @@ namespace EcoManageAndroid.Activities
             else if (!Initializer.uipreferenceHandler.getBool("email_verified"))
                 beginVerificationLoop();
             else if (screen == null)
+            {
+                Initializer.roomHandler.refreshRoomData(); // the rooms and this phone's rights as the server holds them now
                 externalNavigation(0);
+            }
         }
 
         /// <summary>
@@ -87,6 +90,7 @@ namespace EcoManageAndroid.Activities
             screen = screens[position]();
             title.Text = screenNames[position];
             title.Visibility = ViewStates.Visible;
+            propTitle.Visibility = ViewStates.Gone; // the screens that pick a room show it again
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.main_fragment_section, screen).Commit();
         }
 

@@ -339,7 +339,8 @@ namespace EcoManageAndroid.Fragments
 						RoomID = room.RoomID,
 						SESInfoID = room.SESInfoID,
 						Latitude = newAddress.Latitude,
-						Longitude = newAddress.Longitude
+						Longitude = newAddress.Longitude,
+						Radius = ZalvaDor.Methods.feetToMeters(radiusBar.Progress + 1000)
 					});
 				}
 				var locationAddresses = SQLActions2.query<RoomLocationAddress>("SELECT * FROM `RoomLocationAddress` WHERE `SESInfoID` = ? AND `RoomID` = ?", room.SESInfoID, room.RoomID).ToArray();

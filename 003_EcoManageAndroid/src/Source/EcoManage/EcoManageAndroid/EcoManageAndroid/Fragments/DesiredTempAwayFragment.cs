@@ -101,7 +101,7 @@ namespace EcoManageAndroid.Fragments
 			nextButton.Click += (b, d) =>
 			{
 				Initializer.shadowProfileHandler.writeSetupTemp(2, currentTemp);
-				if (Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom().Length > 1)
+				if (Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom().Length > 2)
 					((ConnectedActivity)Activity).switchToFragment(DesiredTempSleepFragment.NewInstance());
 				else
 					((ConnectedActivity)Activity).switchToFragment(ComfortSetupFragment.NewInstance());
