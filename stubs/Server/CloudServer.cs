@@ -29,6 +29,7 @@ namespace Server
         readonly Dictionary<string, string> mailedLinks = new Dictionary<string, string>();
         readonly TextWriter log;
         JsonObject state;
+        readonly Timer reports;
 
         public int Port { get; }
         public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
@@ -47,9 +48,8 @@ namespace Server
             this.log = log ?? TextWriter.Null;
             using (Stream data = typeof(CloudServer).Assembly.GetManifestResourceStream("data.json"))
                 state = JsonNode.Parse(data).AsObject();
-            string now = Now();
-            foreach (JsonObject device in Rows("Thermostats").Concat(Rows("EcoDevices")))
-                device["DateTime"] = now;
+            ReportAll();
+            reports = new Timer(o => ReportAll(), null, 60000, 60000);
             routes["verify"] = Verify;
             AddMobileRoomKeyRoutes();
             AddCentralRoutes();
@@ -80,6 +80,7 @@ namespace Server
         public void Dispose()
         {
             Stop();
+            reports.Dispose();
             listener.Close();
         }
 
@@ -247,6 +248,22 @@ namespace Server
         static string Now()
         {
             return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        }
+
+        // The simulated thermostats and eco devices report each minute while the server runs.
+        void ReportAll()
+        {
+            lock (state)
+                foreach (JsonObject device in Rows("Thermostats").Concat(Rows("EcoDevices")))
+                    Report(device);
+        }
+
+        // A device's report: read now; an eco device's outlet draws its load while its relay is on, else nothing.
+        static void Report(JsonObject device)
+        {
+            device["DateTime"] = Now();
+            for (int outlet = 0; device["LoadAmpsOutlet" + outlet] != null; outlet++)
+                device["InstantAmpsOutlet" + outlet] = ((int)device["RelayStatus"] >> outlet & 1) * (int)device["LoadAmpsOutlet" + outlet];
         }
 
         // --- request parameters and replies ---

@@ -237,7 +237,7 @@ namespace Server
                 default:
                     return false;
             }
-            device["DateTime"] = Now();
+            Report(device);
             if (thermostat)
                 Drive(device);
             return true;

@@ -235,8 +235,8 @@ namespace Server
             {
                 int on = ((int)device["RelayStatus"] >> outlet) & 1;
                 live["RelayStateOutlet" + outlet] = on;
-                live["CurrentOutlet" + outlet] = on * (int)device["InstantAmpsOutlet" + outlet];
-                live["PowerOutlet" + outlet] = volts * on * (int)device["InstantAmpsOutlet" + outlet] / 10000;
+                live["CurrentOutlet" + outlet] = on * (int)device["LoadAmpsOutlet" + outlet];
+                live["PowerOutlet" + outlet] = volts * on * (int)device["LoadAmpsOutlet" + outlet] / 10000;
             }
             return Ok();
         }

@@ -53,20 +53,20 @@ namespace EcoManage.Tests
 
             harness.Do("tap propTitle", "dialog 1");
             Assert.True(harness.Phone.WaitFor(() => SQLActions.query<KeyRoomEcoDeviceData>("SELECT * FROM KeyRoomEcoDeviceData WHERE RoomID = 102").Count == 4
-                && SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE RoomID = 102").Count == 1));
+                && SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE RoomID = 102").Count == 2));
             Open(harness, 3);
             Assert.True(harness.WaitForScreen("\"Power\" | descriptionText TextView \"Heater Outlet\""), harness.Phone.Screen());
 
             harness.Do("tap topButton", "dialog Light Group", "dialogtype EditTextField Night lights", "dialog Save");
             Assert.True(harness.WaitForScreen("\"Select Switches for Group\""), harness.Phone.Screen());
             harness.Do("tap dialog 1", "dialog OK");
-            Assert.True(harness.WaitForScreen("[3] imageView ImageView src=lightgrplist | titleTextView TextView \"Light Group\" | descriptionText TextView \"Night lights\""), harness.Phone.Screen());
+            Assert.True(harness.WaitForScreen("[4] imageView ImageView src=lightgrplist | titleTextView TextView \"Light Group\" | descriptionText TextView \"Night lights\""), harness.Phone.Screen());
             int group = SQLActions2.query<DeviceGroup>("SELECT * FROM DeviceGroup").Single().GroupID;
             var member = SQLActions2.query<DeviceGroupDevice>("SELECT * FROM DeviceGroupDevice WHERE GroupID = ?", group).Single();
             Assert.Equal("Ceiling Light", SQLActions.query<KeyRoomEcoDeviceData>("SELECT * FROM KeyRoomEcoDeviceData WHERE PKey = ?", member.DeviceID).Single().Room);
 
-            Assert.Contains("\"Light\" | descriptionText TextView \"Reading Light\"", harness.Do("tap ListView1 5", "dialogtype EditTextField Reading Light", "dialog Save"));
-            Assert.Contains("buttons \"Cancel\" \"Delete\" \"Save\"", harness.Do("tap ListView1 3"));
+            Assert.Contains("\"Light\" | descriptionText TextView \"Reading Light\"", harness.Do("tap ListView1 6", "dialogtype EditTextField Reading Light", "dialog Save"));
+            Assert.Contains("buttons \"Cancel\" \"Delete\" \"Save\"", harness.Do("tap ListView1 4"));
             Assert.DoesNotContain("Night lights", harness.Do("dialog Delete", "dialog Yes"));
             Assert.Empty(SQLActions2.query<DeviceGroupDevice>("SELECT * FROM DeviceGroupDevice WHERE GroupID = ?", group));
 

@@ -59,7 +59,7 @@ namespace EcoManage.Tests
             Call(() => PropertySelectionViewModel.getRoomsForProperty(Session.propertyID, handler));
             Assert.Equal(new[] { "Living Room", "Bedroom" }, Session.jsonRooms.data.Select(r => r.RoomName));
             Call(() => PropertySelectionViewModel.getDevicesForProperty(Session.propertyID, handler));
-            Assert.Equal(9, Session.jsonRoomDevices.data.Length);
+            Assert.Equal(10, Session.jsonRoomDevices.data.Length);
             Assert.Equal("ECO_SURE_PLUG_US", Assert.Single(Session.jsonRoomDevices.data.Single(d => d.DeviceID == 2524).AttachedDevice).DeviceType);
             Call(() => RoomSelectionViewModel.getDevicesForRoom(Session.propertyID, 101, handler));
             Assert.Equal(new[] { 2524, 3101, 3102 }, Session.jsonRoomDevices.data.Select(d => d.DeviceID));
@@ -131,12 +131,13 @@ namespace EcoManage.Tests
             Assert.Equal(("Heat", 2, 73), (ThermostatViewModel.parseMode(), ThermostatViewModel.parseFanState(), Session.jsonGetDeviceAndEMS.data[0].UserSetPoint));
 
             Call(() => DeviceSelectionViewModel.selectDevice(3101, "Living Room EcoSwitch", "0x00078137E3001001", handler));
-            Assert.Equal(2, EcoDeviceViewModel.getEcoSwitchValues(Session.jsonEcoDevices.data[0]).relayStatus);
-            Command(() => ZalvaDor.ViewModels.EcoDevice.switchLCMState(handler, true, false), "Success");
-            Call(() => EcoDeviceViewModel.refreshDataStream(Session.propertyID, Session.macAddress, handler));
-            Call(() => EcoDeviceViewModel.refresh(Session.propertyID, 3101, handler));
             EcoDeviceViewModel.EcoSwitchValues values = EcoDeviceViewModel.getEcoSwitchValues(Session.jsonEcoDevices.data[0]);
-            Assert.Equal((0, 120f), (values.relayStatus, values.volts));
+            Assert.Equal((2, 250f), (values.relayStatus, values.switchCurrent)); // on: its load
+            Command(() => ZalvaDor.ViewModels.EcoDevice.switchLCMState(handler, true, false), "Success");
+            Call(() => EcoDeviceViewModel.refresh(Session.propertyID, 3101, handler)); // the instant readings (no stream since)
+            values = EcoDeviceViewModel.getEcoSwitchValues(Session.jsonEcoDevices.data[0]);
+            Assert.Equal((0, 120f, 0f), (values.relayStatus, values.volts, values.switchCurrent));
+            Call(() => EcoDeviceViewModel.refreshDataStream(Session.propertyID, Session.macAddress, handler));
         }
 
         [Fact]

@@ -86,7 +86,6 @@ namespace EcoManage.Tests
         {
             using var harness = new PhoneHarness();
             harness.Server.Device(BedroomStat, d => d["Flags2"] = 0x40);
-            AddCopy(harness, BedroomStat, 2526, "Bedroom Window", d => d["UserSetPoint"] = 66);
             harness.Pair();
             harness.Do("tap navigationButton", "dialog 3", "tap topButton", "dialog 4-Digit Code");
             Sees(harness, "EditTextKey EditText");
