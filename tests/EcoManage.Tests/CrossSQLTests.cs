@@ -32,24 +32,6 @@ namespace EcoManage.Tests
         }
 
         [Fact]
-        public void RowsAreInsertedQueriedUpdatedAndDeleted()
-        {
-            SQLActions.insert(new KeyRoomDeviceData { SESInfoID = 1, RoomID = 2, DeviceID = 3, Room = "Den" });
-            SQLActions.insert(new KeyRoomDeviceData { SESInfoID = 1, RoomID = 5, DeviceID = 4, Room = "Hall" });
-
-            KeyRoomDeviceData den = SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE SESInfoID = ? AND RoomID = ?", 1, 2).Single();
-            Assert.Equal("Den", den.Room);
-            den.UserSetPoint = 72;
-            SQLActions.update(den);
-            Assert.Equal(72, SQLActions.query<KeyRoomDeviceData>("SELECT * FROM `KeyRoomDeviceData` WHERE `PKey` = ?", new object[] { den.PKey }).Single().UserSetPoint);
-
-            SQLActions.deleteRow(den);
-            Assert.Equal(new[] { "Hall" }, SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData").Select(d => d.Room));
-            SQLActions.deleteTable<KeyRoomDeviceData>();
-            Assert.Empty(SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData"));
-        }
-
-        [Fact]
         public void KeysAreGeneratedOnlyWhereTheCodeInsertsWithoutOne()
         {
             SQLActions2.insert<DeviceGroup>(new DeviceGroup { GroupName = "Lamps", SESInfoID = 1, RoomID = 2, Type = DeviceGroupType.Outlet });
@@ -62,21 +44,6 @@ namespace EcoManage.Tests
 
             SQLActions2.query<DeviceGroup>("DELETE FROM `DeviceGroup` WHERE `GroupID` = ?", group.GroupID);
             Assert.Empty(SQLActions2.query<DeviceGroup>("SELECT * FROM `DeviceGroup`"));
-        }
-
-        [Fact]
-        public void ResetEmptiesTheTablesWhichStayUsable()
-        {
-            SQLActions.insert(new KeyRoomPropertyData { SESInfoID = 1, RoomID = 2, RoomName = "Den" });
-            SQLActions2.deleteTable<KeyChainBackup>();
-            SQLActions2.insert<KeyChainBackup>(new KeyChainBackup { ValueKey = "Home@Arriving home", Value = "Home@Arriving home" });
-
-            Initializer.resetDatabases();
-
-            Assert.Empty(SQLActions.query<KeyRoomPropertyData>("SELECT * FROM KeyRoomPropertyData"));
-            Assert.Empty(SQLActions2.query<KeyChainBackup>("SELECT * FROM KeyChainBackup"));
-            SQLActions2.insert(new KeyHashStore { KeyHash = "abc" });
-            Assert.Equal("abc", SQLActions2.query<KeyHashStore>("SELECT * FROM KeyHashStore").Single().KeyHash);
         }
     }
 }

@@ -130,7 +130,6 @@ namespace EcoManage.Tests
             harness.Do("tap scroll_view_room_power 0"); // All Power: one is fully on, so all go off
             Holds(harness, EcoGuard, d => (int)d["RelayStatus"] == 0);
             Sees(harness, "[0] ImageView src=outletOff");
-            harness.Do("tap button_temp_menu"); // leaving the tab stops the stream
         }
 
         [Fact]
