@@ -28,6 +28,7 @@ namespace Android.App
 		public virtual bool OnTouchEvent(MotionEvent e) => false;
 
 		public void SetContentView(int layoutResID) => Content = LayoutInflater.Inflate(layoutResID, null);
+		public void SetContentView(View view) => Content = view;
 		public T FindViewById<T>(int id) where T : View => (T)Content?.FindViewById(id);
 		public void RunOnUiThread(Action action) => Device.RunOnUiThread(action);
 		public void Finish() => Device.Finish(this);

@@ -118,6 +118,7 @@ namespace Android
 					"dialog" => Dialog(rest),
 					"back" => Back,
 					"swipe" => Swipe(args[0]),
+					"drag" => Drag(args[0], Int(1), Int(2)),
 					"maplongclick" => MapLongClick(new LatLng(Number(0), Number(1))),
 					"scan" => Scan(rest),
 					"location" => Locate(Number(0), Number(1)),
@@ -146,7 +147,7 @@ namespace Android
 		}
 
 		const string Usage = "commands: screen | tap ID [ROW] | type ID TEXT | pick ID INDEX | slide ID VALUE | dialog BUTTON-TEXT|ITEM-INDEX"
-			+ " | dialogtype ID TEXT | back | swipe left|right|up|down | maplongclick LAT LON | scan TEXT | location LAT LON"
+			+ " | dialogtype ID TEXT | back | swipe left|right|up|down | drag ID FROM TO | maplongclick LAT LON | scan TEXT | location LAT LON"
 			+ " | gps on|off | network on|off | broadcast boot|ACTION | notifications | start [ACTIVITY] | wait SECONDS | quit";
 
 		public string Screen() => Command("screen");
@@ -583,6 +584,21 @@ namespace Android
 				return "ok";
 			};
 		}
+
+		// A row long-pressed and dragged: Down on row FROM's centre, the long click, then Move and Up on row TO's centre.
+		Func<string> Drag(string id, int from, int to) => () =>
+		{
+			if (!(Find(id, false) is ListView list))
+				return "no ListView " + id;
+			if (list.GetChildAt(from) == null)
+				return "no row " + from;
+			MotionEvent At(MotionEventActions action, int row) => new MotionEvent(action, 0, row * ListView.RowHeight + ListView.RowHeight / 2);
+			list.OnTouchEvent(At(MotionEventActions.Down, from));
+			list.PerformItemLongClick();
+			list.OnTouchEvent(At(MotionEventActions.Move, to));
+			list.OnTouchEvent(At(MotionEventActions.Up, to));
+			return "ok";
+		};
 
 		Func<string> MapLongClick(LatLng point) => () =>
 		{

@@ -32,10 +32,10 @@ namespace Android.Views
 		public IViewParent Parent { get; internal set; }
 		public IBinder WindowToken => null;
 		public bool HasFocus { get; private set; }
-		public int Top => 0;
+		public int Top => Parent is ListView list ? list.IndexOfChild(this) * ListView.RowHeight : 0;
 		public int Left => 0;
 		public int Width => 0;
-		public int Height => 0;
+		public int Height => Parent is ListView ? ListView.RowHeight : 0;
 		public bool DrawingCacheEnabled { get; set; }
 		public Bitmap DrawingCache => DrawingCacheEnabled ? Bitmap.CreateBitmap(new int[1], 1, 1, Bitmap.Config.Argb8888) : null;
 		public Drawable Background { get; set; }

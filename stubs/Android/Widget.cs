@@ -291,6 +291,7 @@ namespace Android.Widget
 
 		internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
 		internal void PerformItemSelected() => ItemSelected?.Invoke(this, new ItemSelectedEventArgs());
+		internal void PerformItemLongClick() => ItemLongClick?.Invoke(this, new ItemLongClickEventArgs());
 
 		public class ItemClickEventArgs : EventArgs
 		{
@@ -303,8 +304,11 @@ namespace Android.Widget
 		public class ItemSelectedEventArgs : EventArgs { }
 	}
 
+	// A ListView lays its rows out one under the other, RowHeight pixels each.
 	public class ListView : AdapterView
 	{
+		internal const int RowHeight = 100;
+
 		public ListView(Context context) : base(context) { }
 		public ListView(Context context, IAttributeSet attrs) : base(context) { }
 		public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context) { }
@@ -318,7 +322,7 @@ namespace Android.Widget
 		public int FooterViewsCount => 0;
 		// As on Android, the rows are rebuilt on the next layout pass (after the caller's adapter change), not at once.
 		public void InvalidateViews() => Context.Device.Post(Rebuild);
-		public int PointToPosition(int x, int y) => InvalidPosition;
+		public int PointToPosition(int x, int y) => y < 0 || y / RowHeight >= ChildCount ? InvalidPosition : y / RowHeight;
 	}
 
 	public class Spinner : AdapterView
