@@ -20,7 +20,7 @@ namespace EcoManage.Tests
 
         static void Holds(PhoneHarness harness, int device, Func<JsonObject, bool> condition)
         {
-            Assert.True(harness.Phone.WaitFor(() => harness.Server.Device(device, condition), 15000), harness.Server.Device(device, d => d.ToJsonString()));
+            Assert.True(harness.Phone.WaitFor(() => harness.Server.Device(device, condition), 15000), harness.Server.Device(device, d => d.ToJsonString()) + "\n" + harness.Phone.Screen());
         }
 
         // A second device of the same kind in the device's room, as an installer adds one.
