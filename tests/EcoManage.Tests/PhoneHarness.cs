@@ -83,9 +83,11 @@ namespace EcoManage.Tests
             Assert.True(WaitForScreen("activity: MainActivity (RoomFragment)"), Phone.Screen());
         }
 
+        // The phone's app ends with it: its refresh and its Power tab's live data stop asking the next test's server.
         public void Dispose()
         {
             Initializer.deviceHandler?.killAutoRefreshTimer();
+            Initializer.deviceHandler?.stopDataStream();
             Server.Dispose();
         }
     }
