@@ -131,6 +131,13 @@ namespace Android.App
 		}
 
 		public void SetCancelable(bool flag) => Cancelable = flag;
+		// Cancel (back on a cancelable dialog): CancelEvent, then dismissed.
+		public event EventHandler CancelEvent;
+		public void Cancel()
+		{
+			CancelEvent?.Invoke(this, EventArgs.Empty);
+			Dismiss();
+		}
 		public void SetCanceledOnTouchOutside(bool cancel) { }
 		public void Show() => Owner.Device.ShowDialog(this);
 		public void Dismiss() => Owner.Device.DismissDialog(this);

@@ -484,7 +484,7 @@ namespace Android
 			if (dialog != null)
 			{
 				if (dialog.Cancelable)
-					dialog.Dismiss();
+					dialog.Cancel();
 			}
 			else if (scan != null)
 			{

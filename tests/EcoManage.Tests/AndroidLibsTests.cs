@@ -7,6 +7,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidLibs;
+using AndroidLibs.Animations;
 using Xunit;
 
 namespace EcoManage.Tests
@@ -25,11 +26,12 @@ namespace EcoManage.Tests
         public class DragActivity : Activity, DragNDropListView.OnItemDragNDropListener
         {
             public readonly List<string> Items = new List<string> { "a", "b", "c" }, Drops = new List<string>();
+            protected DragNDropListView list;
 
             protected override void OnCreate(Bundle savedInstanceState)
             {
                 base.OnCreate(savedInstanceState);
-                var list = new DragNDropListView(this);
+                list = new DragNDropListView(this);
                 list.setDragNDropAdapter(new Rows(this));
                 list.setOnItemDragNDropListener(this);
                 SetContentView(list);
@@ -37,6 +39,27 @@ namespace EcoManage.Tests
 
             public void onItemDrag(DragNDropListView parent, View view, int position, long id) { }
             public void onItemDrop(DragNDropListView parent, View view, int startPosition, int endPosition, long id) => Drops.Add("listener " + startPosition + " " + endPosition);
+        }
+
+        // The same list behind a wrapper adapter, as a list with header or footer views has.
+        [Activity]
+        public class WrappedDragActivity : DragActivity
+        {
+            protected override void OnCreate(Bundle savedInstanceState)
+            {
+                base.OnCreate(savedInstanceState);
+                list.Adapter = new Wrapper(list.Adapter);
+            }
+        }
+
+        class Wrapper : BaseAdapter, IWrapperListAdapter
+        {
+            public Wrapper(IListAdapter wrapped) { WrappedAdapter = wrapped; }
+            public IListAdapter WrappedAdapter { get; }
+            public override int Count => WrappedAdapter.Count;
+            public override Java.Lang.Object GetItem(int position) => WrappedAdapter.GetItem(position);
+            public override long GetItemId(int position) => WrappedAdapter.GetItemId(position);
+            public override View GetView(int position, View convertView, ViewGroup parent) => WrappedAdapter.GetView(position, convertView, parent);
         }
 
         class Rows : BaseAdapter<string>, DragNDropAdapter
@@ -101,6 +124,66 @@ namespace EcoManage.Tests
             Assert.Equal("ok", device.Command("drag screen 1 3"));
             Assert.Equal(2, activity.Drops.Count);
             Assert.Equal(moved, device.Screen());
+        }
+
+        [Fact]
+        public void DraggedRowOfAWrappedAdapterReachesTheAdapterItWraps()
+        {
+            var device = Boot();
+            device.Command("start WrappedDragActivity");
+            Assert.Equal("ok", device.Command("drag screen 0 2"));
+            Assert.Equal(new[] { "listener 0 2", "adapter 0 2" }, ((DragActivity)device.Activity).Drops);
+        }
+
+        [Fact]
+        public void CancelledMessageCanBeShownAgain()
+        {
+            var device = Boot();
+            const string text = "Failed to get current location.";
+            AndroidMethods.message("Error", text, "OK", device.Activity, true);
+            device.Idle();
+            Assert.DoesNotContain("dialog", device.Command("back"));
+
+            AndroidMethods.message("Error", text, "OK", device.Activity, true);
+            device.Idle();
+            Assert.Contains("message \"" + text + "\"", device.Screen());
+            device.Command("dialog OK");
+        }
+
+        [Fact]
+        public void ThreeButtonConfirmDialogShowsItsMessageAndEachButtonRunsItsOwnHandler()
+        {
+            var device = Boot();
+            var pressed = new List<string>();
+            void Show() => device.Activity.RunOnUiThread(() => DialogBuilder.createConfirmDialog(device.Activity, "Add a new ...", "Which one?", "No", "Yes", "Later",
+                (s, e) => pressed.Add("No"), (s, e) => pressed.Add("Yes"), (s, e) => pressed.Add("Later")));
+            Show();
+            Assert.Contains("message \"Which one?\"", device.Screen());
+            device.Command("dialog Later");
+            Show();
+            device.Command("dialog No");
+            Assert.Equal(new[] { "Later", "No" }, pressed);
+        }
+
+        [Fact]
+        public void ResizeAnimationEndsAtItsTargetHeight()
+        {
+            var device = Boot();
+            var view = new View(device.Activity) { LayoutParameters = new ViewGroup.LayoutParams(100, 50) };
+            view.StartAnimation(new ResizeAnimation(50, 200, view) { Duration = 10 });
+            Assert.True(device.WaitFor(() => view.LayoutParameters.Height != 50));
+            Assert.Equal(200, view.LayoutParameters.Height);
+        }
+
+        [Fact]
+        public void RadioGroupWithNoButtonCheckedHasNoCheckedText()
+        {
+            var device = Boot();
+            var group = new RadioGroup(device.Activity);
+            AndroidMethods.setRadioButtons(device.Activity, new[] { "Heat", "Cool" }, group);
+            Assert.Null(AndroidMethods.getRadioGroupCheckedText(group));
+            ((RadioButton)group.GetChildAt(1)).Checked = true;
+            Assert.Equal("Cool", AndroidMethods.getRadioGroupCheckedText(group));
         }
     }
 }

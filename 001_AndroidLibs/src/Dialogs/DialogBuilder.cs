@@ -199,9 +199,10 @@ namespace AndroidLibs
                 AlertDialog.Builder builder = new AlertDialog.Builder(activity);
                 AlertDialog alert = null;
                 builder.SetTitle (title)
+                    .SetMessage (message)
                     .SetNegativeButton (neutralButton, (sender, e) => {
                         alert.Dismiss ();
-                        negativeHandler (sender, e);
+                        neutralHandler (sender, e);
                     })
 
                     .SetPositiveButton (positiveButton, (sender,e) => {
@@ -210,7 +211,7 @@ namespace AndroidLibs
                     })
                     .SetNeutralButton (negativeButton, (sender, e) => {
                         alert.Dismiss ();
-                        neutralHandler (sender, e);
+                        negativeHandler (sender, e);
                     });
                 alert = builder.Create ();
                 alert.SetCancelable (cancealable);

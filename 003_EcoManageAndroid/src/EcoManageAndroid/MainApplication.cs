@@ -238,11 +238,11 @@ namespace EcoManageAndroid
             AndroidLibs.DialogBuilder.createConfirmDialog(currentActivity, title, message, button2, button1, (s, e) => onButton1Click(), (s, e) => onButton2Click?.Invoke(), cancelable);
         }
 
-        // DialogBuilder puts its neutralButton text on the negative button and the reverse, each with the handler of that button.
+        // DialogBuilder puts its neutralButton text on the negative button and the reverse, each with its own handler.
         public void createConfirmDialog(string title, string message, string button1, string button2, string button3, Action onButton1Click, Action onButton2Click, Action onButton3Click = null, bool cancelable = false)
         {
             currentActivity.RunOnUiThread(() => AndroidLibs.DialogBuilder.createConfirmDialog(currentActivity, title, message, button3, button1, button2,
-                (s, e) => onButton2Click(), (s, e) => onButton1Click(), (s, e) => onButton3Click?.Invoke(), cancelable));
+                (s, e) => onButton3Click?.Invoke(), (s, e) => onButton1Click(), (s, e) => onButton2Click(), cancelable));
         }
 
         public void createCheckboxDialog(string[] titles, string title, string button1, string button2, string button3, Action<int> onButton2Click = null, Action<int> onButton3Click = null)

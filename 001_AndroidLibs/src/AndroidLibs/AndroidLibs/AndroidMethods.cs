@@ -27,6 +27,7 @@ namespace AndroidLibs {
                     var messageDialog = alert.Create();
                     messageDialog.SetCancelable(cancelable);
                     messageDialog.SetCanceledOnTouchOutside(cancelable);
+                    messageDialog.CancelEvent += (e, o) => messages.Remove(message);
                     messageDialog.Show();
                 });
             }
@@ -47,6 +48,7 @@ namespace AndroidLibs {
                     var messageDialog = alert.Create();
                     messageDialog.SetCancelable(cancelable);
                     messageDialog.SetCanceledOnTouchOutside(cancelable);
+                    messageDialog.CancelEvent += (e, o) => messages.Remove(message);
                     messageDialog.Show();
                 });
             }
@@ -71,6 +73,7 @@ namespace AndroidLibs {
                     var messageDialog = alert.Create();
                     messageDialog.SetCancelable(cancelable);
                     messageDialog.SetCanceledOnTouchOutside(cancelable);
+                    messageDialog.CancelEvent += (e, o) => messages.Remove(message);
                     messageDialog.Show();
                 });
             }
@@ -110,7 +113,8 @@ namespace AndroidLibs {
         public static void checkRadioButton(RadioGroup group, string value) {
             group.SetOnCheckedChangeListener(null);
             //clear all radiobuttons in the group, set the current value
-            ((RadioButton)group.GetChildAt(0)).Checked = true;
+            if (group.ChildCount > 0)
+                ((RadioButton)group.GetChildAt(0)).Checked = true;
             int count = group.ChildCount;
             for (int i = 0; i < count; i++) {
                 var btn = (RadioButton)group.GetChildAt(i);
@@ -143,7 +147,7 @@ namespace AndroidLibs {
 
         public static string getRadioGroupCheckedText(RadioGroup group) {
             var radioButton = (RadioButton)group.FindViewById(group.CheckedRadioButtonId);
-            return radioButton.Text;
+            return radioButton?.Text;
         }
 
         public static string numberToAlpha(long number, bool isLower = false) {
@@ -179,7 +183,7 @@ namespace AndroidLibs {
                             InetAddress inetAddress
                                 = (InetAddress)addresses.NextElement();
 
-                            host += inetAddress.HostName + " " + inetAddress.HostAddress;
+                            host += (host == "" ? "" : "\n") + inetAddress.HostName + " " + inetAddress.HostAddress;
                         }
                     }
                 }

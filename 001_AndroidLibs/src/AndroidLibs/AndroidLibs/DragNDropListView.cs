@@ -153,6 +153,7 @@ namespace AndroidLibs
 
 			mWm = Context.GetSystemService("window").JavaCast<IWindowManager>();
 			ItemLongClick += (sender, e) =>  {
+				if (lastTouchEvent == null) return;
 				IsDraggingInitiated = true;
 				OnTouchEvent(lastTouchEvent);
 			};
@@ -170,7 +171,7 @@ namespace AndroidLibs
 			
 			DragNDropAdapter adapter;
 			
-			if(Adapter.GetType().IsAssignableFrom(typeof(IWrapperListAdapter))){
+			if(typeof(IWrapperListAdapter).IsAssignableFrom(Adapter.GetType())){
 				adapter = (DragNDropAdapter)((IWrapperListAdapter)Adapter).WrappedAdapter;
 			}else{
 				adapter = (DragNDropAdapter)Adapter;
@@ -218,7 +219,7 @@ namespace AndroidLibs
 				
 				DragNDropAdapter adapter;
 				
-				if(Adapter.GetType().IsAssignableFrom(typeof(IWrapperListAdapter))){
+				if(typeof(IWrapperListAdapter).IsAssignableFrom(Adapter.GetType())){
 					adapter = (DragNDropAdapter)(((IWrapperListAdapter)Adapter)).WrappedAdapter;
 				}else{
 					adapter = (DragNDropAdapter) Adapter;

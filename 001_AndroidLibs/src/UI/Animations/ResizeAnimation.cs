@@ -18,7 +18,7 @@ namespace AndroidLibs.Animations
         protected override void ApplyTransformation(float interpolatedTime,
             Transformation t)
         {
-            var newHeight = (int)(startHeight + targetHeight * interpolatedTime);
+            var newHeight = (int)(startHeight + (targetHeight - startHeight) * interpolatedTime);
             view.LayoutParameters.Height = newHeight;
             view.RequestLayout();
         }
