@@ -123,7 +123,7 @@ namespace ZalvaDor.InstallerViewModels
             return "";
         }
 
-        public object[] validateDevice(int deviceType, int serial, string address, string name)
+        public object[] validateDevice(int deviceType, int serial, ref string address, string name)
         {
             if (name.Length < 1)
             {
@@ -140,7 +140,7 @@ namespace ZalvaDor.InstallerViewModels
           
             if (rgxSinthMac.IsMatch(address)) // For SinthMac is in 6 digit format we need to pass proper prefix to the Service calls
             {
-                address.Insert(0, deviceTypeToPrefix(deviceType));
+                address = address.Insert(0, deviceTypeToPrefix(deviceType));
             }
 
             return new object[] { true, "" };

@@ -62,11 +62,12 @@ namespace ZalvaDor.MobileRoomViewModels
 
             LastEMSRequest request = new LastEMSRequest(keyHash, sesInfoID, roomID);
 
+            lock (lastEMSRequests)
             if (lastEMSRequests.Where(r => r.KeyHash == keyHash && r.SESInfoID == sesInfoID && r.RoomID == roomID).ToArray().Length < 1) {
                 lastEMSRequests.Add(request);
                 action.Invoke();
                 Timer timer = null; // referenced by its callback, so it is not collected before it fires
-                timer = new Timer((o) => { timer.Dispose(); lastEMSRequests.Remove(request); }, null, TimeSpan.FromMilliseconds(7000), TimeSpan.FromMilliseconds(-1));
+                timer = new Timer((o) => { timer.Dispose(); lock (lastEMSRequests) lastEMSRequests.Remove(request); }, null, TimeSpan.FromMilliseconds(7000), TimeSpan.FromMilliseconds(-1));
             }
         }
 

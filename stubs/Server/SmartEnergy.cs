@@ -295,7 +295,8 @@ namespace Server
             string since = DateTime.Now.AddMinutes(-10).ToString("yyyy-MM-dd HH:mm:ss");
             return Ok(new JsonArray(DevicesOf(ApiProperty(p), DeviceTables).Where(d => string.CompareOrdinal((string)d["DateTime"] ?? "", since) < 0).Select(d => (JsonNode)new JsonObject
             {
-                ["DeviceID"] = d["DeviceID"].DeepClone(), ["DeviceName"] = d["Room"]?.DeepClone(), ["DeviceType"] = d["DeviceType"]?.DeepClone(), ["Room"] = d["RoomID"].DeepClone(), ["Online"] = 0
+                ["DeviceID"] = d["DeviceID"].DeepClone(), ["DeviceName"] = d["Room"]?.DeepClone(), ["DeviceType"] = d["DeviceType"]?.DeepClone(), ["Online"] = 0,
+                ["Room"] = Rows("Rooms").FirstOrDefault(r => (int)r["PropertyID"] == (int)d["PropertyID"] && (int)r["RoomID"] == (int)d["RoomID"])?["RoomName"]?.DeepClone() // its room's name (null if none)
             }).ToArray()));
         }
     }

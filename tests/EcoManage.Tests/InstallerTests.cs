@@ -89,6 +89,9 @@ namespace EcoManage.Tests
         public void RoomsDevicesAndAttachedDevicesAreCreatedUpdatedAndDeleted()
         {
             int property = Session.propertyID;
+            string address = "027997"; // a six-hex short address gets its device type's prefix
+            Assert.True((bool)new DevicesViewModel().validateDevice(0, 0, ref address, "Kitchen")[0]);
+            Assert.Equal("FE027997", address);
             Call(() => RoomSelectionViewModel.createRoom(property, "Kitchen", handler));
             int room = Session.jsonRoomInserts.data[0].RoomID;
             Call(() => SyncViewModel.updateRoom(0, room, property, "Kitchen & Dining", true, 1, 2, handler));
@@ -133,6 +136,10 @@ namespace EcoManage.Tests
             Call(() => DeviceSelectionViewModel.selectDevice(3101, "Living Room EcoSwitch", "0x00078137E3001001", handler));
             EcoDeviceViewModel.EcoSwitchValues values = EcoDeviceViewModel.getEcoSwitchValues(Session.jsonEcoDevices.data[0]);
             Assert.Equal((2, 250f), (values.relayStatus, values.switchCurrent)); // on: its load
+            server.State(s => s["EcoDevices"][0]["DateTime"] = "2025-03-05 08:00:00"); // its last report is older than the live data
+            Call(() => EcoDeviceViewModel.refreshDataStream(Session.propertyID, Session.macAddress, handler));
+            Call(() => EcoDeviceViewModel.refresh(Session.propertyID, 3101, handler));
+            Assert.Equal(250f, EcoDeviceViewModel.getEcoSwitchValues(Session.jsonEcoDevices.data[0]).switchCurrent); // the live reading
             Command(() => ZalvaDor.ViewModels.EcoDevice.switchLCMState(handler, true, false), "Success");
             Call(() => EcoDeviceViewModel.refresh(Session.propertyID, 3101, handler)); // the instant readings (no stream since)
             values = EcoDeviceViewModel.getEcoSwitchValues(Session.jsonEcoDevices.data[0]);
@@ -148,12 +155,14 @@ namespace EcoManage.Tests
             Performance performance = Session.jsonGetPerformance.data;
             Assert.Equal((792.5f, 23, 0.2f), (performance.TotalSavings, performance.Retries, (float)Math.Round(performance.TotalSavingsPercent, 3)));
             Assert.Equal(659, Assert.Single(Session.jsonGetPerformance.ModeConsumption).DrivingHeatLow_W);
+            Assert.Equal("December, " + DateTime.Now.Year, Methods.getMonthYearString(12));
             Call(() => WeatherViewModel.refresh(property, handler));
             Assert.Equal("Clear", Assert.Single(Session.jsonGetWeatherData.data).Weather);
             Call(() => IPDevicesViewModel.refresh(property, handler));
             Assert.Equal("192.0.2.10", Assert.Single(Session.jsonGetCoordinator.data).IPAddress);
             Call(() => DevicesOfflineViewModel.refresh(property, handler));
-            Assert.Equal(3201, Assert.Single(Session.jsonGetDevicesOffline.data).DeviceID);
+            DeviceOffline offline = Assert.Single(Session.jsonGetDevicesOffline.data);
+            Assert.Equal((3201, "Bedroom"), (offline.DeviceID, offline.Room));
             Call(() => CommanderInfoViewModel.refresh(property, handler));
             Assert.Equal(new[] { "Status: Online", "Uptime: 17 days, 20:44" }, CommanderInfoViewModel.getRowNames(Session.jsonTSEGS.data).Take(2));
 

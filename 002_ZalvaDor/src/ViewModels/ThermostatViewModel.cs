@@ -639,7 +639,7 @@ namespace ZalvaDor.ViewModels
         private static void restartUSPTimer()
         {
             if (mTimer != null)
-                mTimer.Change(-1, -1);
+                mTimer.Dispose();
             mTimer = new Timer(finalizeSp, null, TimeSpan.FromMilliseconds(3500), TimeSpan.FromMilliseconds(-1));
         }
 
@@ -647,7 +647,7 @@ namespace ZalvaDor.ViewModels
             int deviceID, string macAddress, string keyHash, int sesInfoID, int roomID)
         {
             if (mTimer != null)
-                mTimer.Change(-1, -1);
+                mTimer.Dispose();
             mTimer = new Timer(
                 o => finalizeSetPoint(handler, setPoint, propertyID, deviceID, macAddress, keyHash, sesInfoID, roomID),
                 null, TimeSpan.FromMilliseconds(3500), TimeSpan.FromMilliseconds(-1));

@@ -100,7 +100,7 @@ namespace ZalvaDor
                     ResponseString = Session.jsonUnserialized = await response.Content.ReadAsStringAsync();
                     if (response.IsSuccessStatusCode)
                     {
-                        JSON = JsonConvert.DeserializeObject(ResponseString, json.GetType());
+                        JSON = JsonConvert.DeserializeObject(ResponseString, json.GetType()) ?? json; // an empty reply: the empty object asked for
                         foreach (FieldInfo field in typeof(Session).GetFields(BindingFlags.Public | BindingFlags.Static))
                         {
                             if (field.FieldType == JSON.GetType())

@@ -26,7 +26,7 @@ namespace ZalvaDor
 
         public static int toCelsius(int temp)
         {
-            return ((int)(((0.5555556f) * (temp - 32)) + 0.5f));
+            return ((int)Math.Floor(((0.5555556f) * (temp - 32)) + 0.5f));
         }
 
         public static int toFahrenheit(int temp)
@@ -54,9 +54,9 @@ namespace ZalvaDor
         
         public static string getMonthYearString(int month)
         {
-            month = month % 12;
             int year = DateTime.Now.Year;
             if (month < 1) year--;
+            month = month % 12;
             switch (month)
             {
                 case -11:

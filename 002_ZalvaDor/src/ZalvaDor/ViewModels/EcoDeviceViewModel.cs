@@ -71,7 +71,7 @@ namespace ZalvaDor.ViewModels
                 {
                     values.relayStatus = data.LCMLiveData.RelayStateOutlet1;
                     values.volts = data.LCMLiveData.Voltage / 100f;
-                    values.switchCurrent = data.LCMLiveData.CurrentOutlet1;
+                    values.switchCurrent = data.LCMLiveData.CurrentOutlet1 * 10;
                 }
             }
             if (values.volts == -1)

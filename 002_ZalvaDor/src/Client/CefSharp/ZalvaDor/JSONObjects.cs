@@ -692,13 +692,14 @@ namespace ZalvaDor.JSONObjects
         {
             private string deviceName;
             private string deviceType;
+            private string room;
 
             public int DeviceID;
-            public int Room;
             public int Online;
 
             public string DeviceName { get { return deviceName ?? ""; } set { deviceName = value; } }
             public string DeviceType { get { return deviceType ?? ""; } set { deviceType = value; } }
+            public string Room { get { return room ?? ""; } set { room = value; } }
         }
 
         /*
