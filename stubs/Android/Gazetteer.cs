@@ -1,4 +1,5 @@
-// Stand-in for Mono.Android's Android.Locations (Geocoder answering from the stand-in's gazetteer.txt;
+// Stand-in for Mono.Android's Android.Locations (Geocoder answering from the stand-in's gazetteer.txt while the
+// phone's network is on, else throwing an IOException as Android's does;
 // LocationManager reporting the phone's GPS switch), Android.Net (the phone's network), Android.Text
 // and Android.Animation.
 using System;
@@ -40,12 +41,14 @@ namespace Android.Locations
 
 		public IList<Address> GetFromLocationName(string locationName, int maxResults)
 		{
+			if (!Device.Current.Network) throw new Java.IO.IOException("Service not Available");
 			var words = locationName.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 			return gazetteer.Value.Where(a => words.All(w => a.Line.Contains(w, StringComparison.OrdinalIgnoreCase))).Take(maxResults).ToList();
 		}
 
 		public IList<Address> GetFromLocation(double latitude, double longitude, int maxResults) =>
-			gazetteer.Value.OrderBy(a => Math.Pow(a.Latitude - latitude, 2) + Math.Pow((a.Longitude - longitude) * Math.Cos(latitude * Math.PI / 180), 2))
+			!Device.Current.Network ? throw new Java.IO.IOException("Service not Available")
+			: gazetteer.Value.OrderBy(a => Math.Pow(a.Latitude - latitude, 2) + Math.Pow((a.Longitude - longitude) * Math.Cos(latitude * Math.PI / 180), 2))
 				.Take(maxResults).ToList();
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Java.* namespaces: Java.Lang.Object/Class, Java.Util.Locale/IEnumeration,
-// Java.Net.NetworkInterface/InetAddress (over System.Net.NetworkInformation).
+// Java.IO.IOException, Java.Net.NetworkInterface/InetAddress (over System.Net.NetworkInformation).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +49,14 @@ namespace Java.Util
 		internal Enumeration(IEnumerable<Java.Lang.Object> items) { this.items = new Queue<Java.Lang.Object>(items); }
 		public bool HasMoreElements => items.Count > 0;
 		public Java.Lang.Object NextElement() => items.Dequeue();
+	}
+}
+
+namespace Java.IO
+{
+	public class IOException : Exception
+	{
+		public IOException(string message) : base(message) { }
 	}
 }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using CrossSQL;
 using CrossSQL.SQLTables;
 using EcoManageLibs;
@@ -104,9 +105,26 @@ namespace EcoManage.Tests
             Assert.Contains("\"85°F\"", harness.Do("dialog OK"));
             Assert.Equal(85, Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new List<int> { 1 })[0].UserSetPoint);
             Assert.True(ServerHolds(harness, 1, "UserSetPoint", 85));
+            Assert.Single(Regex.Matches(harness.Do("tap scrollViewScenes 2"), "Desired Temp")); // opening Away closes Home
 
             Assert.StartsWith("activity: MainActivity (LocationFragment)", harness.Do("tap automateButton"));
             Assert.StartsWith("activity: MainActivity (ScenesFragment)", harness.Do("back"));
+        }
+
+        [Fact]
+        public void ScenesListsTheProfilesAfterOneTheRoomHasNoShadowProfileFor()
+        {
+            using var harness = new PhoneHarness();
+            harness.Server.Device(2525, d => d["Flags2"] = 0x40); // someone is in the Bedroom: no eSense screen there
+            // the Bedroom's profiles are read from its first thermostat, whose Away slot is not in use; Bedroom Window names all four
+            harness.Server.Device(2525, d => d["Profile2"]["ProfileID"] = 0);
+            harness.PairByCode("b7e20d94c13f5a08");
+            harness.OpenVerificationLink();
+            Assert.True(harness.WaitForScreen("select_thermostat TextView \"Bedroom ▼\""), harness.Phone.Screen());
+            harness.Do("tap select_thermostat", "dialog 1");
+            Assert.True(harness.Phone.WaitFor(() => Initializer.deviceHandler.ProfileNames?.Length == 4
+                && Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom()?.Length == 3), harness.Phone.Screen());
+            Assert.Contains("[0] \"Home\"\n          [1] \"Sleep\"\n          [2] \"Vacation\"", Open(harness, 1));
         }
 
         [Fact]

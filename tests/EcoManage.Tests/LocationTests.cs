@@ -74,13 +74,25 @@ namespace EcoManage.Tests
             Assert.Contains("radius_label TextView \"3000 foot radius\"", screen);
             Assert.Contains("circle 37.7189,-97.2934 r=914", screen);
             Assert.Equal(new[] { "Geolocation Event: Arriving home.", "Geolocation Event: Left home." }, Notifications(harness));
-            // the Bedroom's home, first set by a long-press, gets the radius bar's value too
+            // the Bedroom, with no home yet, takes a radius; its home, then set by a long-press, gets that radius
             harness.Do("tap navigationButton", "dialog 3", "tap topButton", "dialog 4-Digit Code");
             Assert.True(harness.WaitForScreen("EditTextKey EditText"), harness.Phone.Screen());
             harness.Do("dialogtype EditTextKey b7e20d94c13f5a08", "dialog OK");
             Assert.True(harness.Phone.WaitFor(() => Initializer.roomHandler.AllRooms.Length == 2), harness.Phone.Screen());
-            screen = harness.Do("tap navigationButton", "dialog 6", "tap propTitle", "dialog 1", "maplongclick 37.6875 -97.3305", "tap search_save_address", "tap search_address_save");
-            Assert.Contains("marker \"Maple Court/Bedroom\"@37.6872,-97.3301 circle 37.7189,-97.2934 r=914 circle 37.6872,-97.3301 r=914", screen);
+            screen = harness.Do("tap navigationButton", "dialog 6", "tap propTitle", "dialog 1", "tap radius_label", "slide radius_bar 1000", "tap update_radius_save");
+            Assert.Contains("radius_label TextView \"2000 foot radius\"", screen);
+            screen = harness.Do("maplongclick 37.6875 -97.3305", "tap search_save_address", "tap search_address_save");
+            Assert.Contains("marker \"Maple Court/Bedroom\"@37.6872,-97.3301 circle 37.7189,-97.2934 r=914 circle 37.6872,-97.3301 r=610", screen);
+        }
+
+        [Fact]
+        public void OfflineTheLocationScreenOpensWithoutAddressesAndASearchCannotFindTheAddress()
+        {
+            using var harness = SetHome();
+            harness.Do("network off", "tap navigationButton", "dialog 6");
+            Assert.True(harness.WaitForScreen("address_label TextView \"\""), harness.Phone.Screen());
+            Assert.Contains("search_address EditText \"\"", harness.Do("maplongclick 37.7190 -97.2930"));
+            Assert.Contains("dialog \"Cannot find that address\"", harness.Do("type search_address 1845 North Fairmount", "tap search_save_address"));
         }
 
         [Fact]

@@ -44,6 +44,8 @@ namespace EcoManageAndroid.Activities
 		{
 			base.OnDestroy();
 			isActive = false;
+			verificationTimer.Dispose();
+			verificationTimer = null;
 			Initializer.uipreferenceHandler.setBool("is_awaiting_email_verification", false);
 			Initializer.uipreferenceHandler.setBool("is_updating_email", false);
 		}
@@ -96,7 +98,10 @@ namespace EcoManageAndroid.Activities
 		{
 			if (connection.DidFail || !((ZalvaDor.JSONObjects.CheckVerification)connection.JSON).success)
 			{
-				beginVerificationLoop();
+				if (verificationTimer != null)
+				{
+					beginVerificationLoop();
+				}
 				return;
 			}
 			Initializer.uipreferenceHandler.setBool("email_verified", true);

@@ -30,6 +30,7 @@ namespace EcoManageAndroid.Activities
     {
         public static ThermostatBindActivity self;
         TextView errorText;
+        Timer blink; // the next step of the error's blink, held so that it is not collected before it fires
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -74,26 +75,26 @@ namespace EcoManageAndroid.Activities
 
                 errorText.StartAnimation(fadeInAnimation);
 
-                Timer one = new Timer(o =>
+                blink = new Timer(o =>
                 {
 
                     this.RunOnUiThread(() => {
                         errorText.StartAnimation(fadeOutAnimation);
                     });
 
-                    Timer two = new Timer(oo =>
+                    blink = new Timer(oo =>
                     {
                         this.RunOnUiThread(() => {
                             errorText.StartAnimation(fadeInAnimation);
                         });
 
-                        Timer three = new Timer(ooo =>
+                        blink = new Timer(ooo =>
                         {
                             this.RunOnUiThread(() => {
                                 errorText.StartAnimation(fadeOutAnimation);
                             });
 
-                            Timer four = new Timer(oooo =>
+                            blink = new Timer(oooo =>
                             {
                                 this.RunOnUiThread(() => {
                                     errorText.StartAnimation(fadeInAnimation);

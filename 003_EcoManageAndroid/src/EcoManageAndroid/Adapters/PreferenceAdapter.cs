@@ -173,7 +173,11 @@ namespace EcoManageAndroid.Adapters
                     description.Text = ((SwitchPreferenceObject)pref).Value ? ((SwitchPreferenceObject)pref).TextOn : ((SwitchPreferenceObject)pref).TextOff;
                 };
             else if (isString)
-                view.FindViewById<EditText>(Resource.Id.stringPref).Text = ((StringPreferenceObject)pref).Value;
+            {
+                var editText = view.FindViewById<EditText>(Resource.Id.stringPref);
+                editText.Text = ((StringPreferenceObject)pref).Value;
+                editText.TextChanged += (b, d) => ((StringPreferenceObject)pref).Value = editText.Text;
+            }
             else if (isAction)
                 view.FindViewById<LinearLayout>(Resource.Id.actionLayout).Click += (b, d) => ((ActionPreferenceObject)pref).Action();
 

@@ -18,7 +18,7 @@ namespace EcoManageAndroid.Adapters
 			this.data = data;
 			this.table = table;
 		}
-		public override string this[int position] { get { return data == null ? "" : data[position].Name; } }
+		public override string this[int position] { get { return data == null || position == 0 ? "" : data[position - 1].Name; } }
 		public override int Count { get { return data == null ? 1 : data.Length + 1; } }
 		public override long GetItemId(int position)
 		{

@@ -112,7 +112,7 @@ namespace EcoManageAndroid.Fragments
                     linearLayoutScenes.Invalidate();
                 }
 
-                var isFirstRun = isDifferent || layoutViewStates.Count < 1;
+                expandableLayouts.Clear();
 
                 if (Initializer.deviceHandler.ProfileNames == null ||
                     Initializer.deviceHandler.ProfileNames.Length < 1)
@@ -141,7 +141,7 @@ namespace EcoManageAndroid.Fragments
                     var profiles = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new List<int> { index + 1 });
                     if (profiles == null ||
                         profiles.Length < 1)
-                        return;
+                        continue;
 
                     var profile = profiles[0];
 
@@ -177,11 +177,11 @@ namespace EcoManageAndroid.Fragments
                     profileContainer.AddView(layout);
                     profileContainer.AddView(seperator);
 
-                    if (isFirstRun)
+                    while (layoutViewStates.Count <= index)
                     {
                         layoutViewStates.Add(ViewStates.Gone);
-                        expandableLayouts.Add(layout);
                     }
+                    expandableLayouts.Add(layout);
 
                     layout.Visibility = layoutViewStates[index];
 
@@ -196,11 +196,14 @@ namespace EcoManageAndroid.Fragments
                     profileNameText.Click += (b, d) =>
                     {
                         layout.Visibility = layout.Visibility == ViewStates.Visible ? ViewStates.Gone : ViewStates.Visible;
-                        layoutViewStates[index] = layout.Visibility;
+                        for (int i = 0; i < layoutViewStates.Count; i++)
+                        {
+                            layoutViewStates[i] = i == index ? layout.Visibility : ViewStates.Gone;
+                        }
 
                         for (int i = 0; i < expandableLayouts.Count; i++)
                         {
-                            if (i != index)
+                            if (expandableLayouts[i] != layout)
                             {
                                 expandableLayouts[i].Visibility = ViewStates.Gone;
                             }

@@ -245,7 +245,7 @@ namespace EcoManageAndroid.Geo
                 {
                     for (int i = geofenceConnections.Count - 1; i >= 0; i--)
                     {
-                        if (geofenceConnections[i].Identifier == (ulong)connection.UpdateRow)
+                        if (connection != null && geofenceConnections[i].Identifier == (ulong)connection.UpdateRow)
                         {
                             if (connection != null && connection.ErrorMsg != null && connection.ErrorMsg.ToLower().Contains("unauthorized"))
                             {

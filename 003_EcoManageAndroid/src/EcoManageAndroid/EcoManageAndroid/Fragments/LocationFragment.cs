@@ -234,9 +234,12 @@ namespace EcoManageAndroid.Fragments
 				var room = RoomHandler.CurrentRoom;
 
 				var homeLocations = SQLActions2.query<RoomLocationData>("SELECT * FROM RoomLocationData WHERE SESInfoID = ? AND RoomID = ?", room.SESInfoID, room.RoomID).ToArray();
-				var homeLocation = homeLocations[0];
-				homeLocation.Radius = ZalvaDor.Methods.feetToMeters(radiusBar.Progress + 1000);
-				SQLActions2.update(homeLocation);
+				if (homeLocations.Length != 0)
+				{
+					var homeLocation = homeLocations[0];
+					homeLocation.Radius = ZalvaDor.Methods.feetToMeters(radiusBar.Progress + 1000);
+					SQLActions2.update(homeLocation);
+				}
 				var locationAddresses = SQLActions2.query<RoomLocationAddress>("SELECT * FROM `RoomLocationAddress` WHERE `SESInfoID` = ? AND `RoomID` = ?", room.SESInfoID, room.RoomID).ToArray();
 				setProfilesToForced();
 				if (Initializer.uipreferenceHandler.getBool("geolocation_checkbox"))
@@ -407,7 +410,14 @@ namespace EcoManageAndroid.Fragments
 			if (map != null && text != null && text != "")
 			{
 				var geocoder = new Geocoder(Activity, Locale.Default);
-				var addresses = geocoder.GetFromLocationName(text, 5).ToList();
+				var addresses = new List<Address>();
+				try
+				{
+					addresses = geocoder.GetFromLocationName(text, 5).ToList();
+				}
+				catch (Java.IO.IOException)
+				{
+				}
 				if (addresses.Count > 0)
 				{
 					var address = addresses[0];
@@ -739,7 +749,18 @@ namespace EcoManageAndroid.Fragments
 		public string reverseGeoCode(LatLng point)
 		{
 			var geocoder = new Geocoder(Activity, Locale.Default);
-			var addresses = geocoder.GetFromLocation(point.Latitude, point.Longitude, 1).ToList();
+			var addresses = new List<Address>();
+			try
+			{
+				addresses = geocoder.GetFromLocation(point.Latitude, point.Longitude, 1).ToList();
+			}
+			catch (Java.IO.IOException)
+			{
+			}
+			if (addresses.Count == 0)
+			{
+				return "";
+			}
 			var address = addresses.ElementAt(0);
 
 			return address.FeatureName + " " + address.Thoroughfare + ", " + address.Locality + ", " + address.AdminArea + ", " + address.PostalCode;

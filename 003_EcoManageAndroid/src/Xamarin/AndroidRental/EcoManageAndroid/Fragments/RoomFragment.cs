@@ -773,7 +773,7 @@ namespace EcoManageAndroid.Fragments
                                 v.SetImageDrawable(AndroidMethods.getDrawable(Activity, isAllOn ? Resource.Drawable.outletOn : Resource.Drawable.outletOff));
                                 v.Click += (b, d) =>
                                 {
-                            Initializer.deviceHandler.setAllDevices((from o in outlets where o.topOn && o.bottomOn select o).ToArray().Length < 1, false);
+                            Initializer.deviceHandler.setAllDevices((from o in outlets where o.topOn || o.bottomOn select o).ToArray().Length < 1, false);
                                 };
 
                                 verticalLayout.AddView(t);
@@ -1036,7 +1036,7 @@ namespace EcoManageAndroid.Fragments
             {
                 isTitleControls = false;
             }
-            if ((hasLights && hasStats) || (hasLights && hasOulets))
+            if (isTitleControls || (hasLights && hasStats) || (hasLights && hasOulets))
             {
                 isTitleControls = true;
             }
@@ -1044,7 +1044,7 @@ namespace EcoManageAndroid.Fragments
             {
                 isTitleControls = false;
             }
-            if ((hasOulets && hasStats) || (hasOulets && hasLights))
+            if (isTitleControls || (hasOulets && hasStats) || (hasOulets && hasLights))
             {
                 isTitleControls = true;
             }
