@@ -171,9 +171,11 @@ namespace EcoManage.Tests
             Assert.True(harness.WaitForScreen("temp_type TextView \"°C\""), harness.Phone.Screen());
 
             Open(harness, 4);
+            SQLActions2.insert(new WifiLocationData());
             Assert.Contains("buttons \"No\" \"Yes\"", harness.Do("tap settings_delete_button"));
             harness.Do("dialog Yes");
             Assert.Empty(Initializer.roomHandler.AllRooms);
+            Assert.Empty(SQLActions2.query<WifiLocationData>("SELECT * FROM WifiLocationData"));
             Assert.Contains("It appears you are not authenticated to any homes.", Open(harness, 3));
         }
     }

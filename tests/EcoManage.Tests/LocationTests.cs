@@ -9,6 +9,8 @@ using EcoManageAndroid;
 using EcoManageAndroid.Geo;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
+using ZalvaDor;
+using ZalvaDor.MobileRoomViewModels;
 using Xunit;
 
 namespace EcoManage.Tests
@@ -112,6 +114,18 @@ namespace EcoManage.Tests
             harness.Do(Home);
             Assert.True(harness.Phone.WaitFor(() => Notifications(harness).Last()
                 == "Geolocation Failure: Failed to notify the thermostat of your arrival. You may want to check your status."), string.Join("\n", Notifications(harness)));
+        }
+
+        [Fact]
+        public void APropertyAddressWithoutCoordinatesIsGeocodedIntoTheRoomsDefaultHome()
+        {
+            using var harness = new PhoneHarness();
+            harness.Pair();
+            harness.Server.State(state => (state["Properties"][0]["Lat"], state["Properties"][0]["Lon"], state["Properties"][0]["State"], state["Properties"][0]["Country"]) = (0, 0, "KS", "")); // an address the geocoder finds
+            MobileRoomViewModel.getAddressForProperty(RoomHandler.keyHash, SesInfoID, RoomID, Initializer.deviceHandler);
+            Assert.True(harness.Phone.WaitFor(() => SQLActions2.query<RoomLocationData>("SELECT * FROM RoomLocationData WHERE SESInfoID = ? AND RoomID = ?", SesInfoID, RoomID).Count == 1));
+            RoomLocationData home = SQLActions2.query<RoomLocationData>("SELECT * FROM RoomLocationData").Single();
+            Assert.Equal((37.6872, -97.3301, Methods.feetToMeters(1000)), (home.Latitude, home.Longitude, home.Radius));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using EcoManageAndroid.Activities;
 using EcoManageLibs;
+using EcoManageLibs.Backend;
 using Xunit;
 
 namespace EcoManage.Tests
@@ -34,6 +35,7 @@ namespace EcoManage.Tests
         public void TheWholeWizardEndsOnTheThermostatViewWithTheServerHoldingTheChosenSetpoints()
         {
             using var harness = StartWizard();
+            Assert.Equal("", MobilePropertyDataHandler.getCurrentPropertyTypeString()); // not fetched yet
             Go(harness, "back", "(ConnectedFragment)");
             Go(harness, "tap nextButton", "(DesiredTempHomeFragment)");
             for (int i = 0; i < 13; i++)
@@ -78,6 +80,8 @@ namespace EcoManage.Tests
                     state["Thermostats"][0]["Profile" + slot]["ProfileID"] = 0; // no profile in that slot
                 return null;
             });
+            Initializer.shadowProfileHandler.writeSetupTemp(profiles + 1, 70); // no profile in that slot: nothing to write or show
+            Initializer.shadowProfileHandler.displayShadowTemp(profiles + 1);
             Go(harness, "tap nextButton", "(DesiredTempHomeFragment)");
             if (profiles == 2)
                 Go(harness, "tap ButtonNext", "(DesiredTempAwayFragment)");

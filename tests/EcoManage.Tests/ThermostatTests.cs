@@ -59,6 +59,7 @@ namespace EcoManage.Tests
             harness.Do("tap button_set_heat");
             Holds(harness, LivingRoomStat, d => ((int)d["ThermostatMode"] & 0x30) == 0x10);
             Sees(harness, "linear_layout_heat LinearLayout bg=backgroundRoomTabActive");
+            Assert.Contains("linear_layout_cool LinearLayout bg=backgroundRoomTab\n", harness.Do("tap button_set_heat")); // heating already: not auto
 
             harness.Do("tap button_set_off");
             Holds(harness, LivingRoomStat, d => ((int)d["ThermostatMode"] & 0x30) == 0);

@@ -451,12 +451,12 @@ namespace EcoManageLibs.Backend
                     this.mode = "off";
                     didChangeMode = true;
                 }
-                else if (mode == Mode.Heat && modes.Any("Auto".Contains) && this.mode != "auto")
+                else if (mode == Mode.Heat && !modes.Any("Heat".Contains) && modes.Any("Auto".Contains) && this.mode != "auto")
                 {
                     this.mode = "auto";
                     didChangeMode = true;
                 }
-                else if (mode == Mode.Cool && modes.Any("Auto".Contains) && this.mode != "auto")
+                else if (mode == Mode.Cool && !modes.Any("Cool".Contains) && modes.Any("Auto".Contains) && this.mode != "auto")
                 {
                     this.mode = "auto";
                     didChangeMode = true;
@@ -491,7 +491,7 @@ namespace EcoManageLibs.Backend
                             ThermostatViewModel.switchProfile(this, currentlyActiveProfileType, room.PropertyID, stat.DeviceID, stat.MacAddress, RoomHandler.keyHash, stat.SESInfoID, stat.RoomID);
                             stat.CurrentlyActiveProfileType = currentlyActiveProfileType;
                             ShadowProfiles[] data = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new List<int>() { stat.CurrentlyActiveProfileType });
-                            if (data.Length > 0)
+                            if (data != null && data.Length > 0)
                             {
                                 ShadowProfiles sp = data[0];
                                 stat.UserSetPoint = sp.UserSetPoint;
@@ -523,7 +523,7 @@ namespace EcoManageLibs.Backend
                     ThermostatViewModel.switchProfile(this, currentlyActiveProfileType, room.PropertyID, stat.DeviceID, stat.MacAddress, RoomHandler.keyHash, stat.SESInfoID, stat.RoomID);
                     stat.CurrentlyActiveProfileType = currentlyActiveProfileType;
                     ShadowProfiles[] data = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new List<int>() { stat.CurrentlyActiveProfileType });
-                    if (data.Length > 0)
+                    if (data != null && data.Length > 0)
                     {
                         ShadowProfiles sp = data[0];
                         stat.UserSetPoint = sp.UserSetPoint;
@@ -1172,7 +1172,7 @@ namespace EcoManageLibs.Backend
                             connection.RoomID).ToArray())
                     {
                         bool deviceNotFound = true;
-                        foreach (EcoDevice cloudEco in ecos)
+                        foreach (EcoDevice cloudEco in ecos ?? new EcoDevice[0])
                         {
                             if (cloudEco.DeviceID == dbEcoDevice.DeviceID && connection.SESInfoID == dbEcoDevice.SESInfoID)
                             {
@@ -1454,9 +1454,13 @@ namespace EcoManageLibs.Backend
             }
 
             string address = addressData.Address + ", " + addressData.City + ", " + addressData.State + ", " + addressData.Country;
-            roomLocation = Initializer.igeolocationHandler.getLatLonFromAddress(address);
-            if(roomLocation != null)
+            RoomLocationData latLon = Initializer.igeolocationHandler.getLatLonFromAddress(address);
+            if(latLon != null)
+            {
+                roomLocation.Latitude = latLon.Latitude;
+                roomLocation.Longitude = latLon.Longitude;
                 SQLActions2.insert(roomLocation);
+            }
         }
     }
 }

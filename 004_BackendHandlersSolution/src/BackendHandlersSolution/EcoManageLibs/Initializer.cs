@@ -81,6 +81,7 @@ namespace EcoManageLibs
             SQLActions.deleteTable<CrossSQL.SQLTables.MobilePropertyData>();
             SQLActions2.deleteTable<CrossSQL.SQLTables.RoomLocationData>();
             SQLActions2.deleteTable<CrossSQL.SQLTables.RoomLocationAddress>();
+            SQLActions2.deleteTable<CrossSQL.SQLTables.WifiLocationData>();
             SQLActions2.deleteTable<CrossSQL.SQLTables.KeyHashStore>();
             SQLActions2.deleteTable<CrossSQL.SQLTables.KeyChainBackup>();
             SQLActions2.deleteTable<CrossSQL.SQLTables.LastGeoStatus>();

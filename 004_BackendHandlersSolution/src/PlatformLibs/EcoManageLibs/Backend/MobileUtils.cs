@@ -79,7 +79,7 @@ namespace EcoManageLibs.Backend
 			SQLTables.MobilePropertyData[] mobilePropertyData = CrossSQL.SQLActions.query<SQLTables.MobilePropertyData>(
 				"SELECT * FROM `" + nameof(SQLTables.MobilePropertyData) + "` WHERE `" + nameof(SQLTables.MobilePropertyData.PropertyID) + "` = ?", currentPropertyID).
 				ToArray();
-			return mobilePropertyData[0].MobileAppType;
+			return mobilePropertyData.Length > 0 ? mobilePropertyData[0].MobileAppType : "";
 		}
 	}
 
@@ -94,16 +94,17 @@ namespace EcoManageLibs.Backend
 				refreshTimer = new System.Threading.Timer(o => {
 					MobileRoomViewModel.getSingleDeviceAndEMS(RoomHandler.keyHash, ((SQLTables.KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).SESInfoID,
 						((SQLTables.KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).RoomID, ((SQLTables.KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).DeviceID, onConnectionFinished, true);
-					startRefreshTimerAction();
+					if (refreshTimer != null) {
+						startRefreshTimerAction();
+					}
 				}, null, TimeSpan.FromMilliseconds(10000), TimeSpan.FromMilliseconds(-1));
 			};
 			startRefreshTimerAction();
 		}
 
 		public void stopRefreshTimer() {
-			if (refreshTimer != null) {
-				refreshTimer.Change (-1, -1);
-			}
+			refreshTimer?.Dispose ();
+			refreshTimer = null;
 		}
 
 		void onConnectionFinished(Connection connection) {

@@ -120,7 +120,7 @@ namespace EcoManageLibs.Backend
             }
             else if (setbackValue == SetbackValue.HighestAllowedTemperature)
             {
-                min = smax;
+                min = uspMax;
                 max = shadowProfile.FSBVacationTempMax;
             }
             else if (setbackValue == SetbackValue.VacationHighestAllowedTemperature)
@@ -499,7 +499,11 @@ namespace EcoManageLibs.Backend
         //this function sets mode and re-displays temp
         public void displayShadowTemp(int profileNumber)
         {
-            var profile = getShadowProfilesForSelectedRoom(new List<int>() { profileNumber })[0];
+            var profile = getShadowProfilesForSelectedRoom(new List<int>() { profileNumber })?[0];
+            if (profile == null)
+            {
+                return;
+            }
 
             // display the Set temp here
             int setTemp = getValueFromSetbackValue(SetbackValue.SetPoint, profile);
@@ -531,7 +535,11 @@ namespace EcoManageLibs.Backend
         }
         public void writeSetupTemp(int profileNumber, int value)
         {
-            var profile = getShadowProfilesForSelectedRoom(new List<int>() { profileNumber })[0];
+            var profile = getShadowProfilesForSelectedRoom(new List<int>() { profileNumber })?[0];
+            if (profile == null)
+            {
+                return;
+            }
             int returnValue = Initializer.uipreferenceHandler.getBool("temp_units") ? Methods.toFahrenheit(value) : value;
             setProfileFromSetbackValue(SetbackValue.SetPoint, profile, returnValue);
             CrossSQL.SQLActions.update(profile);
