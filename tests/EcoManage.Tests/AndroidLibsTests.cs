@@ -107,6 +107,15 @@ namespace EcoManage.Tests
             device.Idle();
             Assert.Contains("message \"" + text + "\"", device.Screen());
             device.Command("dialog OK");
+
+            // a cancelable message cancelled by back can be shown again too
+            AndroidMethods.message("Error", text, "OK", device.Activity, true);
+            device.Idle();
+            Assert.DoesNotContain("dialog", device.Command("back"));
+            AndroidMethods.message("Error", text, "OK", device.Activity, true);
+            device.Idle();
+            Assert.Contains("message \"" + text + "\"", device.Screen());
+            device.Command("dialog OK");
         }
 
         [Fact]
@@ -133,21 +142,6 @@ namespace EcoManage.Tests
             device.Command("start WrappedDragActivity");
             Assert.Equal("ok", device.Command("drag screen 0 2"));
             Assert.Equal(new[] { "listener 0 2", "adapter 0 2" }, ((DragActivity)device.Activity).Drops);
-        }
-
-        [Fact]
-        public void CancelledMessageCanBeShownAgain()
-        {
-            var device = Boot();
-            const string text = "Failed to get current location.";
-            AndroidMethods.message("Error", text, "OK", device.Activity, true);
-            device.Idle();
-            Assert.DoesNotContain("dialog", device.Command("back"));
-
-            AndroidMethods.message("Error", text, "OK", device.Activity, true);
-            device.Idle();
-            Assert.Contains("message \"" + text + "\"", device.Screen());
-            device.Command("dialog OK");
         }
 
         [Fact]
