@@ -17,6 +17,7 @@ namespace Android.Content
 		public const string InputMethodService = "input_method";
 		public const string LocationService = "location";
 		public const string NotificationService = "notification";
+		public const string WindowService = "window";
 
 		internal Device Device { get; } = Device.Current; // the phone it runs on (a later phone is another process)
 
@@ -30,7 +31,7 @@ namespace Android.Content
 			InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
 			LocationService => new Android.Locations.LocationManager(),
 			NotificationService => new NotificationManager(),
-			"window" => new Android.Views.WindowManager(),
+			WindowService => new Android.Views.WindowManager(),
 			_ => null
 		};
 
@@ -51,6 +52,8 @@ namespace Android.Content
 	}
 
 	public enum FileCreationMode { Private = 0 }
+
+	public enum DialogButtonType { Negative = -2, Neutral = -3, Positive = -1 }
 
 	[Flags]
 	public enum ActivityFlags { PreviousIsTop = 16777216 }

@@ -192,7 +192,7 @@ namespace AndroidLibs
             alert.Show ();
             return alert;
         }
-        public static AlertDialog createConfirmDialog(Activity activity, string title, string message, string negativeButton, string positiveButton, string neutralButton, EventHandler<DialogClickEventArgs> negativeHandler, EventHandler<DialogClickEventArgs> positiveHandler, EventHandler<DialogClickEventArgs> neutralHandler, bool cancealable = false)
+        public static AlertDialog createConfirmDialog(Activity activity, string title, string message, string negativeButton, string positiveButton, string neutralButton, EventHandler<DialogClickEventArgs> negativeHandler, EventHandler<DialogClickEventArgs> positiveHandler, EventHandler<DialogClickEventArgs> neutralHandler, bool cancelable = false)
         {
             if (activity != null)
             {
@@ -214,17 +214,17 @@ namespace AndroidLibs
                         negativeHandler (sender, e);
                     });
                 alert = builder.Create ();
-                alert.SetCancelable (cancealable);
-                alert.SetCanceledOnTouchOutside (cancealable);
+                alert.SetCancelable (cancelable);
+                alert.SetCanceledOnTouchOutside (cancelable);
 
                 alert.Show();
                 try {
-                    if ((int)Build.VERSION.SdkInt >= 21)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
-                        var v = (View)alert.GetButton(-1);
+                        var v = alert.GetButton((int)DialogButtonType.Positive);
                         v.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,ViewGroup.LayoutParams.WrapContent,1);
-                        ((View)alert.GetButton(-3)).LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,ViewGroup.LayoutParams.WrapContent,1);
-                        ((View)alert.GetButton(-2)).LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,ViewGroup.LayoutParams.WrapContent,1);
+                        alert.GetButton((int)DialogButtonType.Neutral).LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,ViewGroup.LayoutParams.WrapContent,1);
+                        alert.GetButton((int)DialogButtonType.Negative).LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,ViewGroup.LayoutParams.WrapContent,1);
 
                         LinearLayout parent = (LinearLayout)v.Parent;
                         parent.Orientation = Orientation.Vertical;
@@ -277,7 +277,7 @@ namespace AndroidLibs
             return alert;
         }
 
-        public static AlertDialog createConfirmDialog(Activity activity, string title, string message, string negativeButton, string positiveButton, EventHandler<DialogClickEventArgs> positiveHandler, EventHandler<DialogClickEventArgs> negativeHandler = null, bool cancealable = false)
+        public static AlertDialog createConfirmDialog(Activity activity, string title, string message, string negativeButton, string positiveButton, EventHandler<DialogClickEventArgs> positiveHandler, EventHandler<DialogClickEventArgs> negativeHandler = null, bool cancelable = false)
         {
             if (activity != null)
             {
@@ -300,8 +300,8 @@ namespace AndroidLibs
                         });
 
                     alert = builder.Create ();
-                    alert.SetCancelable (cancealable);
-                    alert.SetCanceledOnTouchOutside (cancealable);
+                    alert.SetCancelable (cancelable);
+                    alert.SetCanceledOnTouchOutside (cancelable);
 
                     alert.Show ();
                 });

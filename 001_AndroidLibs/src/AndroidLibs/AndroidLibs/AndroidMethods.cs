@@ -151,16 +151,16 @@ namespace AndroidLibs {
         }
 
         public static string numberToAlpha(long number, bool isLower = false) {
-            var Str = "";
-            char base1 = isLower ? 'a' : 'A';
+            var alpha = "";
+            char firstLetter = isLower ? 'a' : 'A';
             for (; number >= 0; number = number / 26, number--)
-                Str = ((char)(base1 + (number % 26))).ToString() + Str;
-            return Str;
+                alpha = ((char)(firstLetter + (number % 26))).ToString() + alpha;
+            return alpha;
         }
 
         public static string[] getStringArrayFromAdapter(ArrayAdapter adapter) {
             int count = adapter.Count;
-            var list = new System.Collections.Generic.List<string>();
+            var list = new List<string>();
             for (int i = 0; i < count; i++) {
                 var obj = adapter.GetItem(i);
                 if (obj != null)
@@ -326,7 +326,7 @@ namespace AndroidLibs {
         public static float getDPValue(Context context, float dp) {
             if (context != null) {
                 float density = context.Resources.DisplayMetrics.Density;
-                return (float)dp * density;
+                return dp * density;
             }
             return 0;
         }

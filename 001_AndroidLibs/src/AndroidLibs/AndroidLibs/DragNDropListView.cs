@@ -25,7 +25,6 @@ namespace AndroidLibs
 		private OnItemDragNDropListener mDragNDropListener;
 		private bool isDraggingEnabled = true;
 		private MotionEvent lastTouchEvent;
-		private bool isDragInitiated;
 
 		public bool IsDraggingInitiated { get; set; }
 		public int LastX { get; set; }
@@ -132,7 +131,6 @@ namespace AndroidLibs
 			case (int)MotionEventActions.Cancel:
 			case (int)MotionEventActions.Up:
 			default:
-				isDragInitiated = false;
 				mDragMode = false;
 				IsDraggingInitiated = false;
 				if(mStartPosition != InvalidPosition){
@@ -151,7 +149,7 @@ namespace AndroidLibs
 
 		private void init() {
 
-			mWm = Context.GetSystemService("window").JavaCast<IWindowManager>();
+			mWm = Context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
 			ItemLongClick += (sender, e) =>  {
 				if (lastTouchEvent == null) return;
 				IsDraggingInitiated = true;
@@ -249,7 +247,7 @@ namespace AndroidLibs
 			}
 		}
 
-		public void setDraggingEnalbed(bool draggingEnabled) {
+		public void setDraggingEnabled(bool draggingEnabled) {
 			isDraggingEnabled = draggingEnabled;
 		}
 	}

@@ -1,7 +1,7 @@
 using Android.Widget;
 
 namespace AndroidLibs {
-    public abstract class BaseDragableAdapter : BaseAdapter<string>, AndroidLibs.IDragableAdapter {
+    public abstract class BaseDragableAdapter : BaseAdapter<string>, IDragableAdapter {
         public void swapElements(int indexOne, int indexTwo) {
             swapItems(indexOne, indexTwo);
         }
