@@ -106,7 +106,7 @@ namespace ZalvaDor.MobileRoomViewModels
         public static void refreshSingleThermostat(string keyHash, int sesInfoID, int roomID, int deviceID, ConnectionHandler handler, bool instant = false)
         {
             Connection connection = new Connection();
-            connection.Flag = Connection.Flags.FLAG8;
+            connection.Flag = Connection.Flags.REFRESH_SINGLE_THERMOSTAT;
             connection.SESInfoID = sesInfoID;
             connection.RoomID = roomID;
             connection.DeviceID = deviceID;
