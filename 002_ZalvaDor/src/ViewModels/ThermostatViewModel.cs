@@ -476,22 +476,22 @@ namespace ZalvaDor.ViewModels
         {
             if (isValidForParse())
             {
-                DeviceAndEMS dateAndEMS = Session.jsonGetDeviceAndEMS.data[0];
+                DeviceAndEMS deviceAndEMS = Session.jsonGetDeviceAndEMS.data[0];
                 List<string> profileNames = new List<string>();
-                if (dateAndEMS.Profile1.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile1.ProfileName);
-                if (dateAndEMS.Profile2.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile2.ProfileName);
-                if (dateAndEMS.Profile3.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile3.ProfileName);
-                if (dateAndEMS.Profile4.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile4.ProfileName);
-                if (dateAndEMS.Profile5.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile5.ProfileName);
-                if (dateAndEMS.Profile6.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile6.ProfileName);
-                if (dateAndEMS.Profile7.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile7.ProfileName);
+                if (deviceAndEMS.Profile1.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile1.ProfileName);
+                if (deviceAndEMS.Profile2.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile2.ProfileName);
+                if (deviceAndEMS.Profile3.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile3.ProfileName);
+                if (deviceAndEMS.Profile4.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile4.ProfileName);
+                if (deviceAndEMS.Profile5.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile5.ProfileName);
+                if (deviceAndEMS.Profile6.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile6.ProfileName);
+                if (deviceAndEMS.Profile7.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile7.ProfileName);
                 return profileNames.ToArray();
             }
             else
