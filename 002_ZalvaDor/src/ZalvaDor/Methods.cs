@@ -41,7 +41,7 @@ namespace ZalvaDor
 
         public static int kToFahrenheit(int temp)
         {
-            return ((int)((((double)temp - 273.15) * 9/5 + 32) + 0.5));
+            return ((int)(((temp - 273.15) * 9/5 + 32) + 0.5));
         }
 
         public static double distanceDiffInMeters(double lat1, double lon1, double lat2, double lon2)

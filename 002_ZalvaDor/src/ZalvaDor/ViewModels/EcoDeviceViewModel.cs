@@ -79,7 +79,7 @@ namespace ZalvaDor.ViewModels
                 values.volts = data.InstantVolts / 100f;
                 values.switchCurrent = data.InstantAmpsOutlet1 * 10;
             }
-            values.switchPower = (float) ((values.volts * values.switchCurrent) / 1000);
+            values.switchPower = (values.volts * values.switchCurrent) / 1000;
             return values;
         }
 
@@ -107,8 +107,8 @@ namespace ZalvaDor.ViewModels
                 values.currentTop = data.InstantAmpsOutlet1 * 10;
                 values.currentBottom = data.InstantAmpsOutlet0 * 10;
             }
-            values.powerTop = (float) ((values.volts * values.currentTop) / 1000);
-            values.powerBottom = (float) ((values.volts * values.currentBottom) / 1000);
+            values.powerTop = (values.volts * values.currentTop) / 1000;
+            values.powerBottom = (values.volts * values.currentBottom) / 1000;
             return values;
         }
     }
