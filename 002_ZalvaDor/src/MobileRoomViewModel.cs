@@ -387,7 +387,7 @@ namespace ZalvaDor.MobileRoomViewModels
             Connection connection = new Connection();
             string parameters = "HasLargePets=" + hasLargePets.ToString() + "&WillControlSmartWater=" + willControlSmartWater.ToString() + "&ComfortLevel=" + comfortLevel;
             connection.sendRequestWithHashKey("MobileRoomKey/updateUserAnalyticData", parameters, keyHash, Connection.RequestMethods.POST, new JSONObjects.SuccessOnly());
-            connection.OnConnectionFinished = onConnectionFinished;
+            connection.onConnectionFinished = onConnectionFinished;
         }
 
         public static void getSingleDeviceAndEMS(string keyHash, int sesInfoID, int roomID, int deviceID, Action<Connection> onConnectionFinished, bool instant = false)

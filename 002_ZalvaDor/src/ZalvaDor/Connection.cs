@@ -47,7 +47,6 @@ namespace ZalvaDor
         public string requestUrl { get; set; }
 
         public Action<Connection> onConnectionFinished { get; set; }
-        public Action<Connection> OnConnectionFinished { get { return onConnectionFinished; } set { onConnectionFinished = value; } }
 
         public void sendRequest(string service, string path, string parameters, RequestMethods method, object json, ConnectionHandler handler, Action<Connection> onConnectionFinished = null)
         {
