@@ -67,7 +67,7 @@ namespace ZalvaDor.MobileRoomViewModels
                 lastEMSRequests.Add(request);
                 action.Invoke();
                 Timer timer = null; // referenced by its callback, so it is not collected before it fires
-                timer = new Timer((o) => { timer.Dispose(); lock (lastEMSRequests) lastEMSRequests.Remove(request); }, null, TimeSpan.FromMilliseconds(7000), TimeSpan.FromMilliseconds(-1));
+                timer = new Timer((o) => { timer.Dispose(); lock (lastEMSRequests) lastEMSRequests.Remove(request); }, null, TimeSpan.FromMilliseconds(7000), TimeSpan.FromMilliseconds(Timeout.Infinite));
             }
         }
 
@@ -106,7 +106,7 @@ namespace ZalvaDor.MobileRoomViewModels
         public static void refreshSingleThermostat(string keyHash, int sesInfoID, int roomID, int deviceID, ConnectionHandler handler, bool instant = false)
         {
             Connection connection = new Connection();
-            connection.Flag = Connection.Flags.FLAG8;
+            connection.Flag = Connection.Flags.REFRESH_SINGLE_THERMOSTAT;
             connection.SESInfoID = sesInfoID;
             connection.RoomID = roomID;
             connection.DeviceID = deviceID;
@@ -387,7 +387,7 @@ namespace ZalvaDor.MobileRoomViewModels
             Connection connection = new Connection();
             string parameters = "HasLargePets=" + hasLargePets.ToString() + "&WillControlSmartWater=" + willControlSmartWater.ToString() + "&ComfortLevel=" + comfortLevel;
             connection.sendRequestWithHashKey("MobileRoomKey/updateUserAnalyticData", parameters, keyHash, Connection.RequestMethods.POST, new JSONObjects.SuccessOnly());
-            connection.OnConnectionFinished = onConnectionFinished;
+            connection.onConnectionFinished = onConnectionFinished;
         }
 
         public static void getSingleDeviceAndEMS(string keyHash, int sesInfoID, int roomID, int deviceID, Action<Connection> onConnectionFinished, bool instant = false)

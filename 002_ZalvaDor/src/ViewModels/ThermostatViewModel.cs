@@ -476,22 +476,22 @@ namespace ZalvaDor.ViewModels
         {
             if (isValidForParse())
             {
-                DeviceAndEMS dateAndEMS = Session.jsonGetDeviceAndEMS.data[0];
+                DeviceAndEMS deviceAndEMS = Session.jsonGetDeviceAndEMS.data[0];
                 List<string> profileNames = new List<string>();
-                if (dateAndEMS.Profile1.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile1.ProfileName);
-                if (dateAndEMS.Profile2.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile2.ProfileName);
-                if (dateAndEMS.Profile3.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile3.ProfileName);
-                if (dateAndEMS.Profile4.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile4.ProfileName);
-                if (dateAndEMS.Profile5.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile5.ProfileName);
-                if (dateAndEMS.Profile6.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile6.ProfileName);
-                if (dateAndEMS.Profile7.ProfileName != string.Empty)
-                    profileNames.Add(dateAndEMS.Profile7.ProfileName);
+                if (deviceAndEMS.Profile1.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile1.ProfileName);
+                if (deviceAndEMS.Profile2.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile2.ProfileName);
+                if (deviceAndEMS.Profile3.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile3.ProfileName);
+                if (deviceAndEMS.Profile4.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile4.ProfileName);
+                if (deviceAndEMS.Profile5.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile5.ProfileName);
+                if (deviceAndEMS.Profile6.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile6.ProfileName);
+                if (deviceAndEMS.Profile7.ProfileName != string.Empty)
+                    profileNames.Add(deviceAndEMS.Profile7.ProfileName);
                 return profileNames.ToArray();
             }
             else
@@ -640,7 +640,7 @@ namespace ZalvaDor.ViewModels
         {
             if (mTimer != null)
                 mTimer.Dispose();
-            mTimer = new Timer(finalizeSp, null, TimeSpan.FromMilliseconds(3500), TimeSpan.FromMilliseconds(-1));
+            mTimer = new Timer(finalizeSp, null, TimeSpan.FromMilliseconds(3500), TimeSpan.FromMilliseconds(Timeout.Infinite));
         }
 
         private static void restartUSPTimer(ConnectionHandler handler, int setPoint, int propertyID,
@@ -650,7 +650,7 @@ namespace ZalvaDor.ViewModels
                 mTimer.Dispose();
             mTimer = new Timer(
                 o => finalizeSetPoint(handler, setPoint, propertyID, deviceID, macAddress, keyHash, sesInfoID, roomID),
-                null, TimeSpan.FromMilliseconds(3500), TimeSpan.FromMilliseconds(-1));
+                null, TimeSpan.FromMilliseconds(3500), TimeSpan.FromMilliseconds(Timeout.Infinite));
         }
 
         //Raises the setpoint by one degree

@@ -16,7 +16,7 @@ namespace ZalvaDor
     {
         public enum Flags
         {
-            REFRESH, SWITCH_ACTIVITY, CREATE, DELETE, UPDATE, SEND_COMMAND, CALLBACK, IGNORE, FLAG8, LOG_IN,
+            REFRESH, SWITCH_ACTIVITY, CREATE, DELETE, UPDATE, SEND_COMMAND, CALLBACK, IGNORE, REFRESH_SINGLE_THERMOSTAT, LOG_IN,
             REFRESH_API_KEY, REFRESH_ALRATIA_API_KEY, SITE_VISITS, HSIA_PROPERTY_GROUP, INVENTORY, INSTALLER_TASK,
             SMART_ENERGY_DEVICE, REFRESH_PROPERTY_ROOMS, REFRESH_PROPERTY_DEVICES, REFRESH_PROPERTY_TASKS,
             INSERT_ROOM, INSERT_DEVICE, INSERT_ATTACHED, UPDATE_ROOM, UPDATE_ROOM_IOS, UPDATE_DEVICE, UPDATE_ATTACHED
@@ -47,7 +47,6 @@ namespace ZalvaDor
         public string requestUrl { get; set; }
 
         public Action<Connection> onConnectionFinished { get; set; }
-        public Action<Connection> OnConnectionFinished { get { return onConnectionFinished; } set { onConnectionFinished = value; } }
 
         public void sendRequest(string service, string path, string parameters, RequestMethods method, object json, ConnectionHandler handler, Action<Connection> onConnectionFinished = null)
         {
