@@ -20,7 +20,7 @@ namespace EcoManageAndroid.Fragments
 {
     public class AllSetupComfortFragment : BaseFragment
     {
-        Button nextButon;
+        Button nextButton;
 
         LinearLayout profile1Layout;
         LinearLayout profile2Layout;
@@ -67,7 +67,7 @@ namespace EcoManageAndroid.Fragments
 
         protected override void setUIElements()
         {
-            nextButon = Activity.FindViewById<Button>(Resource.Id.AllSetupNextButton);
+            nextButton = Activity.FindViewById<Button>(Resource.Id.AllSetupNextButton);
 
             
             profile1Layout = Activity.FindViewById<LinearLayout>(Resource.Id.Profile1);
@@ -121,7 +121,7 @@ namespace EcoManageAndroid.Fragments
 
         protected override void setUIEvents()
         {
-            nextButon.Click += (sender, e) =>
+            nextButton.Click += (sender, e) =>
             {
                 ((Activities.ConnectedActivity)Activity).switchToFragment(AllSetupElocateFragment.NewInstance());
             };

@@ -19,7 +19,7 @@ namespace EcoManageAndroid.Fragments
 {
     public class AllSetupEcosenseFragment : BaseFragment
     {
-        Button nextButon;
+        Button nextButton;
 
 
         public static AllSetupEcosenseFragment NewInstance()
@@ -62,13 +62,13 @@ namespace EcoManageAndroid.Fragments
 
         protected override void setUIElements()
         {
-            nextButon = Activity.FindViewById<Button>(Resource.Id.AllSetupNextButton);
+            nextButton = Activity.FindViewById<Button>(Resource.Id.AllSetupNextButton);
         }
 
 
         protected override void setUIEvents()
         {
-            nextButon.Click += (sender, e) =>
+            nextButton.Click += (sender, e) =>
             {
                 Initializer.uipreferenceHandler.setBool("did_compelte_setup", true);
 

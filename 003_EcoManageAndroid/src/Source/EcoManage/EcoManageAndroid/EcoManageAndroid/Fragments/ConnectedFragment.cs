@@ -16,7 +16,7 @@ namespace EcoManageAndroid.Fragments
 			var frag = new ConnectedFragment { Arguments = new Bundle() };
 			return frag;
 		}
-		Button nextButon;
+		Button nextButton;
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
@@ -41,12 +41,12 @@ namespace EcoManageAndroid.Fragments
 
 		protected override void setUIElements()
 		{
-			nextButon = Activity.FindViewById<Button>(Resource.Id.nextButton);
+			nextButton = Activity.FindViewById<Button>(Resource.Id.nextButton);
 		}
 
 		protected override void setUIEvents()
 		{
-			nextButon.Click += (b, d) =>
+			nextButton.Click += (b, d) =>
 			{
 				if (RoomHandler.CurrentRoom != null)
 				{
