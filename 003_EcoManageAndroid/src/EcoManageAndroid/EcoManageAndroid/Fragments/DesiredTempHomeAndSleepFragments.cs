@@ -14,7 +14,7 @@ namespace EcoManageAndroid.Fragments
         private Button upButton;
         private Button downButton;
         private Button celsiusButton;
-        private Button farenheitButton;
+        private Button fahrenheitButton;
         private Button nextButton;
         private TextView textSetPoint;
 
@@ -66,7 +66,7 @@ namespace EcoManageAndroid.Fragments
         protected override void clearActionBarEvents() { }
 
         /// <summary>
-        /// Setier the UI Elements
+        /// Sets the UI Elements
         /// </summary>
         protected override void setUIElements()
         {
@@ -75,7 +75,7 @@ namespace EcoManageAndroid.Fragments
             textSetPoint.Text = currentTemp + (isCelsius ? "°C" : "°F");
             upButton = Activity.FindViewById<Button>(Resource.Id.ButtonUp);
             downButton = Activity.FindViewById<Button>(Resource.Id.ButtonDown);
-            farenheitButton = Activity.FindViewById<Button>(Resource.Id.ButtonFarenheit);
+            fahrenheitButton = Activity.FindViewById<Button>(Resource.Id.ButtonFarenheit);
             celsiusButton = Activity.FindViewById<Button>(Resource.Id.ButtonCelsius);
             nextButton = Activity.FindViewById<Button>(Resource.Id.ButtonNext);
 
@@ -108,7 +108,7 @@ namespace EcoManageAndroid.Fragments
                 }
             };
 
-            farenheitButton.Click += (b, d) =>
+            fahrenheitButton.Click += (b, d) =>
             {
                 Initializer.uipreferenceHandler.setBool("temp_units", false);
                 setProfileVariables();
@@ -148,7 +148,7 @@ namespace EcoManageAndroid.Fragments
         private Button upButton;
         private Button downButton;
         private Button celsiusButton;
-        private Button farenheitButton;
+        private Button fahrenheitButton;
         private Button nextButton;
         private TextView textSetPoint;
 
@@ -200,7 +200,7 @@ namespace EcoManageAndroid.Fragments
         protected override void clearActionBarEvents() { }
 
         /// <summary>
-        /// Setier the UI Elements
+        /// Sets the UI Elements
         /// </summary>
         protected override void setUIElements()
         {
@@ -209,7 +209,7 @@ namespace EcoManageAndroid.Fragments
             textSetPoint.Text = currentTemp + (isCelsius ? "°C" : "°F");
             upButton = Activity.FindViewById<Button>(Resource.Id.ButtonUp);
             downButton = Activity.FindViewById<Button>(Resource.Id.ButtonDown);
-            farenheitButton = Activity.FindViewById<Button>(Resource.Id.ButtonFarenheit);
+            fahrenheitButton = Activity.FindViewById<Button>(Resource.Id.ButtonFarenheit);
             celsiusButton = Activity.FindViewById<Button>(Resource.Id.ButtonCelsius);
             nextButton = Activity.FindViewById<Button>(Resource.Id.ButtonNext);
 
@@ -242,7 +242,7 @@ namespace EcoManageAndroid.Fragments
                 }
             };
 
-            farenheitButton.Click += (b, d) =>
+            fahrenheitButton.Click += (b, d) =>
             {
                 Initializer.uipreferenceHandler.setBool("temp_units", false);
                 setProfileVariables();

@@ -18,7 +18,7 @@ namespace EcoManageAndroid.Fragments
 		Button upButton;
 		Button downButton;
 		Button celsiusButton;
-		Button farenheitButton;
+		Button fahrenheitButton;
 		Button nextButton;
 		TextView textSetPoint;
 
@@ -57,7 +57,7 @@ namespace EcoManageAndroid.Fragments
 			upButton = Activity.FindViewById<Button>(Resource.Id.upButton);
 			downButton = Activity.FindViewById<Button>(Resource.Id.downButton);
 
-			farenheitButton = Activity.FindViewById<Button>(Resource.Id.farenheitButton);
+			fahrenheitButton = Activity.FindViewById<Button>(Resource.Id.farenheitButton);
 			celsiusButton = Activity.FindViewById<Button>(Resource.Id.celsiusButton);
 
 			nextButton = Activity.FindViewById<Button>(Resource.Id.nextButton);
@@ -86,7 +86,7 @@ namespace EcoManageAndroid.Fragments
 					textSetPoint.Text = currentTemp + (isCelsius ? "°C" : "°F");
 				}
 			};
-			farenheitButton.Click += (b, d) =>
+			fahrenheitButton.Click += (b, d) =>
 			{
 				Initializer.uipreferenceHandler.setBool("temp_units", false);
 				setProfileVariables();
