@@ -100,9 +100,9 @@ namespace EcoManageAndroid.Adapters
         public TitleOnlyPreferenceObject(string title) : base(null, title, null) { }
     }
 
-    public class BlankPrefereneObject : BasePreferenceObject
+    public class BlankPreferenceObject : BasePreferenceObject
     {
-        public BlankPrefereneObject() : base(null, null, null) { }
+        public BlankPreferenceObject() : base(null, null, null) { }
     }
 
     public class PreferenceAdapter : BaseAdapter<string>
@@ -134,7 +134,7 @@ namespace EcoManageAndroid.Adapters
             bool isString = type == typeof(StringPreferenceObject);
             bool isAction = type == typeof(ActionPreferenceObject);
             bool isTitle = type == typeof(TitleOnlyPreferenceObject);
-            bool isBlank = type == typeof(BlankPrefereneObject);
+            bool isBlank = type == typeof(BlankPreferenceObject);
 
             if (isCheckBox)
                 view = activity.LayoutInflater.Inflate(Resource.Layout.CheckBoxPrefView, null);
