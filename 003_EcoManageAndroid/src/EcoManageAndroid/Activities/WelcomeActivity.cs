@@ -38,7 +38,7 @@ namespace EcoManageAndroid.Activities
             qrButton = FindViewById<LinearLayout>(Resource.Id.qrButton);
             clearLocalDataText = FindViewById<TextView>(Resource.Id.clearLocalDataText);
 
-            thermostatButton.Click += (b, d) => getThermsotatCode();
+            thermostatButton.Click += (b, d) => getThermostatCode();
 
             qrButton.Click += (b, d) => startQRScanner();
 
@@ -67,7 +67,7 @@ namespace EcoManageAndroid.Activities
             scanner.scanOnce();            
         }
 
-        private void getThermsotatCode()
+        private void getThermostatCode()
         {
             StartActivity(typeof(ThermostatBindActivity));
         }
