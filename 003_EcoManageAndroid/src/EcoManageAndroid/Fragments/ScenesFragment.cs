@@ -170,12 +170,12 @@ namespace EcoManageAndroid.Fragments
                     layout.AddView(t);
                     layout.AddView(sceneTemp);
 
-                    var seperator = new LinearLayout(Activity);
-                    seperator.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, 1, 1.0f);
-                    seperator.SetBackgroundColor(Color.ParseColor("#d9d9dc"));
+                    var separator = new LinearLayout(Activity);
+                    separator.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, 1, 1.0f);
+                    separator.SetBackgroundColor(Color.ParseColor("#d9d9dc"));
 
                     profileContainer.AddView(layout);
-                    profileContainer.AddView(seperator);
+                    profileContainer.AddView(separator);
 
                     while (layoutViewStates.Count <= index)
                     {

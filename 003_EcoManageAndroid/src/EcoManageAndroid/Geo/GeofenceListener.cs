@@ -76,8 +76,8 @@ namespace EcoManageAndroid.Geo
             string identifierKey = result.RegionId;
 
 
-            char[] seperator = { ':' };
-            string[] id = identifierKey.Split(seperator, StringSplitOptions.RemoveEmptyEntries);
+            char[] separator = { ':' };
+            string[] id = identifierKey.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 
 
 
@@ -128,7 +128,7 @@ namespace EcoManageAndroid.Geo
 
 
             string statusKey = EcoManageLibs.Initializer.uipreferenceHandler.getString("last_geo_status");
-            bool sholDoNotify = true;
+            bool shouldNotify = true;
 
 
 
@@ -137,7 +137,7 @@ namespace EcoManageAndroid.Geo
 
             if (didChange)
             {
-                if (sholDoNotify)
+                if (shouldNotify)
                 {
                     if (status == INSIDE || status == OUTSIDE)
                     {
