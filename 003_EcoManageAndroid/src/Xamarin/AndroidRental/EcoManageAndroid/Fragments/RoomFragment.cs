@@ -964,14 +964,14 @@ namespace EcoManageAndroid.Fragments
             }
         }
 
-        public void displayAvailableTabs(bool hasStats, bool hasLights, bool hasOulets)
+        public void displayAvailableTabs(bool hasStats, bool hasLights, bool hasOutlets)
         {
             if (EcoManageAndroid.Activities.MainActivity.currentBaseFragment != null)
             {
                 if (EcoManageAndroid.Activities.MainActivity.currentBaseFragment.GetType() == typeof(RoomFragment))
                 {
                     Activity.RunOnUiThread(new Action(delegate {
-                        if ((hasStats && hasLights) || (hasStats && hasOulets))
+                        if ((hasStats && hasLights) || (hasStats && hasOutlets))
                         {
                             tempTab.Visibility = ViewStates.Visible;
                         }
@@ -979,7 +979,7 @@ namespace EcoManageAndroid.Fragments
                         {
                             tempTab.Visibility = ViewStates.Gone;
                         }
-                        if ((hasLights && hasStats) || (hasLights && hasOulets))
+                        if ((hasLights && hasStats) || (hasLights && hasOutlets))
                         {
                             lightsTab.Visibility = ViewStates.Visible;
                         }
@@ -987,7 +987,7 @@ namespace EcoManageAndroid.Fragments
                         {
                             lightsTab.Visibility = ViewStates.Gone;
                         }
-                        if ((hasOulets && hasStats) || (hasOulets && hasLights))
+                        if ((hasOutlets && hasStats) || (hasOutlets && hasLights))
                         {
                             powerTab.Visibility = ViewStates.Visible;
                         }
@@ -1000,7 +1000,7 @@ namespace EcoManageAndroid.Fragments
                             if(hasLights)
                             {
                                 setActiveTab(1);
-                            }else if(hasOulets)
+                            }else if(hasOutlets)
                             {
                                 setActiveTab(2);
                             }
@@ -1010,12 +1010,12 @@ namespace EcoManageAndroid.Fragments
                             if (hasStats)
                             {
                                 setActiveTab(0);
-                            }else if(hasOulets)
+                            }else if(hasOutlets)
                             {
                                 setActiveTab(2);
                             }
                         }
-                        if (!hasOulets && activeTab == 2)
+                        if (!hasOutlets && activeTab == 2)
                         {
                             if (hasStats)
                             {
@@ -1028,7 +1028,7 @@ namespace EcoManageAndroid.Fragments
                     }));
                 }
             }
-            if ((hasStats && hasLights) || (hasStats && hasOulets))
+            if ((hasStats && hasLights) || (hasStats && hasOutlets))
             {
                 isTitleControls = true;
             }
@@ -1036,7 +1036,7 @@ namespace EcoManageAndroid.Fragments
             {
                 isTitleControls = false;
             }
-            if (isTitleControls || (hasLights && hasStats) || (hasLights && hasOulets))
+            if (isTitleControls || (hasLights && hasStats) || (hasLights && hasOutlets))
             {
                 isTitleControls = true;
             }
@@ -1044,7 +1044,7 @@ namespace EcoManageAndroid.Fragments
             {
                 isTitleControls = false;
             }
-            if (isTitleControls || (hasOulets && hasStats) || (hasOulets && hasLights))
+            if (isTitleControls || (hasOutlets && hasStats) || (hasOutlets && hasLights))
             {
                 isTitleControls = true;
             }
