@@ -605,17 +605,17 @@ namespace EcoManageAndroid.Fragments
                             t.SetTextSize(Android.Util.ComplexUnitType.Sp, 12);
                             t.Text = "All Lights";
 
-                            ImageView i = new ImageView(Activity);
-                            int heh = (int)AndroidMethods.getDPValue(Activity, 10);
-                            i.LayoutParameters = new TableLayout.LayoutParams(heh, heh, 1);
+                            ImageView topSpacer = new ImageView(Activity);
+                            int topSpacerSize = (int)AndroidMethods.getDPValue(Activity, 10);
+                            topSpacer.LayoutParameters = new TableLayout.LayoutParams(topSpacerSize, topSpacerSize, 1);
 
                             ImageView image = new ImageView(Activity);
                             int widthHeight = (int)AndroidMethods.getDPValue(Activity, 93);
                             image.LayoutParameters = new TableLayout.LayoutParams(widthHeight, widthHeight, 1);
 
                             ImageView bottomSpacer = new ImageView(Activity);
-                            int heh2 = (int)AndroidMethods.getDPValue(Activity, 10);
-                            bottomSpacer.LayoutParameters = new TableLayout.LayoutParams(heh2, heh2, 1);
+                            int bottomSpacerSize = (int)AndroidMethods.getDPValue(Activity, 10);
+                            bottomSpacer.LayoutParameters = new TableLayout.LayoutParams(bottomSpacerSize, bottomSpacerSize, 1);
 
                             bool isAllOn = (from l in lights where l.@on select l).ToArray().Length != 0;
 
@@ -626,7 +626,7 @@ namespace EcoManageAndroid.Fragments
                             };
 
                             verticalLayout.AddView(t);
-                            verticalLayout.AddView(i);
+                            verticalLayout.AddView(topSpacer);
                             verticalLayout.AddView(image);
                             verticalLayout.AddView(bottomSpacer);
                             horizontalLayout.AddView(verticalLayout);
@@ -649,9 +649,9 @@ namespace EcoManageAndroid.Fragments
                                 t.SetTextSize(Android.Util.ComplexUnitType.Sp, 12);
                                 t.Text = switchObjects[index].name;
 
-                                ImageView tt = new ImageView(Activity);
-                                int heh12 = (int)AndroidMethods.getDPValue(Activity, 10);
-                                tt.LayoutParameters = new TableLayout.LayoutParams(heh12, heh12, 1);
+                                ImageView spacer = new ImageView(Activity);
+                                int spacerSize = (int)AndroidMethods.getDPValue(Activity, 10);
+                                spacer.LayoutParameters = new TableLayout.LayoutParams(spacerSize, spacerSize, 1);
 
 
                                 ImageView img = new ImageView(Activity);
@@ -673,7 +673,7 @@ namespace EcoManageAndroid.Fragments
                                     // CALL MVVM | SEND TOGGLE COMMAND
                                 };
                                 verticalLayout.AddView(t); // ADD TO TEXT WIDGET
-                                verticalLayout.AddView(tt);
+                                verticalLayout.AddView(spacer);
                                 verticalLayout.AddView(img); // ADD TO IMAGE VIEW
                                 horizontalLayout.AddView(verticalLayout); // ADD 3 TEXT + IMAGE WIDGETS TO HORIZONTAL VIEW
                             }
@@ -697,9 +697,9 @@ namespace EcoManageAndroid.Fragments
                                 t.SetTextSize(Android.Util.ComplexUnitType.Sp, 12);
                                 t.Text = switchObjects[index].name;
 
-                                ImageView h = new ImageView(Activity);
-                                int heh2 = (int)AndroidMethods.getDPValue(Activity, 10);
-                                h.LayoutParameters = new TableLayout.LayoutParams(heh2, heh2, 1);
+                                ImageView spacer = new ImageView(Activity);
+                                int spacerSize = (int)AndroidMethods.getDPValue(Activity, 10);
+                                spacer.LayoutParameters = new TableLayout.LayoutParams(spacerSize, spacerSize, 1);
 
                                 ImageView img = new ImageView(Activity);
                                 int widthHeight = (int)AndroidMethods.getDPValue(Activity, 93);
@@ -721,7 +721,7 @@ namespace EcoManageAndroid.Fragments
                                     // CALL MVVM | SEND TOGGLE COMMAND
                                 };
                                 verticalLayout.AddView(t); // ADD TO TEXT WIDGET
-                                verticalLayout.AddView(h);
+                                verticalLayout.AddView(spacer);
                                 verticalLayout.AddView(img); // ADD TO IMAGE VIEW
                                 horizontalLayout.AddView(verticalLayout); // ADD 3 TEXT + IMAGE WIDGETS TO HORIZONTAL VIEW
                             }
@@ -756,30 +756,30 @@ namespace EcoManageAndroid.Fragments
                                 t.SetTextSize(Android.Util.ComplexUnitType.Sp, 12);
                                 t.Text = "All Power";
 
-                                ImageView x = new ImageView(Activity);
-                                int heh = (int)AndroidMethods.getDPValue(Activity, 10);
-                                x.LayoutParameters = new TableLayout.LayoutParams(heh, heh, 1);
+                                ImageView topSpacer = new ImageView(Activity);
+                                int topSpacerSize = (int)AndroidMethods.getDPValue(Activity, 10);
+                                topSpacer.LayoutParameters = new TableLayout.LayoutParams(topSpacerSize, topSpacerSize, 1);
 
-                                ImageView v = new ImageView(Activity);
+                                ImageView image = new ImageView(Activity);
                                 int widthHeight = (int)AndroidMethods.getDPValue(Activity, 93);
-                                v.LayoutParameters = new TableLayout.LayoutParams(widthHeight, widthHeight, 1);
+                                image.LayoutParameters = new TableLayout.LayoutParams(widthHeight, widthHeight, 1);
 
-                                ImageView y = new ImageView(Activity);
-                                int heh2 = (int)AndroidMethods.getDPValue(Activity, 10);
-                                y.LayoutParameters = new TableLayout.LayoutParams(heh2, heh2, 1);
+                                ImageView bottomSpacer = new ImageView(Activity);
+                                int bottomSpacerSize = (int)AndroidMethods.getDPValue(Activity, 10);
+                                bottomSpacer.LayoutParameters = new TableLayout.LayoutParams(bottomSpacerSize, bottomSpacerSize, 1);
 
                                 bool isAllOn = (from o in outlets where o.bottomOn || o.topOn select o).ToArray().Length != 0;
 
-                                v.SetImageDrawable(AndroidMethods.getDrawable(Activity, isAllOn ? Resource.Drawable.outletOn : Resource.Drawable.outletOff));
-                                v.Click += (b, d) =>
+                                image.SetImageDrawable(AndroidMethods.getDrawable(Activity, isAllOn ? Resource.Drawable.outletOn : Resource.Drawable.outletOff));
+                                image.Click += (b, d) =>
                                 {
                             Initializer.deviceHandler.setAllDevices((from o in outlets where o.topOn || o.bottomOn select o).ToArray().Length < 1, false);
                                 };
 
                                 verticalLayout.AddView(t);
-                                verticalLayout.AddView(x);
-                                verticalLayout.AddView(v);
-                                verticalLayout.AddView(y);
+                                verticalLayout.AddView(topSpacer);
+                                verticalLayout.AddView(image);
+                                verticalLayout.AddView(bottomSpacer);
                                 horizontalLayout.AddView(verticalLayout);
                                 scrollViewPower.AddView(horizontalLayout); // ADD ROW TO SCROLL VIEW
                         }
@@ -800,9 +800,9 @@ namespace EcoManageAndroid.Fragments
                                 t.SetTextSize(Android.Util.ComplexUnitType.Sp, 12);
                                 t.Text = outletObjects[index].name;
 
-                                ImageView h = new ImageView(Activity);
-                                int heh = (int)AndroidMethods.getDPValue(Activity, 10);
-                                h.LayoutParameters = new TableLayout.LayoutParams(heh, heh, 1);
+                                ImageView spacer = new ImageView(Activity);
+                                int spacerSize = (int)AndroidMethods.getDPValue(Activity, 10);
+                                spacer.LayoutParameters = new TableLayout.LayoutParams(spacerSize, spacerSize, 1);
 
                                 LinearLayout sideView = new LinearLayout(Activity);
                                 sideView.Orientation = Orientation.Vertical;
@@ -839,7 +839,7 @@ namespace EcoManageAndroid.Fragments
                                     };
 
                                     verticalLayout.AddView(t); // ADD TO TEXT WIDGET
-                                    verticalLayout.AddView(h);
+                                    verticalLayout.AddView(spacer);
                                     frame.AddView(image); // ADD TO IMAGE VIEW
                                     sideView.AddView(btn1);
                                     sideView.AddView(btn2);
@@ -860,7 +860,7 @@ namespace EcoManageAndroid.Fragments
                                         // CALL MVVM | SEND TOGGLE COMMAND
                                     };
                                     verticalLayout.AddView(t); // ADD TO TEXT WIDGET
-                                    verticalLayout.AddView(h);
+                                    verticalLayout.AddView(spacer);
                                     sideView.AddView(image); // ADD TO IMAGE VIEW
                                     verticalLayout.AddView(sideView);
                                     horizontalLayout.AddView(verticalLayout);
@@ -889,9 +889,9 @@ namespace EcoManageAndroid.Fragments
                                 t.SetTextSize(Android.Util.ComplexUnitType.Sp, 12);
                                 t.Text = outletObjects[index].name;
 
-                                ImageView h = new ImageView(Activity);
-                                int heh = (int)AndroidMethods.getDPValue(Activity, 10);
-                                h.LayoutParameters = new TableLayout.LayoutParams(heh, heh, 1);
+                                ImageView spacer = new ImageView(Activity);
+                                int spacerSize = (int)AndroidMethods.getDPValue(Activity, 10);
+                                spacer.LayoutParameters = new TableLayout.LayoutParams(spacerSize, spacerSize, 1);
 
                                 LinearLayout sideView = new LinearLayout(Activity);
                                 sideView.Orientation = Orientation.Vertical;
@@ -929,7 +929,7 @@ namespace EcoManageAndroid.Fragments
                                     };
 
                                     verticalLayout.AddView(t); // ADD TO TEXT WIDGET
-                                    verticalLayout.AddView(h);
+                                    verticalLayout.AddView(spacer);
                                     frame.AddView(img); // ADD TO IMAGE VIEW
                                     sideView.AddView(btn1);
                                     sideView.AddView(btn2);
@@ -950,7 +950,7 @@ namespace EcoManageAndroid.Fragments
                                         // CALL MVVM | SEND TOGGLE COMMAND
                                     };
                                     verticalLayout.AddView(t); // ADD TO TEXT WIDGET
-                                    verticalLayout.AddView(h);
+                                    verticalLayout.AddView(spacer);
                                     sideView.AddView(img); // ADD TO IMAGE VIEW
                                     verticalLayout.AddView(sideView);
                                     horizontalLayout.AddView(verticalLayout);
