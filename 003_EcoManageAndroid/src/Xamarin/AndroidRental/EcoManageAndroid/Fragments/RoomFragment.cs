@@ -205,7 +205,7 @@ namespace EcoManageAndroid.Fragments
             {
                 setActiveTab(2);
             };
-            MainActivity.navEditButton.Click += onAddButtonClicked; /** TOP RIGHT CLICK/EDIT BUTTON */
+            MainActivity.navEditButton.Click += onEditButtonClicked; /** TOP RIGHT CLICK/EDIT BUTTON */
             mainLayout.Touch += MainActivity.handleSwipeUpDown;
             roomSelector.Click += (b, d) =>
             {
@@ -273,7 +273,7 @@ namespace EcoManageAndroid.Fragments
         }
         protected override void clearActionBarEvents()
         {
-            MainActivity.navEditButton.Click -= onAddButtonClicked;
+            MainActivity.navEditButton.Click -= onEditButtonClicked;
         }
         public override void handleSwipeDown() { }
         public override void handleSwipeUp() { }
@@ -282,7 +282,7 @@ namespace EcoManageAndroid.Fragments
 
         private void onTopSpinnerProfileChange(object sender, EventArgs e) { //unused
         }
-        void onAddButtonClicked(object sender, EventArgs e)
+        void onEditButtonClicked(object sender, EventArgs e)
         {
             Activity.RunOnUiThread(() =>
             {
