@@ -38,7 +38,7 @@ namespace EcoManageAndroid.Fragments
         LinearLayout scrollViewScenes;
         ScrollView scrollView;
         TextView[] values;
-        string indexValue;
+        string selectedProfileName;
         LinearLayout[] containers;
         Button automateButton;
 
@@ -187,7 +187,7 @@ namespace EcoManageAndroid.Fragments
 
                     layout.Click += (b, d) =>
                     {
-                        indexValue = profileNameText.Text;
+                        selectedProfileName = profileNameText.Text;
                         setShadowProfileTable(0, false);
                         Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.SetPoint);
                         textViewToUpdate = sceneTemp;
@@ -266,7 +266,7 @@ namespace EcoManageAndroid.Fragments
 
         public void hideSubmit() => showSubmitIfNeeded();
 
-        public int getProfileSpinnerPosition() => Initializer.deviceHandler.ProfileNames != null && Initializer.deviceHandler.ProfileNames.Length > 0 ? Initializer.deviceHandler.ProfileNames.ToList().IndexOf(indexValue) : 0;
+        public int getProfileSpinnerPosition() => Initializer.deviceHandler.ProfileNames != null && Initializer.deviceHandler.ProfileNames.Length > 0 ? Initializer.deviceHandler.ProfileNames.ToList().IndexOf(selectedProfileName) : 0;
 
         public void handleShadowProfileRowClick(ShadowProfiles profile, SetbackValue setbackValue, int min, int max, int value, int start, string title)
         {

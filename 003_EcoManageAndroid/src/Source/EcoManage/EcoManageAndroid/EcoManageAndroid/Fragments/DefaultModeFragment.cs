@@ -28,7 +28,7 @@ namespace EcoManageAndroid.Fragments
 
 		TextView[] values;
 
-		string indexValue;
+		string selectedProfileName;
 
 		LinearLayout[] containers;
 
@@ -70,14 +70,14 @@ namespace EcoManageAndroid.Fragments
 
 		void changeProperty()
 		{
-			var propertyStrings = Initializer.deviceHandler.ProfileNames.ToArray();
+			var profileNames = Initializer.deviceHandler.ProfileNames.ToArray();
 			Activity.RunOnUiThread(() =>
 			{
 				scrollViewScenes.RemoveAllViews();
-				values = new TextView[propertyStrings.Length];
-				containers = new LinearLayout[propertyStrings.Length];
+				values = new TextView[profileNames.Length];
+				containers = new LinearLayout[profileNames.Length];
 
-				for (int i = 0; i < propertyStrings.Length; i++)
+				for (int i = 0; i < profileNames.Length; i++)
 				{
 					//row container
 					LinearLayout container = new LinearLayout(Activity);
@@ -92,10 +92,10 @@ namespace EcoManageAndroid.Fragments
 					sceneTitle.Gravity = GravityFlags.Left;
 					sceneTitle.SetPadding((int)AndroidMethods.getDPValue(Context, 20), (int)AndroidMethods.getDPValue(Context, 10), 0, 0);
 					sceneTitle.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
-					sceneTitle.Text = propertyStrings[i] + " - Default Mode";
+					sceneTitle.Text = profileNames[i] + " - Default Mode";
 					sceneTitle.SetTextColor(Android.Graphics.Color.ParseColor("#555555"));
 					topRow.AddView(sceneTitle);
-					indexValue = propertyStrings[i];
+					selectedProfileName = profileNames[i];
 					setShadowProfileTable(0, false);
 					var profile = Initializer.shadowProfileHandler.getProfileForSelectedRoom();
 					if (profile == null)
@@ -105,7 +105,7 @@ namespace EcoManageAndroid.Fragments
 					{
 						var splitClicked = sceneTitle.Text.Split('-');
 						Console.WriteLine(splitClicked[0].Substring(0, splitClicked[0].Length - 1));
-						indexValue = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
+						selectedProfileName = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
 						setShadowProfileTable(0, false);
 						Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.DefaultMode);
 					};
@@ -118,7 +118,7 @@ namespace EcoManageAndroid.Fragments
 					subTitle.Gravity = GravityFlags.Left;
 					subTitle.SetPadding((int)AndroidMethods.getDPValue(Context, 20), 0, 0, (int)AndroidMethods.getDPValue(Context, 10));
 					subTitle.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
-					subTitle.Text = "The mode (heat, cool, off, or auto) that\nyour thermostat will go to when\nit switches to the " + propertyStrings[i] + " Status.";
+					subTitle.Text = "The mode (heat, cool, off, or auto) that\nyour thermostat will go to when\nit switches to the " + profileNames[i] + " Status.";
 					subTitle.SetTextColor(Android.Graphics.Color.ParseColor("#AAAAAA"));
 
 					TextView value = new TextView(Activity);
@@ -135,7 +135,7 @@ namespace EcoManageAndroid.Fragments
 					{
 						var splitClicked = sceneTitle.Text.Split('-');
 						Console.WriteLine(splitClicked[0].Substring(0, splitClicked[0].Length - 1));
-						indexValue = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
+						selectedProfileName = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
 						setShadowProfileTable(0, false);
 						Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.DefaultMode);
 					};
@@ -165,10 +165,10 @@ namespace EcoManageAndroid.Fragments
 
 		void reloadCurrentProperty()
 		{
-			var propertyStrings = Initializer.deviceHandler.ProfileNames.ToArray();
+			var profileNames = Initializer.deviceHandler.ProfileNames.ToArray();
 			for (int i = 0; i < values.Length; i++)
 			{
-				indexValue = propertyStrings[i];
+				selectedProfileName = profileNames[i];
 				setShadowProfileTable(0, false);
 				var profile = Initializer.shadowProfileHandler.getProfileForSelectedRoom();
 				if (profile == null)
@@ -215,7 +215,7 @@ namespace EcoManageAndroid.Fragments
 
 		public int getProfileSpinnerPosition()
 		{
-			return Initializer.deviceHandler.ProfileNames.ToList().IndexOf(indexValue);
+			return Initializer.deviceHandler.ProfileNames.ToList().IndexOf(selectedProfileName);
 		}
 
 		public void handleShadowProfileRowClick(ShadowProfiles profile, SetbackValue setbackValue, int min, int max,
