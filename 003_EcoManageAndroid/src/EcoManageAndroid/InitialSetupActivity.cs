@@ -37,30 +37,30 @@ namespace EcoManageAndroid
             notifyLayout = FindViewById<LinearLayout>(Resource.Id.NotificationButtons);
 
 
-            Button allowButton1 = FindViewById<Button>(Resource.Id.GeoAllowButton);
-            Button disallowButton1 = FindViewById<Button>(Resource.Id.GeoDenyButton);
+            Button geoAllowButton = FindViewById<Button>(Resource.Id.GeoAllowButton);
+            Button geoDenyButton = FindViewById<Button>(Resource.Id.GeoDenyButton);
 
-            Button allowButton2 = FindViewById<Button>(Resource.Id.NotifyAllowButton);
-            Button disallowButton2 = FindViewById<Button>(Resource.Id.NotifyDenyButton);
+            Button notifyAllowButton = FindViewById<Button>(Resource.Id.NotifyAllowButton);
+            Button notifyDenyButton = FindViewById<Button>(Resource.Id.NotifyDenyButton);
 
 
 
-            allowButton1.Click += (sender, e) =>
+            geoAllowButton.Click += (sender, e) =>
             {
                 onGeolocationChange(true);
             };
 
-            disallowButton1.Click += (sender, e) =>
+            geoDenyButton.Click += (sender, e) =>
             {
                 onGeolocationChange(false);
             };
 
-            allowButton2.Click += (sender, e) =>
+            notifyAllowButton.Click += (sender, e) =>
             {
                 onNotificationChange(true);
             };
 
-            disallowButton2.Click += (sender, e) =>
+            notifyDenyButton.Click += (sender, e) =>
             {
                 onNotificationChange(false);
             };
