@@ -24,7 +24,7 @@ namespace EcoManageAndroid.Adapters
 				view = context.LayoutInflater.Inflate(Resource.Layout.TopSpinner, null);
 			}
 
-			Android.Widget.TextView table = view.FindViewById<Android.Widget.TextView>(Resource.Id.textView);
+			Android.Widget.TextView textView = view.FindViewById<Android.Widget.TextView>(Resource.Id.textView);
 			Android.Widget.ImageView image = view.FindViewById<Android.Widget.ImageView>(Resource.Id.home_settings_image);
 			image.Visibility = Android.Views.ViewStates.Visible;
 			if (position == 0)
@@ -41,8 +41,8 @@ namespace EcoManageAndroid.Adapters
 			}
 
 			string item = data[position];
-			table.Text = data[position];
-			table.SetTextColor(new Android.Graphics.Color(68, 201, 226));
+			textView.Text = data[position];
+			textView.SetTextColor(new Android.Graphics.Color(68, 201, 226));
 			return view;
 		}
 	}

@@ -557,9 +557,9 @@ namespace EcoManageAndroid.Fragments
 					});
 				}
 
-				var areaOfInterestChanged = Initializer.uipreferenceHandler.getBool("geolocation_checkbox");
+				var geolocationEnabled = Initializer.uipreferenceHandler.getBool("geolocation_checkbox");
 				setProfilesToForced();
-				if (areaOfInterestChanged)
+				if (geolocationEnabled)
 				{
 					MainApplication.stopService(true);
 					MainApplication.stopBroadcastService();
