@@ -304,7 +304,7 @@ namespace EcoManageAndroid.Geo
                 room.SESInfoID, room.RoomID).ToArray();
             if (deviceArray.Length > 0)
             {
-                holdState = ((KeyRoomAnyDeviceData)deviceArray[0]).HoldState;
+                holdState = deviceArray[0].HoldState;
             }
 
 

@@ -152,7 +152,7 @@ namespace EcoManageAndroid.Fragments
                 if (Initializer.deviceHandler.ThermostatNames.Length > 1)
                 {
                     textThermostat.Visibility = ViewStates.Visible;
-                    string name = ((KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).Room;
+                    string name = DeviceHandler.CurrentThermostat.Room;
                     var entry = CrossSQL.SQLActions2.query<ThermostatNameOverride>("SELECT * FROM `ThermostatNameOverride` WHERE `PKey` = ?", DeviceHandler.CurrentThermostat.PKey).ToArray();
                     if (entry.Count() != 0)
                     {

@@ -347,7 +347,7 @@ namespace EcoManageAndroid.Fragments
         }
         public void displayRoomData(List<KeyRoomPropertyData> roomData)
         {
-            ((Activity)MainActivity).RunOnUiThread(new Action(delegate {
+            MainActivity.RunOnUiThread(new Action(delegate {
                 if (Initializer.roomHandler.AllRooms.Select(r => r.RoomName).ToArray().Length > 1)
                 {
                     roomSelector.Visibility = ViewStates.Visible;
@@ -557,9 +557,9 @@ namespace EcoManageAndroid.Fragments
                             {
                                 textThermostat.Visibility = ViewStates.Visible;
 
-                                string thermoName = ((KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).Room;
+                                string thermoName = DeviceHandler.CurrentThermostat.Room;
 
-                                ThermostatNameOverride[] overrides = SQLActions2.query<ThermostatNameOverride>("SELECT * FROM `ThermostatNameOverride` WHERE `PKey` = ?", new object[] { ((AutoPKey)DeviceHandler.CurrentThermostat).PKey }).ToArray();
+                                ThermostatNameOverride[] overrides = SQLActions2.query<ThermostatNameOverride>("SELECT * FROM `ThermostatNameOverride` WHERE `PKey` = ?", new object[] { DeviceHandler.CurrentThermostat.PKey }).ToArray();
                                 if (overrides.Length > 0)
                                 {
                                     thermoName = overrides[0].Name;
