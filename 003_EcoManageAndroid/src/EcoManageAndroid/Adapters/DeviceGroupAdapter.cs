@@ -142,7 +142,6 @@ namespace EcoManageAndroid.Adapters
 				}
                 else if (hasOutlets)
                 {
-                    var outlets = Initializer.devicesViewHandler.getOutlets();
                     var outlet = Initializer.devicesViewHandler.getOutlets()[position - 1 - ((hasStats) ? statCount + 1 : 0) - ((hasSwitches) ? switchCount + 1 : 0)];
 
 

@@ -40,7 +40,6 @@ namespace EcoManageAndroid.Adapters
 				image.Visibility = Android.Views.ViewStates.Gone;
 			}
 
-			string item = data[position];
 			textView.Text = data[position];
 			textView.SetTextColor(new Android.Graphics.Color(68, 201, 226));
 			return view;

@@ -45,7 +45,7 @@ namespace EcoManageAndroid.Fragments
         /// <returns></returns>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = base.OnCreateView(inflater, container, savedInstanceState);
+            base.OnCreateView(inflater, container, savedInstanceState);
             setProfileVariables();
             return inflater.Inflate(Resource.Layout.OnboardingTempScreen, null);
         }
@@ -179,7 +179,7 @@ namespace EcoManageAndroid.Fragments
         /// <returns></returns>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = base.OnCreateView(inflater, container, savedInstanceState);
+            base.OnCreateView(inflater, container, savedInstanceState);
             setProfileVariables();
             return inflater.Inflate(Resource.Layout.OnboardingTempScreen, null);
         }

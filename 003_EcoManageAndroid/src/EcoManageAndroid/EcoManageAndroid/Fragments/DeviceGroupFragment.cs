@@ -36,7 +36,7 @@ namespace EcoManageAndroid.Fragments
         /// <returns></returns>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var root = base.OnCreateView(inflater, container, savedInstanceState);
+            base.OnCreateView(inflater, container, savedInstanceState);
             return inflater.Inflate(Resource.Layout.DeviceGroupScreen, null);
         }
 

@@ -54,7 +54,7 @@ namespace EcoManageAndroid.Fragments
         /// <returns></returns>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var root = base.OnCreateView(inflater, container, savedInstanceState);
+            base.OnCreateView(inflater, container, savedInstanceState);
             Initializer.eSenseHandler.startRefreshTimer();
 
             MainActivity.customActionView.SetBackgroundColor(Color.ParseColor("#45C9E3"));

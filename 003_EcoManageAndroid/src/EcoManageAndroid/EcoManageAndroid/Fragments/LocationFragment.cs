@@ -73,7 +73,7 @@ namespace EcoManageAndroid.Fragments
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			self = this;
-			var view = base.OnCreateView(inflater, container, savedInstanceState);
+			base.OnCreateView(inflater, container, savedInstanceState);
 
 			return inflater.Inflate(global::EcoManageAndroid.Resource.Layout.activity_locations, container, false);
 		}
