@@ -24,7 +24,7 @@ namespace Android.OS
 
 	public interface IBinder { }
 
-	public enum BuildVersionCodes { M = 23 }
+	public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23 }
 
 	public class Build
 	{

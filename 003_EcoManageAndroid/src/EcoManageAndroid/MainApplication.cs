@@ -103,7 +103,7 @@ namespace EcoManageAndroid
                 serviceIsRunning = true;
                 AppContext.StartService(new Intent(AppContext, typeof(GeofenceService)));
 
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                 {
                     var alarmIntent = PendingIntent.GetService(AppContext, 0, new Intent(AppContext, typeof(GeofenceService)), 0);
                     AlarmManager manager = (AlarmManager)AppContext.GetSystemService(Context.AlarmService);
@@ -115,7 +115,7 @@ namespace EcoManageAndroid
         {
                 AppContext.StartService(new Intent(AppContext, typeof(GeofenceBroadcastService)));
 
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                 {
                     var alarmIntent = PendingIntent.GetService(AppContext, 0, new Intent(AppContext, typeof(GeofenceBroadcastService)), 0);
                     AlarmManager manager = (AlarmManager)AppContext.GetSystemService(Context.AlarmService);
@@ -128,7 +128,7 @@ namespace EcoManageAndroid
                 AppContext.StopService(new Intent(AppContext, typeof(GeofenceService)));
 
 
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                 {
                     var alarmIntent = PendingIntent.GetService(AppContext, 0, new Intent(AppContext, typeof(GeofenceService)), 0);
                     AlarmManager manager = (AlarmManager)AppContext.GetSystemService(Context.AlarmService);
@@ -151,7 +151,7 @@ namespace EcoManageAndroid
             AppContext.StopService(new Intent(AppContext, typeof(GeofenceBroadcastService)));
 
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
             {
                 var alarmIntent = PendingIntent.GetService(AppContext, 0, new Intent(AppContext, typeof(GeofenceBroadcastService)), 0);
                 AlarmManager manager = (AlarmManager)AppContext.GetSystemService(Context.AlarmService);

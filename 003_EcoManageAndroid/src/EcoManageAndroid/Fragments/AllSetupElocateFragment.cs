@@ -31,7 +31,7 @@ namespace EcoManageAndroid.Fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Activity.Window.SetStatusBarColor(Color.ParseColor("#80bd6c"));
             }

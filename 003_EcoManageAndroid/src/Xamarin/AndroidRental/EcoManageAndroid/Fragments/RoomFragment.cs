@@ -84,7 +84,7 @@ namespace EcoManageAndroid.Fragments
             MainActivity.customActionView.SetBackgroundColor(Color.White);
             MainActivity.SupportActionBar.SetBackgroundDrawable(new ColorDrawable(Color.White));
             MainActivity.SupportActionBar.SetHomeAsUpIndicator(Resource.Drawable.backblack);
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 MainActivity.Window.SetStatusBarColor(Color.LightGray);
             }

@@ -19,7 +19,7 @@ namespace EcoManageAndroid.Fragments
 		Button nextButton;
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+			if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				this.Activity.Window.SetStatusBarColor(Color.ParseColor("#45C9E3"));
 			}
