@@ -48,9 +48,9 @@ namespace EcoManageAndroid.Fragments
 			nextButton = Activity.FindViewById<Button>(Resource.Id.nextButton);
 
 			progressBar = Activity.FindViewById<LinearLayout>(Resource.Id.progressBar);
-			progressBar.LayoutParameters = new LinearLayout.LayoutParams(-2, -1, .50f);
+			progressBar.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, .50f);
 			progressBarBackground = Activity.FindViewById<LinearLayout>(Resource.Id.progressBarBackground);
-			progressBarBackground.LayoutParameters = new LinearLayout.LayoutParams(-2, -1, .50f);
+			progressBarBackground.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, .50f);
 		}
 
 		protected override void setUIEvents()

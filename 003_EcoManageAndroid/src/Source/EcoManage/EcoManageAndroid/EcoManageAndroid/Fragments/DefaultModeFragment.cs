@@ -81,14 +81,14 @@ namespace EcoManageAndroid.Fragments
 				{
 					//row container
 					LinearLayout container = new LinearLayout(Activity);
-					container.LayoutParameters = new ViewGroup.LayoutParams(-1, -2);
+					container.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 					container.Orientation = Orientation.Vertical;
 					//first row
 					LinearLayout topRow = new LinearLayout(Activity);
 					topRow.Orientation = Orientation.Horizontal;
-					topRow.LayoutParameters = new TableLayout.LayoutParams(-2, -2, 1);
+					topRow.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 1);
 					TextView sceneTitle = new TextView(Activity);
-					sceneTitle.LayoutParameters = new TableLayout.LayoutParams(-1, -2, 2);
+					sceneTitle.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 2);
 					sceneTitle.Gravity = GravityFlags.Left;
 					sceneTitle.SetPadding((int)AndroidMethods.getDPValue(Context, 20), (int)AndroidMethods.getDPValue(Context, 10), 0, 0);
 					sceneTitle.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
@@ -112,9 +112,9 @@ namespace EcoManageAndroid.Fragments
 					//second row
 					LinearLayout secondRow = new LinearLayout(Activity);
 					secondRow.Orientation = Orientation.Horizontal;
-					secondRow.LayoutParameters = new TableLayout.LayoutParams(-1, -2, 1);
+					secondRow.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1);
 					TextView subTitle = new TextView(Activity);
-					subTitle.LayoutParameters = new TableLayout.LayoutParams(-1, -2, 1);
+					subTitle.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1);
 					subTitle.Gravity = GravityFlags.Left;
 					subTitle.SetPadding((int)AndroidMethods.getDPValue(Context, 20), 0, 0, (int)AndroidMethods.getDPValue(Context, 10));
 					subTitle.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
@@ -122,7 +122,7 @@ namespace EcoManageAndroid.Fragments
 					subTitle.SetTextColor(Android.Graphics.Color.ParseColor("#AAAAAA"));
 
 					TextView value = new TextView(Activity);
-					value.LayoutParameters = new TableLayout.LayoutParams(-1, -1, 5);
+					value.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent, 5);
 					value.Gravity = GravityFlags.Right;
 					value.SetPadding(0, 0, (int)AndroidMethods.getDPValue(Context, 20), 0);
 					value.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
@@ -141,7 +141,7 @@ namespace EcoManageAndroid.Fragments
 					};
 
 					LinearLayout divider = new LinearLayout(Activity);
-					divider.LayoutParameters = new TableLayout.LayoutParams(-2, 1, 1);
+					divider.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, 1, 1);
 					divider.SetBackgroundColor(Android.Graphics.Color.ParseColor("#d9d9dc"));
 
 					ImageView imageView = new ImageView(Activity);

@@ -63,9 +63,9 @@ namespace EcoManageAndroid.Fragments
 			nextButton = Activity.FindViewById<Button>(Resource.Id.nextButton);
 
 			progressBar = Activity.FindViewById<LinearLayout>(Resource.Id.progressBar);
-			progressBar.LayoutParameters = new LinearLayout.LayoutParams(-2, -1, .25f);
+			progressBar.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, .25f);
 			progressBarBackground = Activity.FindViewById<LinearLayout>(Resource.Id.progressBarBackground);
-			progressBarBackground.LayoutParameters = new LinearLayout.LayoutParams(-2, -1, .75f);
+			progressBarBackground.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, .75f);
 		}
 
 		protected override void setUIEvents()
