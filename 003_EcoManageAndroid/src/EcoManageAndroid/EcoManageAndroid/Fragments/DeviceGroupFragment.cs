@@ -59,7 +59,7 @@ namespace EcoManageAndroid.Fragments
         }
 
         /// <summary>
-        /// Off destory
+        /// On destroy
         /// </summary>
         public override void OnDestroy()
         {
@@ -205,8 +205,8 @@ namespace EcoManageAndroid.Fragments
         /// </summary>
         public void showQRCodeScanner()
         {
-            QRCodeScannerActivity sc = new QRCodeScannerActivity(Activity, false);
-            sc.scanOnce();
+            QRCodeScannerActivity scanner = new QRCodeScannerActivity(Activity, false);
+            scanner.scanOnce();
         }
 
         /// <summary>
@@ -232,12 +232,12 @@ namespace EcoManageAndroid.Fragments
                 if (!isAuthed)
                 {
                     EditText emailEdit = view.FindViewById<EditText>(Resource.Id.EditTextEmail);
-                    EditText nickName = view.FindViewById<EditText>(Resource.Id.EditTextNickname);
-                    nickname = () => nickName.Text;
+                    EditText nicknameEdit = view.FindViewById<EditText>(Resource.Id.EditTextNickname);
+                    nickname = () => nicknameEdit.Text;
                     email = () => emailEdit.Text;
 
                     array[1] = emailEdit;
-                    array[2] = nickName;
+                    array[2] = nicknameEdit;
                 }
 
                 Initializer.roomHandler.onAddRoomClicked(key, email, nickname, view, array);
