@@ -19,7 +19,7 @@ namespace EcoManageAndroid.Fragments
 {
     public class AllSetupElocateFragment : BaseFragment
     {
-        Button nextButon;
+        Button nextButton;
 
 
         public static AllSetupElocateFragment NewInstance()
@@ -31,7 +31,7 @@ namespace EcoManageAndroid.Fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Activity.Window.SetStatusBarColor(Color.ParseColor("#80bd6c"));
             }
@@ -62,13 +62,13 @@ namespace EcoManageAndroid.Fragments
 
         protected override void setUIElements()
         {
-            nextButon = Activity.FindViewById<Button>(Resource.Id.AllSetupNextButton);
+            nextButton = Activity.FindViewById<Button>(Resource.Id.AllSetupNextButton);
         }
 
 
         protected override void setUIEvents()
         {
-            nextButon.Click += (sender, e) =>
+            nextButton.Click += (sender, e) =>
             {
                 ((Activities.ConnectedActivity)Activity).switchToFragment(AllSetupEcosenseFragment.NewInstance());
             };

@@ -38,7 +38,7 @@ namespace EcoManageAndroid.Fragments
         LinearLayout scrollViewScenes;
         ScrollView scrollView;
         TextView[] values;
-        string indexValue;
+        string selectedProfileName;
         LinearLayout[] containers;
         Button automateButton;
 
@@ -170,12 +170,12 @@ namespace EcoManageAndroid.Fragments
                     layout.AddView(t);
                     layout.AddView(sceneTemp);
 
-                    var seperator = new LinearLayout(Activity);
-                    seperator.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, 1, 1.0f);
-                    seperator.SetBackgroundColor(Color.ParseColor("#d9d9dc"));
+                    var separator = new LinearLayout(Activity);
+                    separator.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, 1, 1.0f);
+                    separator.SetBackgroundColor(Color.ParseColor("#d9d9dc"));
 
                     profileContainer.AddView(layout);
-                    profileContainer.AddView(seperator);
+                    profileContainer.AddView(separator);
 
                     while (layoutViewStates.Count <= index)
                     {
@@ -187,7 +187,7 @@ namespace EcoManageAndroid.Fragments
 
                     layout.Click += (b, d) =>
                     {
-                        indexValue = profileNameText.Text;
+                        selectedProfileName = profileNameText.Text;
                         setShadowProfileTable(0, false);
                         Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.SetPoint);
                         textViewToUpdate = sceneTemp;
@@ -266,7 +266,7 @@ namespace EcoManageAndroid.Fragments
 
         public void hideSubmit() => showSubmitIfNeeded();
 
-        public int getProfileSpinnerPosition() => Initializer.deviceHandler.ProfileNames != null && Initializer.deviceHandler.ProfileNames.Length > 0 ? Initializer.deviceHandler.ProfileNames.ToList().IndexOf(indexValue) : 0;
+        public int getProfileSpinnerPosition() => Initializer.deviceHandler.ProfileNames != null && Initializer.deviceHandler.ProfileNames.Length > 0 ? Initializer.deviceHandler.ProfileNames.ToList().IndexOf(selectedProfileName) : 0;
 
         public void handleShadowProfileRowClick(ShadowProfiles profile, SetbackValue setbackValue, int min, int max, int value, int start, string title)
         {

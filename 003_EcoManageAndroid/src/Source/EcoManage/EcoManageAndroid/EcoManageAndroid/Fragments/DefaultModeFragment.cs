@@ -28,7 +28,7 @@ namespace EcoManageAndroid.Fragments
 
 		TextView[] values;
 
-		string indexValue;
+		string selectedProfileName;
 
 		LinearLayout[] containers;
 
@@ -70,32 +70,32 @@ namespace EcoManageAndroid.Fragments
 
 		void changeProperty()
 		{
-			var propertyStrings = Initializer.deviceHandler.ProfileNames.ToArray();
+			var profileNames = Initializer.deviceHandler.ProfileNames.ToArray();
 			Activity.RunOnUiThread(() =>
 			{
 				scrollViewScenes.RemoveAllViews();
-				values = new TextView[propertyStrings.Length];
-				containers = new LinearLayout[propertyStrings.Length];
+				values = new TextView[profileNames.Length];
+				containers = new LinearLayout[profileNames.Length];
 
-				for (int i = 0; i < propertyStrings.Length; i++)
+				for (int i = 0; i < profileNames.Length; i++)
 				{
 					//row container
 					LinearLayout container = new LinearLayout(Activity);
-					container.LayoutParameters = new ViewGroup.LayoutParams(-1, -2);
+					container.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 					container.Orientation = Orientation.Vertical;
 					//first row
 					LinearLayout topRow = new LinearLayout(Activity);
 					topRow.Orientation = Orientation.Horizontal;
-					topRow.LayoutParameters = new TableLayout.LayoutParams(-2, -2, 1);
+					topRow.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 1);
 					TextView sceneTitle = new TextView(Activity);
-					sceneTitle.LayoutParameters = new TableLayout.LayoutParams(-1, -2, 2);
+					sceneTitle.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 2);
 					sceneTitle.Gravity = GravityFlags.Left;
 					sceneTitle.SetPadding((int)AndroidMethods.getDPValue(Context, 20), (int)AndroidMethods.getDPValue(Context, 10), 0, 0);
 					sceneTitle.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
-					sceneTitle.Text = propertyStrings[i] + " - Default Mode";
+					sceneTitle.Text = profileNames[i] + " - Default Mode";
 					sceneTitle.SetTextColor(Android.Graphics.Color.ParseColor("#555555"));
 					topRow.AddView(sceneTitle);
-					indexValue = propertyStrings[i];
+					selectedProfileName = profileNames[i];
 					setShadowProfileTable(0, false);
 					var profile = Initializer.shadowProfileHandler.getProfileForSelectedRoom();
 					if (profile == null)
@@ -105,24 +105,24 @@ namespace EcoManageAndroid.Fragments
 					{
 						var splitClicked = sceneTitle.Text.Split('-');
 						Console.WriteLine(splitClicked[0].Substring(0, splitClicked[0].Length - 1));
-						indexValue = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
+						selectedProfileName = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
 						setShadowProfileTable(0, false);
 						Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.DefaultMode);
 					};
 					//second row
 					LinearLayout secondRow = new LinearLayout(Activity);
 					secondRow.Orientation = Orientation.Horizontal;
-					secondRow.LayoutParameters = new TableLayout.LayoutParams(-1, -2, 1);
+					secondRow.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1);
 					TextView subTitle = new TextView(Activity);
-					subTitle.LayoutParameters = new TableLayout.LayoutParams(-1, -2, 1);
+					subTitle.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1);
 					subTitle.Gravity = GravityFlags.Left;
 					subTitle.SetPadding((int)AndroidMethods.getDPValue(Context, 20), 0, 0, (int)AndroidMethods.getDPValue(Context, 10));
 					subTitle.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
-					subTitle.Text = "The mode (heat, cool, off, or auto) that\nyour thermostat will go to when\nit switches to the " + propertyStrings[i] + " Status.";
+					subTitle.Text = "The mode (heat, cool, off, or auto) that\nyour thermostat will go to when\nit switches to the " + profileNames[i] + " Status.";
 					subTitle.SetTextColor(Android.Graphics.Color.ParseColor("#AAAAAA"));
 
 					TextView value = new TextView(Activity);
-					value.LayoutParameters = new TableLayout.LayoutParams(-1, -1, 5);
+					value.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent, 5);
 					value.Gravity = GravityFlags.Right;
 					value.SetPadding(0, 0, (int)AndroidMethods.getDPValue(Context, 20), 0);
 					value.SetTextSize(Android.Util.ComplexUnitType.Sp, 16);
@@ -135,13 +135,13 @@ namespace EcoManageAndroid.Fragments
 					{
 						var splitClicked = sceneTitle.Text.Split('-');
 						Console.WriteLine(splitClicked[0].Substring(0, splitClicked[0].Length - 1));
-						indexValue = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
+						selectedProfileName = splitClicked[0].Substring(0, splitClicked[0].Length - 1);
 						setShadowProfileTable(0, false);
 						Initializer.shadowProfileHandler.handleShadowProfileRowClick(SetbackValue.DefaultMode);
 					};
 
 					LinearLayout divider = new LinearLayout(Activity);
-					divider.LayoutParameters = new TableLayout.LayoutParams(-2, 1, 1);
+					divider.LayoutParameters = new TableLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, 1, 1);
 					divider.SetBackgroundColor(Android.Graphics.Color.ParseColor("#d9d9dc"));
 
 					ImageView imageView = new ImageView(Activity);
@@ -165,10 +165,10 @@ namespace EcoManageAndroid.Fragments
 
 		void reloadCurrentProperty()
 		{
-			var propertyStrings = Initializer.deviceHandler.ProfileNames.ToArray();
+			var profileNames = Initializer.deviceHandler.ProfileNames.ToArray();
 			for (int i = 0; i < values.Length; i++)
 			{
-				indexValue = propertyStrings[i];
+				selectedProfileName = profileNames[i];
 				setShadowProfileTable(0, false);
 				var profile = Initializer.shadowProfileHandler.getProfileForSelectedRoom();
 				if (profile == null)
@@ -215,7 +215,7 @@ namespace EcoManageAndroid.Fragments
 
 		public int getProfileSpinnerPosition()
 		{
-			return Initializer.deviceHandler.ProfileNames.ToList().IndexOf(indexValue);
+			return Initializer.deviceHandler.ProfileNames.ToList().IndexOf(selectedProfileName);
 		}
 
 		public void handleShadowProfileRowClick(ShadowProfiles profile, SetbackValue setbackValue, int min, int max,
