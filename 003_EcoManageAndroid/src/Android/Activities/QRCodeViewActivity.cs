@@ -37,7 +37,7 @@ namespace EcoManageAndroid.Activities
         {
             base.OnCreate(savedInstanceState);
 
-            Initializer.initializerQRCodeViewHandler(this);
+            Initializer.initializeQRCodeViewHandler(this);
 
             SetContentView(Resource.Layout.qr_list);
 

@@ -105,7 +105,7 @@ namespace EcoManageLibs
             iplatformMethods = pMethods;
         }
 
-        public static void initializeDiaglogHandler(IUIDialogHandler dHandler)
+        public static void initializeDialogHandler(IUIDialogHandler dHandler)
         {
             uidialogHandler = dHandler;
         }
@@ -147,7 +147,7 @@ namespace EcoManageLibs
             uilocationHandler = lHandler;
         }
 
-        public static void initializerQRCodeViewHandler(IUIQRCodeViewHandler qHandler){
+        public static void initializeQRCodeViewHandler(IUIQRCodeViewHandler qHandler){
             uiqrCodeViewHandler = qHandler;
         }
 
