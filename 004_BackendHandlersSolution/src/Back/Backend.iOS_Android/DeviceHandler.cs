@@ -132,7 +132,7 @@ namespace EcoManageLibs.Backend
                 if (!Initializer.uiverificationLooper.welcomeViewIsActive())
                 {
                     if (CurrentThermostat != null)
-                        refreshSingleThermosatat(CurrentThermostat, true);
+                        refreshSingleThermostat(CurrentThermostat, true);
                     else
                         Initializer.roomHandler.refreshRoomData();
                 }
@@ -830,7 +830,7 @@ namespace EcoManageLibs.Backend
             }
         }
 
-        public void refreshSingleThermosatat(KeyRoomAnyDeviceData deviceData, bool instant = false)
+        public void refreshSingleThermostat(KeyRoomAnyDeviceData deviceData, bool instant = false)
         {
             if (deviceData == null)
                 Initializer.roomHandler.refreshRoomData();

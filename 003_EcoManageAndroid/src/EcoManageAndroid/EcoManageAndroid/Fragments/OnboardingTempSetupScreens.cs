@@ -138,8 +138,8 @@ namespace EcoManageAndroid.Fragments
             isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
             var shadowProfile = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new List<int> { 1 })[0];
             currentTemp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.SetPoint, shadowProfile);
-            minTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).min - 32f) + .5f) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).min;
-            maxTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).max - 32f) + .5f) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).max;
+            minTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getMinMaxValuesForSetup(shadowProfile).min - 32f) + .5f) : Initializer.shadowProfileHandler.getMinMaxValuesForSetup(shadowProfile).min;
+            maxTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getMinMaxValuesForSetup(shadowProfile).max - 32f) + .5f) : Initializer.shadowProfileHandler.getMinMaxValuesForSetup(shadowProfile).max;
         }
     }
 
@@ -268,8 +268,8 @@ namespace EcoManageAndroid.Fragments
             isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
             var shadowProfile = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new List<int> { 3 })[0];
             currentTemp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.SetPoint, shadowProfile);
-			minTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).min - 32f) + .5f) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).min;
-			maxTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).max - 32f) + .5f) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(shadowProfile).max;
+			minTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getMinMaxValuesForSetup(shadowProfile).min - 32f) + .5f) : Initializer.shadowProfileHandler.getMinMaxValuesForSetup(shadowProfile).min;
+			maxTemp = isCelsius ? (int)(.5555555555f * (Initializer.shadowProfileHandler.getMinMaxValuesForSetup(shadowProfile).max - 32f) + .5f) : Initializer.shadowProfileHandler.getMinMaxValuesForSetup(shadowProfile).max;
         }
     }
 }

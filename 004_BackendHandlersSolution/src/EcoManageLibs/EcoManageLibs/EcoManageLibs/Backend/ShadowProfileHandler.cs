@@ -529,7 +529,7 @@ namespace EcoManageLibs.Backend
         public override void continueConnectionHandling(Connection connection)
         {
         }
-        public ShadowProfileMinMaxStart getminMaxValuesForSetup(ShadowProfiles shadowProfile)
+        public ShadowProfileMinMaxStart getMinMaxValuesForSetup(ShadowProfiles shadowProfile)
         {
             return getMinMaxStart(SetbackValue.SetPoint, shadowProfile);
         }

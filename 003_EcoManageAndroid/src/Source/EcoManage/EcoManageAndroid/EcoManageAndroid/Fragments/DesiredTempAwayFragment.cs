@@ -113,8 +113,8 @@ namespace EcoManageAndroid.Fragments
 			isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
 			var profile = Initializer.shadowProfileHandler.getShadowProfilesForSelectedRoom(new System.Collections.Generic.List<int>() { 2 })[0];
 			currentTemp = Initializer.shadowProfileHandler.getValueFromSetbackValue(SetbackValue.SetPoint, profile);
-			minTemp = isCelsius ? (int)((5.0 / 9.0) * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(profile).min - 32) + 0.5) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(profile).min;
-			maxTemp = isCelsius ? (int)((5.0 / 9.0) * (Initializer.shadowProfileHandler.getminMaxValuesForSetup(profile).max - 32) + 0.5) : Initializer.shadowProfileHandler.getminMaxValuesForSetup(profile).max;
+			minTemp = isCelsius ? (int)((5.0 / 9.0) * (Initializer.shadowProfileHandler.getMinMaxValuesForSetup(profile).min - 32) + 0.5) : Initializer.shadowProfileHandler.getMinMaxValuesForSetup(profile).min;
+			maxTemp = isCelsius ? (int)((5.0 / 9.0) * (Initializer.shadowProfileHandler.getMinMaxValuesForSetup(profile).max - 32) + 0.5) : Initializer.shadowProfileHandler.getMinMaxValuesForSetup(profile).max;
 		}
 	}
 }
