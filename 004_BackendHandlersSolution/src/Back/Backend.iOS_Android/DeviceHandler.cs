@@ -300,7 +300,7 @@ namespace EcoManageLibs.Backend
 
         public void displayCurrentThermostatData()
         {
-            bool Fahrenheit = Initializer.uipreferenceHandler.getBool("temp_units");
+            bool isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
             if (CurrentThermostat != null && CurrentThermostat.Profile1 == 0)
                 getProfilesOnCurrentStat();
             DeviceAndEMS deviceJSON = deviceSQLToJson(CurrentThermostat);
@@ -338,10 +338,10 @@ namespace EcoManageLibs.Backend
 
             tempC = Methods.toCelsius(tempF);
             setPointC = Methods.toCelsius(setPointF);
-            string tempScale = Fahrenheit ? "°C" : "°F";
+            string tempScale = isCelsius ? "°C" : "°F";
             bool off = mode == "off";
-            Initializer.uideviceHandler.displaySetpointValue(off ? "OFF" : (Fahrenheit ? setPointC.ToString() : setPointF.ToString()));
-            Initializer.uideviceHandler.displayCurrentTempValue("temperature now " + (Fahrenheit ? tempC.ToString() : tempF.ToString()) + tempScale);
+            Initializer.uideviceHandler.displaySetpointValue(off ? "OFF" : (isCelsius ? setPointC.ToString() : setPointF.ToString()));
+            Initializer.uideviceHandler.displayCurrentTempValue("temperature now " + (isCelsius ? tempC.ToString() : tempF.ToString()) + tempScale);
             Initializer.uideviceHandler.displayTempUnits(off ? "" : tempScale);
             Mode currentMode = (mode == "auto" ? Mode.Auto : (mode == "cool" ? Mode.Cool : (mode == "heat" ? Mode.Heat : Mode.Off)));
             Initializer.uideviceHandler.displayCurrentMode(currentMode);
@@ -400,21 +400,21 @@ namespace EcoManageLibs.Backend
         public void changeSetpoint(bool increment)
         {
             restartAutoRefreshTimer();
-            bool Fahrenheit = Initializer.uipreferenceHandler.getBool("temp_units");
+            bool isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
             KeyRoomPropertyData room = getSelectedRoom();
             if (room != null)
             {
                 if (increment)
-                    setPointF = ThermostatViewModel.setPointUp(Fahrenheit, maxSetpoint, minSetpoint, setPointF, this, room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
+                    setPointF = ThermostatViewModel.setPointUp(isCelsius, maxSetpoint, minSetpoint, setPointF, this, room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
                 else
-                    setPointF = ThermostatViewModel.setPointDown(Fahrenheit, minSetpoint, setPointF, this, room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
+                    setPointF = ThermostatViewModel.setPointDown(isCelsius, minSetpoint, setPointF, this, room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
                 currentThermostat.UserSetPoint = setPointF;
                 SQLActions.update(currentThermostat);
                 setPointC = Methods.toCelsius(setPointF);
-                string tempScale = Fahrenheit ? "°C" : "°F";
+                string tempScale = isCelsius ? "°C" : "°F";
                 bool off = mode == "off";
-                Initializer.uideviceHandler.displaySetpointValue(off ? "OFF" : (Fahrenheit ? setPointC.ToString() : setPointF.ToString()));
-                Initializer.uideviceHandler.displayCurrentTempValue("temperature now " + (Fahrenheit ? tempC.ToString() : tempF.ToString()) + tempScale);
+                Initializer.uideviceHandler.displaySetpointValue(off ? "OFF" : (isCelsius ? setPointC.ToString() : setPointF.ToString()));
+                Initializer.uideviceHandler.displayCurrentTempValue("temperature now " + (isCelsius ? tempC.ToString() : tempF.ToString()) + tempScale);
                 Initializer.uideviceHandler.displayTempUnits(off ? "" : tempScale);
             }
         }
