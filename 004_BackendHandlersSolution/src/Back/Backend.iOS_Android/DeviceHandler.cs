@@ -326,8 +326,8 @@ namespace EcoManageLibs.Backend
                 diffSeconds += 3600;
 
             setPointF = deviceJSON.UserSetPoint;
-            int calibration = (deviceJSON.DeviceCalibration.Calibration > 0) ? (int)deviceJSON.DeviceCalibration.Calibration : 40;
-            tempF = (int)((float)deviceJSON.Temperature / (float)61 + calibration + .5f);
+            int calibration = (deviceJSON.DeviceCalibration.Calibration > 0) ? deviceJSON.DeviceCalibration.Calibration : 40;
+            tempF = (int)((float)deviceJSON.Temperature / 61 + calibration + .5f);
             currentlyActiveProfileType = CurrentThermostat.CurrentlyActiveProfileType;
 
             Initializer.uideviceHandler.displayHoldState(CurrentThermostat.HoldState);

@@ -92,8 +92,8 @@ namespace EcoManageLibs.Backend
 				stopRefreshTimer();
 
 				refreshTimer = new System.Threading.Timer(o => {
-					MobileRoomViewModel.getSingleDeviceAndEMS(RoomHandler.keyHash, ((SQLTables.KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).SESInfoID,
-						((SQLTables.KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).RoomID, ((SQLTables.KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).DeviceID, onConnectionFinished, true);
+					MobileRoomViewModel.getSingleDeviceAndEMS(RoomHandler.keyHash, DeviceHandler.CurrentThermostat.SESInfoID,
+						DeviceHandler.CurrentThermostat.RoomID, DeviceHandler.CurrentThermostat.DeviceID, onConnectionFinished, true);
 					if (refreshTimer != null) {
 						startRefreshTimerAction();
 					}
@@ -293,7 +293,7 @@ namespace EcoManageLibs.Backend
 							SQLActions.insert(device);
 						}
 
-						if (device.DeviceID == ((SQLTables.KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).DeviceID && device.SESInfoID == ((SQLTables.KeyRoomAnyDeviceData)DeviceHandler.CurrentThermostat).SESInfoID) {
+						if (device.DeviceID == DeviceHandler.CurrentThermostat.DeviceID && device.SESInfoID == DeviceHandler.CurrentThermostat.SESInfoID) {
 							var cached = SQLActions
 								.query<SQLTables.KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE SESInfoID = ? AND DeviceID = ?", 
 																 device.SESInfoID, device.DeviceID)
