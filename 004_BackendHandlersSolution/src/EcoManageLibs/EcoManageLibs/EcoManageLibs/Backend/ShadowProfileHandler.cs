@@ -31,38 +31,38 @@ namespace EcoManageLibs.Backend
         }
         private void setUspMinMax(ref int uspMin, ref int uspMax, ShadowProfiles shadowProfile)
         {
-            var rooms = CrossSQL.SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE SESInfoID = ? AND RoomID = ?", shadowProfile.SESInfoID, shadowProfile.RoomID).ToArray();
-            if (rooms.Length > 0)
+            var thermostats = CrossSQL.SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE SESInfoID = ? AND RoomID = ?", shadowProfile.SESInfoID, shadowProfile.RoomID).ToArray();
+            if (thermostats.Length > 0)
             {
-                var room = rooms[0];
+                var thermostat = thermostats[0];
                 int currentlyActiveProfile = -1;
-                if (room.CurrentlyActiveProfileType == 1)
+                if (thermostat.CurrentlyActiveProfileType == 1)
                 {
-                    currentlyActiveProfile = room.Profile1;
+                    currentlyActiveProfile = thermostat.Profile1;
                 }
-                else if (room.CurrentlyActiveProfileType == 2)
+                else if (thermostat.CurrentlyActiveProfileType == 2)
                 {
-                    currentlyActiveProfile = room.Profile2;
+                    currentlyActiveProfile = thermostat.Profile2;
                 }
-                else if (room.CurrentlyActiveProfileType == 3)
+                else if (thermostat.CurrentlyActiveProfileType == 3)
                 {
-                    currentlyActiveProfile = room.Profile3;
+                    currentlyActiveProfile = thermostat.Profile3;
                 }
-                else if (room.CurrentlyActiveProfileType == 4)
+                else if (thermostat.CurrentlyActiveProfileType == 4)
                 {
-                    currentlyActiveProfile = room.Profile4;
+                    currentlyActiveProfile = thermostat.Profile4;
                 }
-                else if (room.CurrentlyActiveProfileType == 5)
+                else if (thermostat.CurrentlyActiveProfileType == 5)
                 {
-                    currentlyActiveProfile = room.Profile5;
+                    currentlyActiveProfile = thermostat.Profile5;
                 }
-                else if (room.CurrentlyActiveProfileType == 6)
+                else if (thermostat.CurrentlyActiveProfileType == 6)
                 {
-                    currentlyActiveProfile = room.Profile6;
+                    currentlyActiveProfile = thermostat.Profile6;
                 }
-                else if (room.CurrentlyActiveProfileType == 7)
+                else if (thermostat.CurrentlyActiveProfileType == 7)
                 {
-                    currentlyActiveProfile = room.Profile7;
+                    currentlyActiveProfile = thermostat.Profile7;
                 }
                 var keyProfiles = CrossSQL.SQLActions.query<KeyProfile>("SELECT * FROM KeyProfile WHERE ProfileID = ?", currentlyActiveProfile).ToArray();
                 if (keyProfiles.Length > 0)
@@ -76,15 +76,15 @@ namespace EcoManageLibs.Backend
         private void parseMinMaxFromShadow(ShadowProfiles shadowProfile, ref int min, ref int max)
         {
             DeviceAndEMS jsonData;
-            var rooms = CrossSQL.SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE SESInfoID = ? AND RoomID = ?", shadowProfile.SESInfoID, shadowProfile.RoomID).ToArray();
-            if (rooms.Length > 0)
+            var thermostats = CrossSQL.SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE SESInfoID = ? AND RoomID = ?", shadowProfile.SESInfoID, shadowProfile.RoomID).ToArray();
+            if (thermostats.Length > 0)
             {
-                int[] i;
-                var room = rooms[0];
-                jsonData = Initializer.deviceHandler.deviceSQLToJson(room);
-                i = ThermostatViewModel.parseMinMax(jsonData);
-                min = i[0];
-                max = i[1];
+                int[] minMax;
+                var thermostat = thermostats[0];
+                jsonData = Initializer.deviceHandler.deviceSQLToJson(thermostat);
+                minMax = ThermostatViewModel.parseMinMax(jsonData);
+                min = minMax[0];
+                max = minMax[1];
             }
         }
         public ShadowProfileMinMaxStart getMinMaxStart(SetbackValue setbackValue, ShadowProfiles shadowProfile)
