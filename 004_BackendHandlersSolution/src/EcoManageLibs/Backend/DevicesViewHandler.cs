@@ -109,11 +109,11 @@ namespace EcoManageLibs.Backend
 		{
 			List<NameAndType> names = new List<NameAndType> ();
 			var groups = deviceOrGroup.Where (d => d.DeviceType == DeviceType.Outlet && d.GroupType == GroupType.Group);
-			var switches = deviceOrGroup.Where (d => d.DeviceType == DeviceType.Outlet && d.GroupType == GroupType.Single);
+			var outlets = deviceOrGroup.Where (d => d.DeviceType == DeviceType.Outlet && d.GroupType == GroupType.Single);
 			foreach (var group in groups) {
 				names.Add (new NameAndType (GroupType.Group, group.Name));
 			}
-			foreach (var single in switches) {
+			foreach (var single in outlets) {
 				names.Add (new NameAndType (GroupType.Single, single.Name));
 			}
 			return names.ToArray ();
