@@ -49,7 +49,7 @@ namespace EcoManageLibs.Backend
         }
         public void deleteUser(int index)
         {
-            var sESInfoIDs = new List<KeyRoomPropertyData>();
+            var userRooms = new List<KeyRoomPropertyData>();
             List<String> ids = new List<String>();
             foreach (var item in jsonData[index].UserRelations)
             {
@@ -61,23 +61,23 @@ namespace EcoManageLibs.Backend
                     if (!ids.Contains(id))
                     {
                         ids.Add(id);
-                        sESInfoIDs.Add(rooms[0]);
+                        userRooms.Add(rooms[0]);
 
                     }
                 }
             }
 
-            var values = sESInfoIDs.Select(r => r.PropertyName + ": " + r.RoomName).ToArray();
+            var values = userRooms.Select(r => r.PropertyName + ": " + r.RoomName).ToArray();
             if (values.Length > 1)
             {
                 Initializer.uidialogHandler.createCheckboxDialog(values, "Editing " + jsonData[index].Name + " (" + jsonData[index].DeviceAgent + ")", "Cancel", "Remove", "Promote",
                     x =>
                     {
-                        var room = sESInfoIDs[x];
+                        var room = userRooms[x];
                         MobileRoomViewModel.removeUserAccessFromRoom(RoomHandler.keyHash, jsonData[index].MobileRoomKeyID, room.SESInfoID, room.RoomID, this);
                     }, x =>
                     {
-                        var room = sESInfoIDs[x];
+                        var room = userRooms[x];
                         MobileRoomViewModel.promoteUser(RoomHandler.keyHash, jsonData[index].MobileRoomKeyID, room.SESInfoID, room.RoomID, this);
                     });
             }
@@ -85,10 +85,10 @@ namespace EcoManageLibs.Backend
             {
                 Initializer.uidialogHandler.createConfirmDialog("Editing " + jsonData[index].Name + " (" + jsonData[index].DeviceAgent + ")", "",
                     "Remove", "Promote", () => {
-                        MobileRoomViewModel.removeUserAccessFromRoom(RoomHandler.keyHash, jsonData[index].MobileRoomKeyID, sESInfoIDs[0].SESInfoID, sESInfoIDs[0].RoomID, this);
+                        MobileRoomViewModel.removeUserAccessFromRoom(RoomHandler.keyHash, jsonData[index].MobileRoomKeyID, userRooms[0].SESInfoID, userRooms[0].RoomID, this);
                     }, () =>
                     {
-                        MobileRoomViewModel.promoteUser(RoomHandler.keyHash, jsonData[index].MobileRoomKeyID, sESInfoIDs[0].SESInfoID, sESInfoIDs[0].RoomID, this);
+                        MobileRoomViewModel.promoteUser(RoomHandler.keyHash, jsonData[index].MobileRoomKeyID, userRooms[0].SESInfoID, userRooms[0].RoomID, this);
                     }, true);
             }
 
