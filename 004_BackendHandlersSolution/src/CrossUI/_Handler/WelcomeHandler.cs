@@ -30,7 +30,7 @@ namespace EcoManageLibs.Backend
 				Initializer.roomHandler.createHash ();
 			}
 
-			String[] temp = barcode.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+			String[] parts = barcode.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
 
 			Action<string, string> keepUser = (email, name) => {
 				Initializer.uipreferenceHandler.setString ("nickname", name);
@@ -43,7 +43,7 @@ namespace EcoManageLibs.Backend
 				});
 			};
 
-			if (temp.Length != 3) {
+			if (parts.Length != 3) {
 
 				barcode = barcode.ToLower();
 
@@ -96,9 +96,9 @@ namespace EcoManageLibs.Backend
 
 				try {
 
-					String key = temp [0];
-					int sesInfoID = Convert.ToInt32 (temp [1]);
-					int roomID = Convert.ToInt32 (temp [2]);
+					String key = parts [0];
+					int sesInfoID = Convert.ToInt32 (parts [1]);
+					int roomID = Convert.ToInt32 (parts [2]);
 
 					KeyRoomDeviceData[] keyroomData = SQLActions.query<KeyRoomDeviceData> ("SELECT * FROM KeyRoomDeviceData WHERE SESInfoID = ? AND RoomID = ?", sesInfoID, roomID).ToArray ();
 
