@@ -317,11 +317,11 @@ namespace EcoManageLibs.Backend
             profileNames = ThermostatViewModel.parseProfileNames(deviceJSON);
             drivingData = ThermostatViewModel.parseDrivingData(deviceJSON);
 
-            long addressDateTime = Methods.millisecondsSince1970(CurrentThermostat.DateTime.ToLocalTime());
+            long statDateTime = Methods.millisecondsSince1970(CurrentThermostat.DateTime.ToLocalTime());
             long thisDateTime = Methods.millisecondsSince1970(DateTime.Now);
-            if (addressDateTime > thisDateTime)
-                addressDateTime -= 18000000;
-            int diffSeconds = (int)((thisDateTime / 1000) - ((addressDateTime / 1000)));
+            if (statDateTime > thisDateTime)
+                statDateTime -= 18000000;
+            int diffSeconds = (int)((thisDateTime / 1000) - ((statDateTime / 1000)));
             if (diffSeconds < 0 && diffSeconds > -(60 * 60))
                 diffSeconds += 3600;
 
@@ -1156,12 +1156,12 @@ namespace EcoManageLibs.Backend
                     }
 
                     /**************UPDATE PROPERTY DATA**********/
-                    KeyRoomPropertyData jsonData = SQLActions.query<KeyRoomPropertyData>("SELECT * FROM `KeyRoomPropertyData` WHERE `PropertyID` = ?",
+                    KeyRoomPropertyData room = SQLActions.query<KeyRoomPropertyData>("SELECT * FROM `KeyRoomPropertyData` WHERE `PropertyID` = ?",
                                                                                             ecos[0].PropertyID).ToArray()[0];
 
                     displayOutletAndSwitchData(SQLActions.query<KeyRoomEcoDeviceData>("SELECT * FROM KeyRoomEcoDeviceData WHERE `PropertyID` = ? AND `RoomID` = ?",
                         ecos[0].PropertyID, ecos[0].RoomID).ToArray(),
-                        SQLActions2.query<DeviceGroup>("SELECT * FROM `DeviceGroup` WHERE `SESInfoID` = ? AND `RoomID` = ?", jsonData.SESInfoID, jsonData.RoomID).ToArray());
+                        SQLActions2.query<DeviceGroup>("SELECT * FROM `DeviceGroup` WHERE `SESInfoID` = ? AND `RoomID` = ?", room.SESInfoID, room.RoomID).ToArray());
 
                 }
 
