@@ -566,7 +566,7 @@ namespace EcoManageLibs.Backend
             currentThermostat.ThermostatMode = ThermostatViewModel.parseFanStateChange(currentThermostat.ThermostatMode, fanSpeed);
             SQLActions.update(currentThermostat);
             if (fanChangeTimer != null)
-                fanChangeTimer.Change(-1, -1); //kill the timer if its already runnnig
+                fanChangeTimer.Change(-1, -1); //kill the timer if its already running
             fanChangeTimer = new Timer((object o) =>
             {
                 //only set the fan speed after 2000 milliseconds
@@ -601,7 +601,7 @@ namespace EcoManageLibs.Backend
             MobileRoomViewModel.refreshDataStream(RoomHandler.keyHash, ecoData.SESInfoID, ecoData.RoomID, ecoData.PropertyID, ecoData.MacAddress, this);
 
             if (streamTimer != null)
-                streamTimer.Change(-1, -1); //kill the timer if its already runnnig
+                streamTimer.Change(-1, -1); //kill the timer if its already running
 
             streamTimer = new Timer((object o) =>
             {
@@ -812,7 +812,7 @@ namespace EcoManageLibs.Backend
                 if (instant)
                 {
                     if (instantRefreshTimer != null)
-                        instantRefreshTimer.Change(-1, -1); //kill the timer if its already runnnig
+                        instantRefreshTimer.Change(-1, -1); //kill the timer if its already running
                     instantRefreshTimer = new Timer((object o) =>
                     {
                         refreshDevice(deviceData);
@@ -1080,7 +1080,7 @@ namespace EcoManageLibs.Backend
         }
 
         /// <summary>
-        /// Handles any connection where the caller needs to implement thier own logic
+        /// Handles any connection where the caller needs to implement their own logic
         /// </summary>
         /// <param name="connection"></param>
         public override void continueConnectionHandling(Connection connection)
