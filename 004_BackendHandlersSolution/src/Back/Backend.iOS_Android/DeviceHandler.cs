@@ -137,14 +137,14 @@ namespace EcoManageLibs.Backend
                         Initializer.roomHandler.refreshRoomData();
                 }
                 restartAutoRefreshTimer();
-            }, null, -1, -1);
+            }, null, Timeout.Infinite, Timeout.Infinite);
             restartAutoRefreshTimer();
         }
 
         public void killAutoRefreshTimer()
         {
             if (autoRefreshTimer != null)
-                autoRefreshTimer.Change(-1, -1);
+                autoRefreshTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         public void restartAutoRefreshTimer()
@@ -566,7 +566,7 @@ namespace EcoManageLibs.Backend
             currentThermostat.ThermostatMode = ThermostatViewModel.parseFanStateChange(currentThermostat.ThermostatMode, fanSpeed);
             SQLActions.update(currentThermostat);
             if (fanChangeTimer != null)
-                fanChangeTimer.Change(-1, -1); //kill the timer if its already running
+                fanChangeTimer.Change(Timeout.Infinite, Timeout.Infinite); //kill the timer if its already running
             fanChangeTimer = new Timer((object o) =>
             {
                 //only set the fan speed after 2000 milliseconds
@@ -601,7 +601,7 @@ namespace EcoManageLibs.Backend
             MobileRoomViewModel.refreshDataStream(RoomHandler.keyHash, ecoData.SESInfoID, ecoData.RoomID, ecoData.PropertyID, ecoData.MacAddress, this);
 
             if (streamTimer != null)
-                streamTimer.Change(-1, -1); //kill the timer if its already running
+                streamTimer.Change(Timeout.Infinite, Timeout.Infinite); //kill the timer if its already running
 
             streamTimer = new Timer((object o) =>
             {
@@ -621,7 +621,7 @@ namespace EcoManageLibs.Backend
         {
             if (streamTimer != null)
             {
-                streamTimer.Change(-1, -1);
+                streamTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 streamTimer.Dispose();
                 streamTimer = null;
             }
@@ -812,7 +812,7 @@ namespace EcoManageLibs.Backend
                 if (instant)
                 {
                     if (instantRefreshTimer != null)
-                        instantRefreshTimer.Change(-1, -1); //kill the timer if its already running
+                        instantRefreshTimer.Change(Timeout.Infinite, Timeout.Infinite); //kill the timer if its already running
                     instantRefreshTimer = new Timer((object o) =>
                     {
                         refreshDevice(deviceData);
