@@ -132,19 +132,19 @@ namespace EcoManageLibs.Backend
                 if (!Initializer.uiverificationLooper.welcomeViewIsActive())
                 {
                     if (CurrentThermostat != null)
-                        refreshSingleThermosatat(CurrentThermostat, true);
+                        refreshSingleThermostat(CurrentThermostat, true);
                     else
                         Initializer.roomHandler.refreshRoomData();
                 }
                 restartAutoRefreshTimer();
-            }, null, -1, -1);
+            }, null, Timeout.Infinite, Timeout.Infinite);
             restartAutoRefreshTimer();
         }
 
         public void killAutoRefreshTimer()
         {
             if (autoRefreshTimer != null)
-                autoRefreshTimer.Change(-1, -1);
+                autoRefreshTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         public void restartAutoRefreshTimer()
@@ -300,7 +300,7 @@ namespace EcoManageLibs.Backend
 
         public void displayCurrentThermostatData()
         {
-            bool Fahrenheit = Initializer.uipreferenceHandler.getBool("temp_units");
+            bool isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
             if (CurrentThermostat != null && CurrentThermostat.Profile1 == 0)
                 getProfilesOnCurrentStat();
             DeviceAndEMS deviceJSON = deviceSQLToJson(CurrentThermostat);
@@ -317,17 +317,17 @@ namespace EcoManageLibs.Backend
             profileNames = ThermostatViewModel.parseProfileNames(deviceJSON);
             drivingData = ThermostatViewModel.parseDrivingData(deviceJSON);
 
-            long addressDateTime = Methods.millisecondsSince1970(CurrentThermostat.DateTime.ToLocalTime());
+            long statDateTime = Methods.millisecondsSince1970(CurrentThermostat.DateTime.ToLocalTime());
             long thisDateTime = Methods.millisecondsSince1970(DateTime.Now);
-            if (addressDateTime > thisDateTime)
-                addressDateTime -= 18000000;
-            int diffSeconds = (int)((thisDateTime / 1000) - ((addressDateTime / 1000)));
+            if (statDateTime > thisDateTime)
+                statDateTime -= 18000000;
+            int diffSeconds = (int)((thisDateTime / 1000) - ((statDateTime / 1000)));
             if (diffSeconds < 0 && diffSeconds > -(60 * 60))
                 diffSeconds += 3600;
 
             setPointF = deviceJSON.UserSetPoint;
-            int calibration = (deviceJSON.DeviceCalibration.Calibration > 0) ? (int)deviceJSON.DeviceCalibration.Calibration : 40;
-            tempF = (int)((float)deviceJSON.Temperature / (float)61 + calibration + .5f);
+            int calibration = (deviceJSON.DeviceCalibration.Calibration > 0) ? deviceJSON.DeviceCalibration.Calibration : 40;
+            tempF = (int)((float)deviceJSON.Temperature / 61 + calibration + .5f);
             currentlyActiveProfileType = CurrentThermostat.CurrentlyActiveProfileType;
 
             Initializer.uideviceHandler.displayHoldState(CurrentThermostat.HoldState);
@@ -338,10 +338,10 @@ namespace EcoManageLibs.Backend
 
             tempC = Methods.toCelsius(tempF);
             setPointC = Methods.toCelsius(setPointF);
-            string tempScale = Fahrenheit ? "°C" : "°F";
+            string tempScale = isCelsius ? "°C" : "°F";
             bool off = mode == "off";
-            Initializer.uideviceHandler.displaySetpointValue(off ? "OFF" : (Fahrenheit ? setPointC.ToString() : setPointF.ToString()));
-            Initializer.uideviceHandler.displayCurrentTempValue("temperature now " + (Fahrenheit ? tempC.ToString() : tempF.ToString()) + tempScale);
+            Initializer.uideviceHandler.displaySetpointValue(off ? "OFF" : (isCelsius ? setPointC.ToString() : setPointF.ToString()));
+            Initializer.uideviceHandler.displayCurrentTempValue("temperature now " + (isCelsius ? tempC.ToString() : tempF.ToString()) + tempScale);
             Initializer.uideviceHandler.displayTempUnits(off ? "" : tempScale);
             Mode currentMode = (mode == "auto" ? Mode.Auto : (mode == "cool" ? Mode.Cool : (mode == "heat" ? Mode.Heat : Mode.Off)));
             Initializer.uideviceHandler.displayCurrentMode(currentMode);
@@ -400,21 +400,21 @@ namespace EcoManageLibs.Backend
         public void changeSetpoint(bool increment)
         {
             restartAutoRefreshTimer();
-            bool Fahrenheit = Initializer.uipreferenceHandler.getBool("temp_units");
+            bool isCelsius = Initializer.uipreferenceHandler.getBool("temp_units");
             KeyRoomPropertyData room = getSelectedRoom();
             if (room != null)
             {
                 if (increment)
-                    setPointF = ThermostatViewModel.setPointUp(Fahrenheit, maxSetpoint, minSetpoint, setPointF, this, room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
+                    setPointF = ThermostatViewModel.setPointUp(isCelsius, maxSetpoint, minSetpoint, setPointF, this, room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
                 else
-                    setPointF = ThermostatViewModel.setPointDown(Fahrenheit, minSetpoint, setPointF, this, room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
+                    setPointF = ThermostatViewModel.setPointDown(isCelsius, minSetpoint, setPointF, this, room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
                 currentThermostat.UserSetPoint = setPointF;
                 SQLActions.update(currentThermostat);
                 setPointC = Methods.toCelsius(setPointF);
-                string tempScale = Fahrenheit ? "°C" : "°F";
+                string tempScale = isCelsius ? "°C" : "°F";
                 bool off = mode == "off";
-                Initializer.uideviceHandler.displaySetpointValue(off ? "OFF" : (Fahrenheit ? setPointC.ToString() : setPointF.ToString()));
-                Initializer.uideviceHandler.displayCurrentTempValue("temperature now " + (Fahrenheit ? tempC.ToString() : tempF.ToString()) + tempScale);
+                Initializer.uideviceHandler.displaySetpointValue(off ? "OFF" : (isCelsius ? setPointC.ToString() : setPointF.ToString()));
+                Initializer.uideviceHandler.displayCurrentTempValue("temperature now " + (isCelsius ? tempC.ToString() : tempF.ToString()) + tempScale);
                 Initializer.uideviceHandler.displayTempUnits(off ? "" : tempScale);
             }
         }
@@ -566,7 +566,7 @@ namespace EcoManageLibs.Backend
             currentThermostat.ThermostatMode = ThermostatViewModel.parseFanStateChange(currentThermostat.ThermostatMode, fanSpeed);
             SQLActions.update(currentThermostat);
             if (fanChangeTimer != null)
-                fanChangeTimer.Change(-1, -1); //kill the timer if its already runnnig
+                fanChangeTimer.Change(Timeout.Infinite, Timeout.Infinite); //kill the timer if its already running
             fanChangeTimer = new Timer((object o) =>
             {
                 //only set the fan speed after 2000 milliseconds
@@ -601,7 +601,7 @@ namespace EcoManageLibs.Backend
             MobileRoomViewModel.refreshDataStream(RoomHandler.keyHash, ecoData.SESInfoID, ecoData.RoomID, ecoData.PropertyID, ecoData.MacAddress, this);
 
             if (streamTimer != null)
-                streamTimer.Change(-1, -1); //kill the timer if its already runnnig
+                streamTimer.Change(Timeout.Infinite, Timeout.Infinite); //kill the timer if its already running
 
             streamTimer = new Timer((object o) =>
             {
@@ -621,7 +621,7 @@ namespace EcoManageLibs.Backend
         {
             if (streamTimer != null)
             {
-                streamTimer.Change(-1, -1);
+                streamTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 streamTimer.Dispose();
                 streamTimer = null;
             }
@@ -812,7 +812,7 @@ namespace EcoManageLibs.Backend
                 if (instant)
                 {
                     if (instantRefreshTimer != null)
-                        instantRefreshTimer.Change(-1, -1); //kill the timer if its already runnnig
+                        instantRefreshTimer.Change(Timeout.Infinite, Timeout.Infinite); //kill the timer if its already running
                     instantRefreshTimer = new Timer((object o) =>
                     {
                         refreshDevice(deviceData);
@@ -830,7 +830,7 @@ namespace EcoManageLibs.Backend
             }
         }
 
-        public void refreshSingleThermosatat(KeyRoomAnyDeviceData deviceData, bool instant = false)
+        public void refreshSingleThermostat(KeyRoomAnyDeviceData deviceData, bool instant = false)
         {
             if (deviceData == null)
                 Initializer.roomHandler.refreshRoomData();
@@ -1080,7 +1080,7 @@ namespace EcoManageLibs.Backend
         }
 
         /// <summary>
-        /// Handles any connection where the caller needs to implement thier own logic
+        /// Handles any connection where the caller needs to implement their own logic
         /// </summary>
         /// <param name="connection"></param>
         public override void continueConnectionHandling(Connection connection)
@@ -1156,12 +1156,12 @@ namespace EcoManageLibs.Backend
                     }
 
                     /**************UPDATE PROPERTY DATA**********/
-                    KeyRoomPropertyData jsonData = SQLActions.query<KeyRoomPropertyData>("SELECT * FROM `KeyRoomPropertyData` WHERE `PropertyID` = ?",
+                    KeyRoomPropertyData room = SQLActions.query<KeyRoomPropertyData>("SELECT * FROM `KeyRoomPropertyData` WHERE `PropertyID` = ?",
                                                                                             ecos[0].PropertyID).ToArray()[0];
 
                     displayOutletAndSwitchData(SQLActions.query<KeyRoomEcoDeviceData>("SELECT * FROM KeyRoomEcoDeviceData WHERE `PropertyID` = ? AND `RoomID` = ?",
                         ecos[0].PropertyID, ecos[0].RoomID).ToArray(),
-                        SQLActions2.query<DeviceGroup>("SELECT * FROM `DeviceGroup` WHERE `SESInfoID` = ? AND `RoomID` = ?", jsonData.SESInfoID, jsonData.RoomID).ToArray());
+                        SQLActions2.query<DeviceGroup>("SELECT * FROM `DeviceGroup` WHERE `SESInfoID` = ? AND `RoomID` = ?", room.SESInfoID, room.RoomID).ToArray());
 
                 }
 
