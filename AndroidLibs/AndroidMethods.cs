@@ -220,7 +220,7 @@ namespace AndroidLibs {
                                 activity.RunOnUiThread(()=> {
                                     animateImageTransition(activity, delay, fadeInDuration, fadeOutDuration);   
                                 });
-                            }, null, TimeSpan.FromMilliseconds(delay), TimeSpan.FromMilliseconds(-1));
+                            }, null, TimeSpan.FromMilliseconds(delay), System.Threading.Timeout.InfiniteTimeSpan);
                         };
                     });
                 }

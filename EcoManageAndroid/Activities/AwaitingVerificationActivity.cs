@@ -84,13 +84,13 @@ namespace EcoManageAndroid.Activities
 		{
 			if (verificationTimer != null)
 			{
-				verificationTimer.Change(-1, -1);
+				verificationTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 			}
 
 			verificationTimer = new System.Threading.Timer((o) =>
 			{
                 MobileRoomViewModel.checkVerification(RoomHandler.keyHash, this);
-			}, null, TimeSpan.FromMilliseconds(3000), TimeSpan.FromMilliseconds(-1));
+			}, null, TimeSpan.FromMilliseconds(3000), System.Threading.Timeout.InfiniteTimeSpan);
 		}
 
 		// Verified: the main screen; else the next check in 3 s.

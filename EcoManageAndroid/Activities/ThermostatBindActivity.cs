@@ -99,14 +99,14 @@ namespace EcoManageAndroid.Activities
                                 this.RunOnUiThread(() => {
                                     errorText.StartAnimation(fadeInAnimation);
                                 });
-                            }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(-1));
+                            }, null, TimeSpan.FromMilliseconds(500), Timeout.InfiniteTimeSpan);
 
-                        }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(-1));
+                        }, null, TimeSpan.FromMilliseconds(500), Timeout.InfiniteTimeSpan);
 
-                    }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(-1));
+                    }, null, TimeSpan.FromMilliseconds(500), Timeout.InfiniteTimeSpan);
 
 
-                }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(-1));
+                }, null, TimeSpan.FromMilliseconds(500), Timeout.InfiniteTimeSpan);
             });
 
 

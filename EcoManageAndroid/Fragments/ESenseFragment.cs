@@ -85,7 +85,7 @@ namespace EcoManageAndroid.Fragments
                 MainActivity.externalNavigation(0, 0);
                 shouldReject = true;
                 System.Threading.Timer timer = null; // referenced by its callback, so it is not collected before it fires
-                timer = new System.Threading.Timer((o) => { timer.Dispose(); shouldReject = false; }, null, TimeSpan.FromMilliseconds(30000), TimeSpan.FromMilliseconds(-1));
+                timer = new System.Threading.Timer((o) => { timer.Dispose(); shouldReject = false; }, null, TimeSpan.FromMilliseconds(30000), System.Threading.Timeout.InfiniteTimeSpan);
             };
 
             roomSelector.Click += (b, d) =>

@@ -150,7 +150,7 @@ namespace EcoManageLibs.Backend
         public void restartAutoRefreshTimer()
         {
             if (autoRefreshTimer != null)
-                autoRefreshTimer.Change(TimeSpan.FromMilliseconds(10000), TimeSpan.FromMilliseconds(-1));
+                autoRefreshTimer.Change(TimeSpan.FromMilliseconds(10000), Timeout.InfiniteTimeSpan);
         }
 
         public void handleRoomChangeFromSettings()
@@ -354,7 +354,7 @@ namespace EcoManageLibs.Backend
                 {
                     timer.Dispose();
                     getDevicesInRoom(RoomHandler.CurrentRoom, true, true);
-                }, null, TimeSpan.FromMilliseconds(1000), TimeSpan.FromMilliseconds(-1));
+                }, null, TimeSpan.FromMilliseconds(1000), Timeout.InfiniteTimeSpan);
             }
         }
 
@@ -573,7 +573,7 @@ namespace EcoManageLibs.Backend
                 KeyRoomPropertyData room = getSelectedRoom();
                 if (room != null)
                     ThermostatViewModel.switchFanSpeed(this, fanSpeeds[fanSpeed].ToUpper(), room.PropertyID, CurrentThermostat.DeviceID, CurrentThermostat.MacAddress, RoomHandler.keyHash, CurrentThermostat.SESInfoID, CurrentThermostat.RoomID);
-            }, null, TimeSpan.FromMilliseconds(2000), TimeSpan.FromMilliseconds(-1));
+            }, null, TimeSpan.FromMilliseconds(2000), Timeout.InfiniteTimeSpan);
             Initializer.uideviceHandler.displayFanSpeed(fanSpeed, fanSpeeds);
             getFanSpeeds();
         }
@@ -606,7 +606,7 @@ namespace EcoManageLibs.Backend
             streamTimer = new Timer((object o) =>
             {
                 beginDataStream(ecoData);
-            }, null, TimeSpan.FromMilliseconds(32000), TimeSpan.FromMilliseconds(-1));
+            }, null, TimeSpan.FromMilliseconds(32000), Timeout.InfiniteTimeSpan);
         }
 
         public void beginDataStream(KeyRoomEcoDeviceData[] ecoData)
@@ -636,7 +636,7 @@ namespace EcoManageLibs.Backend
                 {
                     timer.Dispose();
                     EcoDeviceViewModel.switchFlipped(RoomHandler.keyHash, 1, switchObj.on ? 1 : 0, s.PropertyID, s.SESInfoID, s.RoomID, s.DeviceID, s.MacAddress, this);
-                }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), TimeSpan.FromMilliseconds(-1));
+                }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), Timeout.InfiniteTimeSpan);
                 if (switchObj.on)
                 {
                     s.RelayStatus |= 0x02;
@@ -716,7 +716,7 @@ namespace EcoManageLibs.Backend
                     {
                         timer.Dispose();
                         EcoDeviceViewModel.switchFlipped(RoomHandler.keyHash, 1, outletObj.topOn ? 1 : 0, o.PropertyID, o.SESInfoID, o.RoomID, o.DeviceID, o.MacAddress, this);
-                    }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), TimeSpan.FromMilliseconds(-1));
+                    }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), Timeout.InfiniteTimeSpan);
                     if (outletObj.topOn)
                         o.RelayStatus |= 0x02;
                     else
@@ -733,7 +733,7 @@ namespace EcoManageLibs.Backend
                     {
                         timer.Dispose();
                         EcoDeviceViewModel.switchFlipped(RoomHandler.keyHash, 0, outletObj.bottomOn ? 1 : 0, o.PropertyID, o.SESInfoID, o.RoomID, o.DeviceID, o.MacAddress, this);
-                    }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), TimeSpan.FromMilliseconds(-1));
+                    }, null, TimeSpan.FromMilliseconds(300 * timerMultiplier), Timeout.InfiniteTimeSpan);
                     if (outletObj.bottomOn)
                         o.RelayStatus |= 0x01;
                     else
@@ -817,7 +817,7 @@ namespace EcoManageLibs.Backend
                     {
                         refreshDevice(deviceData);
                         instantRefreshTimer = null;
-                    }, null, TimeSpan.FromMilliseconds(refreshTime), TimeSpan.FromMilliseconds(-1));
+                    }, null, TimeSpan.FromMilliseconds(refreshTime), Timeout.InfiniteTimeSpan);
                 }
             }
         }

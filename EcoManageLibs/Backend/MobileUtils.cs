@@ -97,7 +97,7 @@ namespace EcoManageLibs.Backend
 					if (refreshTimer != null) {
 						startRefreshTimerAction();
 					}
-				}, null, TimeSpan.FromMilliseconds(10000), TimeSpan.FromMilliseconds(-1));
+				}, null, TimeSpan.FromMilliseconds(10000), System.Threading.Timeout.InfiniteTimeSpan);
 			};
 			startRefreshTimerAction();
 		}

@@ -67,7 +67,7 @@ namespace ZalvaDor.MobileRoomViewModels
                 lastEMSRequests.Add(request);
                 action.Invoke();
                 Timer timer = null; // referenced by its callback, so it is not collected before it fires
-                timer = new Timer((o) => { timer.Dispose(); lock (lastEMSRequests) lastEMSRequests.Remove(request); }, null, TimeSpan.FromMilliseconds(7000), TimeSpan.FromMilliseconds(Timeout.Infinite));
+                timer = new Timer((o) => { timer.Dispose(); lock (lastEMSRequests) lastEMSRequests.Remove(request); }, null, TimeSpan.FromMilliseconds(7000), Timeout.InfiniteTimeSpan);
             }
         }
 

@@ -640,7 +640,7 @@ namespace ZalvaDor.ViewModels
         {
             if (mTimer != null)
                 mTimer.Dispose();
-            mTimer = new Timer(finalizeSp, null, TimeSpan.FromMilliseconds(3500), TimeSpan.FromMilliseconds(Timeout.Infinite));
+            mTimer = new Timer(finalizeSp, null, TimeSpan.FromMilliseconds(3500), Timeout.InfiniteTimeSpan);
         }
 
         private static void restartUSPTimer(ConnectionHandler handler, int setPoint, int propertyID,
@@ -650,7 +650,7 @@ namespace ZalvaDor.ViewModels
                 mTimer.Dispose();
             mTimer = new Timer(
                 o => finalizeSetPoint(handler, setPoint, propertyID, deviceID, macAddress, keyHash, sesInfoID, roomID),
-                null, TimeSpan.FromMilliseconds(3500), TimeSpan.FromMilliseconds(Timeout.Infinite));
+                null, TimeSpan.FromMilliseconds(3500), Timeout.InfiniteTimeSpan);
         }
 
         //Raises the setpoint by one degree
