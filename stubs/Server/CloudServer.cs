@@ -32,6 +32,8 @@ namespace Server
         readonly Timer reports;
 
         public int Port { get; }
+        int requests;
+        public int Requests => Volatile.Read(ref requests); // answered so far: a test waits for the app to fall quiet
         public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
 
         // port 0 = a free port; log = where the server prints (null: nowhere).
@@ -147,6 +149,7 @@ namespace Server
             context.Response.ContentType = "application/json";
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
+            Interlocked.Increment(ref requests);
         }
 
         static Dictionary<string, string> Parse(string form)

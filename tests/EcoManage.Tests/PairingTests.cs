@@ -1,6 +1,4 @@
 using System.Linq;
-using CrossSQL;
-using CrossSQL.SQLTables;
 using EcoManageAndroid.Activities;
 using EcoManageLibs;
 using EcoManageLibs.Backend;
@@ -25,8 +23,6 @@ namespace EcoManage.Tests
             var room = Assert.Single(Initializer.roomHandler.AllRooms);
             Assert.Equal("Maple Court\nLiving Room", room.PropertyName + "\n" + room.RoomName);
             Assert.Equal(room.RoomID, RoomHandler.CurrentRoom.RoomID);
-            // the room's thermostat follows (waited for, so that the reply does not land in the next test's phone)
-            Assert.True(harness.Phone.WaitFor(() => SQLActions.query<KeyRoomDeviceData>("SELECT * FROM KeyRoomDeviceData WHERE RoomID = ?", room.RoomID).Count == 1));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
 using Android;
 using EcoManageAndroid;
 using EcoManageAndroid.Activities;
@@ -35,6 +36,8 @@ namespace EcoManage.Tests
         {
             // the app starts as a new process would: no backend, no current thermostat, no eSense pause
             Initializer.deviceHandler?.killAutoRefreshTimer();
+            if (Phone != null)
+                Settle();
             Initializer.deviceHandler = null;
             DeviceHandler.CurrentThermostat = null;
             ESenseFragment.shouldReject = false;
@@ -88,7 +91,20 @@ namespace EcoManage.Tests
         {
             Initializer.deviceHandler?.killAutoRefreshTimer();
             Initializer.deviceHandler?.stopDataStream();
+            Settle();
             Server.Dispose();
+        }
+
+        // The app falls quiet (no request answered for a quarter second, at most 5 s) so that a late reply of this phone
+        // does not land in the next one: the app's statics are process-wide.
+        void Settle()
+        {
+            for (int seen = -1, i = 0; seen != Server.Requests && i < 20; i++)
+            {
+                seen = Server.Requests;
+                Phone.Idle();
+                Thread.Sleep(250);
+            }
         }
     }
 }
